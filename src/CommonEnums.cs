@@ -1,0 +1,244 @@
+using UnityEngine;
+
+
+public enum GameState
+{
+	Battle,
+	BattlePrep,
+	ScenarioEditor
+}
+
+public enum ModelType
+{
+	Default,
+	L3_35,
+	Matilda,
+	Sherman
+
+}
+
+public enum SFXCategory
+{
+	None,
+	Move,
+	FireExplosion
+}
+
+public enum SFXType
+{
+	None,
+	Move_Tank,
+	Move_Wheeled,
+	Move_Infantry,
+	Move_Air,
+	Fire_Tank,
+	Fire_AntiTank,
+	Fire_AntiTankHeavy,
+	Fire_Artillery,
+	Fire_ReconGun,
+	Fire_InfantryGer,
+	Fire_InfantryBrit,
+	Explosion_Flak,
+	Explosion_Artillery,
+	Explosion_IncomingArt,
+	Explosion_IncomingAir
+}
+
+public enum SFXAmbienceType
+{
+	Desert,
+	Ocean
+}
+
+public enum UnitType
+{
+	None,
+	Tank,
+	Infantry,
+	AntiTank,
+	Artillery
+}
+
+public enum UnitSymbol
+{
+	None,
+	Tank,
+	InfantryMot,
+	InfantryFoot,
+	Recon,
+	AntiTankMot,
+	AntiTankMech,
+	Artillery,
+	InfantryAntiTank,
+	TankInfantry,
+	TankAntiTank
+}
+
+/// <summary>
+/// Active is 0, so an unset UnitState field reads as Active.
+/// </summary>
+public enum UnitState
+{
+	Active,
+	Inactive,
+	Surrendered,
+	Destroyed
+}
+
+public enum UnitCountry
+{
+	None,
+	Germany,
+	Italy,
+	Britain,
+	GermanyItaly
+}
+
+public enum TimeModeType
+{
+	RealTime,
+	WeGo
+}
+
+public enum WeGoTurn
+{
+	HalfHour,
+	Hour,
+	TwoHours
+}
+
+public enum FireModeType
+{
+
+	Default,
+	FireAlways,
+	FireActive,
+	HoldFire
+}
+
+public enum ExplosionType
+{
+	None,
+	Artillery,
+	Air
+}
+
+public enum OrderMode
+{
+	None,
+	ArtilleryStrike,
+	AirMissionStrike,
+	AirMissionRecon,
+	AirMissionFerry,
+	BuildMinefieldAX,
+	BuildMinefieldAL,
+	RemoveMinefield,
+	RemoveBuildBridge,
+	BuildBox,
+	BuildSupplyDump,
+	BuildAirfield
+}
+
+public enum OOBUnitType
+{
+	Unit,
+	Regiment,
+	Group
+}
+
+public enum WeatherType
+{
+	Clear,
+	Sandstorm,
+	Rainstorm
+}
+
+public enum WeatherChanceType
+{
+	Sandstorm,
+	Rainstorm
+}
+
+/// <summary>
+/// OK is 0, so a zeroed MovementCheck reports no blocking.
+/// </summary>
+public enum MovementCheck
+{
+	OK,
+	NoPath,
+	BlockingEnemy,
+	BlockingEnemyZOC,
+	BlockingFriend
+}
+
+public enum MovementType
+{
+	Foot,
+	Mech,
+	Mot
+}
+
+/// <summary>
+/// Relative supply costs: one terrain step costs as much as three road steps, and a minefield step
+/// costs 80 road steps.
+/// </summary>
+public enum SupplyWeight
+{
+	Road = 1,
+	Terrain = 3,
+    Minefield = 80,
+	Impassable = 255
+}
+
+/// <summary>
+/// RoadStand and TrackMot are both 20, so ToString or a name lookup on 20 may return either name.
+/// Clear at 30 costs three motorised road steps. Superpassable adds no cost.
+/// </summary>
+public enum MovementWeight
+{
+	Superpassable = 0,
+	RoadMot = 10,
+	RoadStand = 20,
+	TrackMot = 20,
+	TrackStand = 25,
+	Clear = 30,
+	SlopeRoughWadi = 60,
+	Minefield = 120,
+	Impassable = 255
+}
+
+public enum TerrainType
+{
+	None,
+	Fort,
+	SmallFort,
+	Box,
+	Town,
+	Village,
+	Road,
+	Track,
+	Railroad,
+	Escarpment,
+	Slope,
+	Sea,
+	Sebkha,
+	Lake,
+	Canal,
+	River,
+	Sand,
+	Rough,
+	Wadi
+}
+
+public enum ScreenScenarioTab
+{
+	Scenario,
+	History
+}
+
+public enum ScreenshotMode
+{
+	None,
+	Single,
+    Folder
+}
