@@ -18,8 +18,8 @@ public class AIAgent {
    public List<AIArea> StartingAreaList = new List<AIArea>();
    public List<Group> Groups = new List<Group>();
 
-   public AIAgent(string name, List<string> attributes, bool isAxis, AIAgentType agentType, List<Objective> targetObjectives, 
-      List<AIArea> targetAreas, AIAgent targetAgent, List<AIArea> startingAreaList = null, List<Group> groups = null) {
+   public AIAgent(string name, List<string> attributes, bool isAxis, AIAgentType agentType, List<Objective> targetObjectives = null, 
+      List<AIArea> targetAreas = null, AIAgent targetAgent = null, List<AIArea> startingAreaList = null, List<Group> groups = null) {
       Name = name;
       Attributes = attributes ?? new List<string>();
       IsAxis = isAxis;

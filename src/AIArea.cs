@@ -130,7 +130,7 @@ public class AIArea {
       AddLink(AILinkType.Standard, adjacentArea7);
    }
 
-   public void AddAreaHex(AIAreaHexType hexType, object areaObject, HexCoordinates hex, Vector3 position, int value, int defenceDirection) {
+   public void AddAreaHex(AIAreaHexType hexType, object areaObject, HexCoordinates hex, Vector3 position, int value, int defenceDirection = 0) {
       AddAreaHex(hexType, areaObject, hex, position, value, new List<int> { defenceDirection });
    }
 

@@ -468,7 +468,7 @@ public static class AIData {
 	/// endDay recalculates the random values and the route graphs; stackGroupAreaData refreshes
 	/// unit positions and area totals.
 	/// </summary>
-	public static void UpdateAIData (bool endDay, bool stackGroupAreaData, bool? axisVictory = null) {
+	public static void UpdateAIData (bool endDay = false, bool stackGroupAreaData = true, bool? axisVictory = null) {
 		//update every day
 		if (endDay) {
 			UpdateAreaRandom (0, 3);

@@ -95,7 +95,7 @@ public class AIEngagement {
       }
    }
 
-   public void UpdateResponse1(Stack response1, HexCoordinates hex1, bool preferred1) {
+   public void UpdateResponse1(Stack response1, HexCoordinates hex1, bool preferred1 = false) {
       Response1 = response1;
       Hex1 = hex1;
       Preferred1 = preferred1;
@@ -103,7 +103,7 @@ public class AIEngagement {
       TimestampCycle = GameGlobal.GameCycle;
    }
 
-   public void UpdateResponse2(Stack response2, HexCoordinates hex2, bool preferred2) {
+   public void UpdateResponse2(Stack response2, HexCoordinates hex2, bool preferred2 = false) {
       Response2 = response2;
       Hex2 = hex2;
       Preferred2 = preferred2;

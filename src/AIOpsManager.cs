@@ -379,9 +379,9 @@ public class AIOpsManager
         }
         foreach (Group group in ScenarioData.Groups.Where(x => x.IsAxis == IsAxis && !x.IsLocked).ToList())
         {
-            // A group whose HQ is missing or not in a stack gets a new HQ from its first stack
-            // with a unit in a stack.
-            if (group.HQUnit == null || group.HQUnit.State != UnitState.InStack)
+            // A group whose HQ is missing or not active gets a new HQ from its first stack
+            // with an active unit.
+            if (group.HQUnit == null || group.HQUnit.State != UnitState.Active)
             {
                 DefaultHQ(group);
             }
@@ -393,7 +393,7 @@ public class AIOpsManager
         {
             foreach (Unit unit in stack.Units)
             {
-                if (unit.State == UnitState.InStack)
+                if (unit.State == UnitState.Active)
                 {
                     StackList stackList = new StackList();
                     stackList.Add(stack);
@@ -2010,7 +2010,7 @@ public class AIOpsManager
         }
         return cleanString;
     }
-    public static List<int> CalculateMissionPath(Group group, int fromAreaId, int toAreaId, Dijkstra.Graph preferGraph, List<int> bypassAreas)
+    public static List<int> CalculateMissionPath(Group group, int fromAreaId, int toAreaId, Dijkstra.Graph preferGraph, List<int> bypassAreas = null)
     {
         List<int> areaPath = null;
 
@@ -2066,7 +2066,7 @@ public class AIOpsManager
         }
         return path;
     }
-    public static StackList GetStacksInAreaList(List<AIArea> areaList, bool? isAxis, bool includeRout, bool onlyVisible, HexMap.HexRect areaBounds = null)
+    public static StackList GetStacksInAreaList(List<AIArea> areaList, bool? isAxis, bool includeRout = false, bool onlyVisible = false, HexMap.HexRect areaBounds = null)
     {
         StackList stackList = new StackList();
         for (int s = 0; s < ScenarioData.Stacks.Count; s++)
@@ -2094,7 +2094,7 @@ public class AIOpsManager
 
         return stackList;
     }
-    public static StackList GetStacksInArea(AIArea area, bool? isAxis, bool includeRout, bool onlyVisible, HexMap.HexRect areaBounds = null)
+    public static StackList GetStacksInArea(AIArea area, bool? isAxis, bool includeRout = false, bool onlyVisible = false, HexMap.HexRect areaBounds = null)
     {
         List<AIArea> areaList = new List<AIArea>();
         areaList.Add(area);
@@ -2194,7 +2194,7 @@ public class AIOpsManager
         for (int i = 0; i < ScenarioData.AirUnits.Count; i++)
         {
             AirUnit airUnit = ScenarioData.AirUnits[i];
-            if (airUnit.IsAxis == IsAxis && airUnit.TypeOfUnit == AirUnitType.Bomber && airUnit.State == AirUnitState.Ready)
+            if (airUnit.IsAxis == IsAxis && airUnit.TypeOfUnit == AirUnitType.Bomber && airUnit.State == AirMissionState.Active)
             {
                 readyStrikeCount += airUnit.AvailableMissions;
             }

@@ -49,9 +49,9 @@ public class AIScriptSave
         AirAX = new List<string>();
         foreach (AIStrikeTrigger strikeTrigger in script.AirAX)
         {
-            // Only Enemy-type strike triggers are written; triggers of any other type are dropped
+            // Only AdjacentToFriendly triggers are written; triggers of any other type are dropped
             // from the save.
-            if (strikeTrigger.TriggerType == AIStrikeTrigger.AIStrikeTriggerType.Enemy)
+            if (strikeTrigger.TriggerType == AIStrikeTriggerType.AdjacentToFriendly)
             {
                 // A trigger with a hex gets a "col,row" suffix. With NullHex the text ends right
                 // after the keyword, trailing space included, e.g. "Priority Enemy
@@ -69,7 +69,7 @@ public class AIScriptSave
         AirAL = new List<string>();
         foreach (AIStrikeTrigger strikeTrigger in script.AirAL)
         {
-            if (strikeTrigger.TriggerType == AIStrikeTrigger.AIStrikeTriggerType.Enemy)
+            if (strikeTrigger.TriggerType == AIStrikeTriggerType.AdjacentToFriendly)
             {
                 if (!strikeTrigger.Hex.Equals(GameGlobal.NullHex))
                 {
@@ -84,7 +84,7 @@ public class AIScriptSave
         ArtilleryAX = new List<string>();
         foreach (AIStrikeTrigger strikeTrigger in script.ArtilleryAX)
         {
-            if (strikeTrigger.TriggerType == AIStrikeTrigger.AIStrikeTriggerType.Enemy)
+            if (strikeTrigger.TriggerType == AIStrikeTriggerType.AdjacentToFriendly)
             {
                 if (!strikeTrigger.Hex.Equals(GameGlobal.NullHex))
                 {
@@ -99,7 +99,7 @@ public class AIScriptSave
         ArtilleryAL = new List<string>();
         foreach (AIStrikeTrigger strikeTrigger in script.ArtilleryAL)
         {
-            if (strikeTrigger.TriggerType == AIStrikeTrigger.AIStrikeTriggerType.Enemy)
+            if (strikeTrigger.TriggerType == AIStrikeTriggerType.AdjacentToFriendly)
             {
                 if (!strikeTrigger.Hex.Equals(GameGlobal.NullHex))
                 {

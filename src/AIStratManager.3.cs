@@ -7,7 +7,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Timers;
 using TMPro;
-using UnityEngine.Networking;
 using System.ComponentModel;
 using UnityEngine.UI;
 using HexMap;
@@ -131,7 +130,7 @@ public static partial class AIStratManager
         agent.StartingAreaList = new List<AIArea>() { startingArea };
 
         //update groups
-        List<HexCoordinates> spearheadPath = null;
+        List<int> spearheadPath = null;
         List<int> pathList = new List<int>();
         foreach (Group group in agent.Groups)
         {
@@ -149,7 +148,7 @@ public static partial class AIStratManager
         }
     }
 
-    private static string GetAgentName(AIAgentType agentType, string name, AIAgent agent)
+    private static string GetAgentName(AIAgentType agentType, string name, AIAgent agent = null)
     {
         List<AIAgent> agentList = null;
         string namePrefix = null;

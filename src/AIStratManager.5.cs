@@ -40,12 +40,12 @@ public static partial class AIStratManager
 
             Script.AgentsOffensiveFrontline.Add(new AIAgent(
                 name: GetAgentName(AIAgentType.OffensiveFrontline, area.Name),
-                availableActions: null,
+                attributes: null,
                 isAxis: ScenarioData.AxisOffensive,
-                AIAgentType: AIAgentType.OffensiveFrontline,
-                objective: null,
+                agentType: AIAgentType.OffensiveFrontline,
+                targetObjectives: null,
                 targetAreas: targetAreas,
-                alternativeAgent: null,
+                targetAgent: null,
                 startingAreaList: new List<AIArea>(),
                 groups: null
             ));

@@ -37,9 +37,9 @@ public static partial class AIStratManager
             if (objectives.Count > 0)
             {
                 Script.AgentsDefensiveObjective.Add(new AIAgent(
-                    GetAgentName(AIAgentType.DefensiveObjective, objectives[0].ObjectiveName),
+                    GetAgentName(AIAgentType.DefensiveObjective, objectives[0].ObjectiveName), null,
                     isAxis: !ScenarioData.AxisOffensive,
-                    type: AIAgentType.DefensiveObjective,
+                    agentType: AIAgentType.DefensiveObjective,
                     targetObjectives: objectives,
                     targetAreas: group.CurrentAreas,
                     startingAreaList: group.CurrentAreas,
@@ -52,9 +52,9 @@ public static partial class AIStratManager
             else
             {
                 Script.AgentsDefensivePosition.Add(new AIAgent(
-                    GetAgentName(AIAgentType.DefensivePosition, group.CurrentAreas[0].Name),
+                    GetAgentName(AIAgentType.DefensivePosition, group.CurrentAreas[0].Name), null,
                     isAxis: !ScenarioData.AxisOffensive,
-                    type: AIAgentType.DefensivePosition,
+                    agentType: AIAgentType.DefensivePosition,
                     targetAreas: group.CurrentAreas,
                     startingAreaList: group.CurrentAreas,
                     groups: new List<Group> { group }));
@@ -73,9 +73,9 @@ public static partial class AIStratManager
             }
 
             Script.AgentsDefensiveMobile.Add(new AIAgent(
-                GetAgentName(AIAgentType.DefensiveMobile, group.CurrentAreas[0].Name),
+                GetAgentName(AIAgentType.DefensiveMobile, group.CurrentAreas[0].Name), null,
                 isAxis: !ScenarioData.AxisOffensive,
-                type: AIAgentType.DefensiveMobile,
+                agentType: AIAgentType.DefensiveMobile,
                 targetAreas: group.CurrentAreas,
                 startingAreaList: group.CurrentAreas,
                 groups: new List<Group> { group }));
@@ -105,9 +105,9 @@ public static partial class AIStratManager
                 agent.Groups.Remove(closestGroup);
                 defPositionGroups2.Remove(closestGroup);
                 Script.AgentsDefensiveObjective.Add(new AIAgent(
-                    GetAgentName(AIAgentType.DefensiveObjective, objective.ObjectiveName),
+                    GetAgentName(AIAgentType.DefensiveObjective, objective.ObjectiveName), null,
                     isAxis: !ScenarioData.AxisOffensive,
-                    type: AIAgentType.DefensiveObjective,
+                    agentType: AIAgentType.DefensiveObjective,
                     targetObjectives: new List<Objective> { objective },
                     targetAreas: new List<AIArea> { objectiveArea },
                     startingAreaList: new List<AIArea> { objectiveArea },

@@ -1,4 +1,3 @@
-using Envelop;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -8,7 +8,7 @@ public class AIStrikeTrigger {
     public HexCoordinates Hex;
     public AIArea Area = null;
 
-    public AIStrikeTrigger(AIStrikeTriggerType triggerType, bool priority, HexCoordinates hex, AIArea area) {
+    public AIStrikeTrigger(AIStrikeTriggerType triggerType, bool priority, HexCoordinates hex, AIArea area = null) {
         TriggerType = triggerType;
         Priority = priority;
         Hex = hex;

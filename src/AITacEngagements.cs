@@ -87,7 +87,7 @@ public static class AITacEngagements
 			FillEngagements_Defence(groupList, isAxis, engagementList, mission, AIEngagementType.DefenceAfter);
 			UpdateResponse(groupList, freeStacks, engagementList, AIEngagementType.DefenceAfter);
 		}
-		if (!ScenarioData.IsAIvsHuman(isAxis) || ScenarioData.AILevel != AILevel.Basic)
+		if (!ScenarioData.IsAIvsHuman(isAxis) || ScenarioData.AILevel != AILevelType.Easy)
 		{
 			if (missionType == AIMissionType.None || missionType == AIMissionType.Defend || missionType == AIMissionType.DefendAttack || missionType == AIMissionType.Attack || missionType == AIMissionType.Besiege || missionType == AIMissionType.SiegeAttack)
 			{
@@ -1296,7 +1296,7 @@ public static class AITacEngagements
 		{
 			for (int j = 1; j <= 12; j++)
 			{
-				HexCoordinates findHex = Util.GetAdjacentHex_Radius2(hex, j).Value;
+				HexCoordinates findHex = Util.GetAdjacentHex_Radius2(hex, j);
 				if (Util.IsPassable(isAxis, findHex) && !MapManager.IsMinefield(findHex) && !engagementList.ContainsHex(findHex))
 				{
 					if (areaOnlyList == null || IsInArea(findHex, areaOnlyList))

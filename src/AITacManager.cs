@@ -402,7 +402,7 @@ public class AITacManager
 
         StackList stackList = GameGlobal.GetStacksInHex(checkMoveHex, stack, false);
         // A hex outside active enemy ZOC is never treated as a block, whatever stands there.
-        if (!GameGlobal.IsInsideZOCActive(!stack.IsAxis, checkMoveHex.Col, checkMoveHex.Row, false))
+        if (!GameGlobal.IsInsideZOCActive(!stack.IsAxis, checkMoveHex.Col, checkMoveHex.Row))
         {
             return false;
         }
@@ -431,7 +431,7 @@ public class AITacManager
     {
         // Idle stacks left sitting on a minefield, outside enemy ZOC and not in formation, step
         // off it.
-        foreach (Stack stack in ScenarioData.Stacks.Where(x => x.IsAxis == this.IsAxis && !x.IsMoving && !x.InRout && !x.InCombat && !GameGlobal.IsInsideZOCActive(!x.IsAxis, x.HexCoord.Col, x.HexCoord.Row, false)
+        foreach (Stack stack in ScenarioData.Stacks.Where(x => x.IsAxis == this.IsAxis && !x.IsMoving && !x.InRout && !x.InCombat && !GameGlobal.IsInsideZOCActive(!x.IsAxis, x.HexCoord.Col, x.HexCoord.Row)
                 && !x.HasFiringArtillery() && !x.IsRemovingMinefield() && !x.IsRemovingBuildingBridge() && MapManager.IsMinefield(x.HexCoord) && !AIFormation.InFormation(x)).ToList())
         {
             stack.MoveToAdjacentHex(true);
@@ -479,7 +479,7 @@ public class AITacManager
             if (m <= 3)
             {
                 HexCoordinates vHexCoord = Util.Hex(movePath[m]);
-                if (GameGlobal.IsInsideZOCActive(!stack.IsAxis, vHexCoord.Col, vHexCoord.Row, false))
+                if (GameGlobal.IsInsideZOCActive(!stack.IsAxis, vHexCoord.Col, vHexCoord.Row))
                 {
                     return true;
                 }
@@ -584,14 +584,14 @@ public class AITacManager
         // First try a retreat that avoids enemy zones of control; only if that fails while already
         // inside enemy ZOC, accept any path that merely avoids enemy units.
         List<Vector3> retreatPath = MovementManager.GetBypassPath(stack, fromHex, toHex, BypassType.EnemyZOC);
-        if (retreatPath.Count == 0 && GameGlobal.IsInsideZOCActive(!stack.IsAxis, stack.HexCoord.Col, stack.HexCoord.Row, false))
+        if (retreatPath.Count == 0 && GameGlobal.IsInsideZOCActive(!stack.IsAxis, stack.HexCoord.Col, stack.HexCoord.Row))
         {
             retreatPath = MovementManager.GetBypassPath(stack, fromHex, toHex, BypassType.Enemy);
         }
 
         // Still no path while in enemy ZOC: step to any adjacent hex, preferring hexes outside
         // enemy ZOC, then falling back to hexes inside it.
-        if (retreatPath.Count == 0 && GameGlobal.IsInsideZOCActive(!stack.IsAxis, stack.HexCoord.Col, stack.HexCoord.Row, false))
+        if (retreatPath.Count == 0 && GameGlobal.IsInsideZOCActive(!stack.IsAxis, stack.HexCoord.Col, stack.HexCoord.Row))
         {
             // Start at a random side so repeated rout attempts do not always favour the same
             // neighbour; h runs startHex..startHex+6, seven probes, so the adjacent-hex helper
@@ -600,7 +600,7 @@ public class AITacManager
             for (int h = startHex; h <= startHex + 6; h++)
             {
                 HexCoordinates? vHexCoord = Util.GetAdjacentHex(stack.HexCoord, h, stack.IsAxis);
-                if (vHexCoord != null && !GameGlobal.IsInsideZOCActive(!stack.IsAxis, ((HexCoordinates)vHexCoord).Col, ((HexCoordinates)vHexCoord).Row, false))
+                if (vHexCoord != null && !GameGlobal.IsInsideZOCActive(!stack.IsAxis, ((HexCoordinates)vHexCoord).Col, ((HexCoordinates)vHexCoord).Row))
                 {
                     retreatPath = MovementManager.GetBypassPath(stack, fromHex, (HexCoordinates)vHexCoord, BypassType.EnemyZOC);
                     // A path of one point is only the start hex, so at least two points are needed
@@ -617,7 +617,7 @@ public class AITacManager
                 for (int h = startHex; h <= startHex + 6; h++)
                 {
                     HexCoordinates? vHexCoord = Util.GetAdjacentHex(stack.HexCoord, h, stack.IsAxis);
-                    if (vHexCoord != null && GameGlobal.IsInsideZOCActive(!stack.IsAxis, ((HexCoordinates)vHexCoord).Col, ((HexCoordinates)vHexCoord).Row, false))
+                    if (vHexCoord != null && GameGlobal.IsInsideZOCActive(!stack.IsAxis, ((HexCoordinates)vHexCoord).Col, ((HexCoordinates)vHexCoord).Row))
                     {
                         retreatPath = MovementManager.GetBypassPath(stack, fromHex, (HexCoordinates)vHexCoord, BypassType.Enemy);
                         if (retreatPath.Count > 1)
@@ -810,7 +810,7 @@ public class AITacManager
             // The network message uses the opposite test from the local notification: "UNIT" is
             // sent for units not on the local player's side, so the receiving peer reads it from
             // its own side's view.
-            GameGlobal.AddMultiplayerCycle(NetworkMessageType.NotificationMessage, 0, JsonUtility.ToJson(new Data_AddNotification(NotificationType.UnitRouted, null, true, (unit.IsAxis != ScenarioData.IsPlayerAxis ? "UNIT ROUTED: " : "ENEMY ROUTED: ") + unit.UnitName + " (" + unit.GroupName + ")", unit.Hex)), 0);
+            GameGlobal.AddMultiplayerCycle(NetworkMessageType.Data_AddNotification, 0, JsonUtility.ToJson(new Data_AddNotification(NotificationType.UnitRouted, null, true, (unit.IsAxis != ScenarioData.IsPlayerAxis ? "UNIT ROUTED: " : "ENEMY ROUTED: ") + unit.UnitName + " (" + unit.GroupName + ")", unit.Hex)), 0);
             PanelNotification.AddNotification(NotificationType.UnitRouted, null, true, (unit.IsAxis == ScenarioData.IsPlayerAxis ? "UNIT ROUTED: " : "ENEMY ROUTED: ") + unit.UnitName + " (" + unit.GroupName + ")", unit.Hex);
         }
     }
@@ -833,7 +833,7 @@ public class AITacManager
     {
         foreach (Stack stack in group.Stacks)
         {
-            if (GameGlobal.IsInsideZOC(!stack.IsAxis, stack.HexCoord.Col, stack.HexCoord.Row, false))
+            if (GameGlobal.IsInsideZOC(!stack.IsAxis, stack.HexCoord.Col, stack.HexCoord.Row))
             {
                 return true;
             }

@@ -376,7 +376,7 @@ public static class AirManager {
     /// AirfieldCapacity units. Order of choice: fields with enemy stacks in range, then fields
     /// without targets, then fields with enemies in their area. Returns null if none qualify.
     /// </summary>
-    public static Airfield GetFerryAirfield(Airfield avoidAirfield, int closeRange, bool isAxis, bool evenWithoutTargets, bool evenWithEnemy) {
+    public static Airfield GetFerryAirfield(Airfield avoidAirfield, int closeRange, bool isAxis, bool evenWithoutTargets, bool evenWithEnemy = false) {
 
         List<Airfield> ferryFriendWithTargets = new List<Airfield>();
         List<Airfield> ferryEnemy = new List<Airfield>();
@@ -437,13 +437,13 @@ public static class AirManager {
         // Add SFX and Notification
         GameGlobal.AddMultiplayerCycle(NetworkMessageType.Data_AddNotification, 0,
                 JsonUtility.ToJson(new Data_AddNotification(NotificationType.AirUnitDamaged, null, true,
-                    message: ((airUnit.IsAxis != ScenarioData.IsPlayerAxis) ? "AIR UNIT DAMAGED: " : "ENEMY AIR UNIT DAMAGED: ") + airUnit.Model + " (" + airUnit.AirfieldName + ")",
+                    text: ((airUnit.IsAxis != ScenarioData.IsPlayerAxis) ? "AIR UNIT DAMAGED: " : "ENEMY AIR UNIT DAMAGED: ") + airUnit.Model + " (" + airUnit.AirfieldName + ")",
                     hex: airUnit.Hex)));
 
         // The local message tests the opposite condition to the multiplayer message above, because
         // each text is worded for the player who reads it.
         PanelNotification.AddNotification(NotificationType.AirUnitDamaged, null, true,
-            message: ((airUnit.IsAxis == ScenarioData.IsPlayerAxis) ? "AIR UNIT DAMAGED: " : "ENEMY AIR UNIT DAMAGED: ") + airUnit.Model + " (" + airUnit.AirfieldName + ")", 
+            text: ((airUnit.IsAxis == ScenarioData.IsPlayerAxis) ? "AIR UNIT DAMAGED: " : "ENEMY AIR UNIT DAMAGED: ") + airUnit.Model + " (" + airUnit.AirfieldName + ")", 
             hex: airUnit.Hex);
     }
 
@@ -474,11 +474,11 @@ public static class AirManager {
         // Add SFX and Notification
         GameGlobal.AddMultiplayerCycle(NetworkMessageType.Data_AddNotification, 0,
                 JsonUtility.ToJson(new Data_AddNotification(NotificationType.AirUnitDestroyed, airUnit.IsAxis == ScenarioData.IsPlayerAxis, true,
-                    message: ((airUnit.IsAxis != ScenarioData.IsPlayerAxis) ? "AIR UNIT DESTROYED: " : "ENEMY AIR UNIT DESTROYED: ") + airUnit.Model + " (" + airUnit.AirfieldName + ")",
+                    text: ((airUnit.IsAxis != ScenarioData.IsPlayerAxis) ? "AIR UNIT DESTROYED: " : "ENEMY AIR UNIT DESTROYED: ") + airUnit.Model + " (" + airUnit.AirfieldName + ")",
                     hex: airUnit.Hex)));
 
         PanelNotification.AddNotification(NotificationType.AirUnitDestroyed, airUnit.IsAxis != ScenarioData.IsPlayerAxis, true,
-            message: ((airUnit.IsAxis == ScenarioData.IsPlayerAxis) ? "AIR UNIT DESTROYED: " : "ENEMY AIR UNIT DESTROYED: ") + airUnit.Model + " (" + airUnit.AirfieldName + ")",
+            text: ((airUnit.IsAxis == ScenarioData.IsPlayerAxis) ? "AIR UNIT DESTROYED: " : "ENEMY AIR UNIT DESTROYED: ") + airUnit.Model + " (" + airUnit.AirfieldName + ")",
             hex: airUnit.Hex);
 
         airUnit.State = AirMissionState.Destroyed;
@@ -563,7 +563,7 @@ public static class AirManager {
 
 
 
-        float lossCoeff = CombatManager.GetLossCoeff(defender.IsAxis, isOffensive: false, diff);
+        float lossCoeff = CombatManager.GetLossCoeff(defender.IsAxis, isHard: false, diff);
 
 
 

@@ -198,3 +198,13 @@ public class AnimatorAirUnit : MonoBehaviour
         IsPlaying = false;
     }
 }
+
+// Idle is 0, the state _state starts in; the names are the animation names Play looks up.
+public enum AnimatorAirUnitState
+{
+    Idle,
+    BankLeft,
+    BankLeftOut,
+    BankRight,
+    BankRightOut
+}

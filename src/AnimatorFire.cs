@@ -177,3 +177,10 @@ public class AnimatorFire : MonoBehaviour
         IsPlaying = false;
     }
 }
+
+// Idle is 0, the state _state starts in; the names are the animation names Play looks up.
+public enum AnimatorFireState
+{
+    Idle,
+    Fire
+}

@@ -151,3 +151,10 @@ public class AnimatorGun : MonoBehaviour
         IsPlaying = false;
     }
 }
+
+// Idle is 0, the state _state starts in.
+public enum AnimatorGunState
+{
+    Idle,
+    Fire
+}

@@ -177,3 +177,12 @@ public class AnimatorTrail : MonoBehaviour
         IsPlaying = false;
     }
 }
+
+// Idle is 0, the state _state starts in; the names are the animation names Play looks up.
+public enum AnimatorTrailState
+{
+    Idle,
+    Start,
+    Loop,
+    End
+}

@@ -208,3 +208,14 @@ public class AnimatorUnit : MonoBehaviour
         IsPlaying = false;
     }
 }
+
+// Idle is 0, the state _state starts in; the names are the animation names Play looks up.
+public enum AnimatorUnitState
+{
+    Idle,
+    Move,
+    ProneGoto,
+    ProneIdle,
+    ProneStandup,
+    Fire
+}

@@ -157,7 +157,7 @@ public static class BridgeManager
                     //Notify
                     if (unit.IsAxis != ScenarioData.IsPlayerAxis)
                     {
-                        GameGlobal.AddMultiplayerCycle(NetworkMessageType.Notification, 0, JsonUtility.ToJson(new Data_AddNotification(NotificationType.BridgeRemoved, null, true, "BRIDGE REMOVED", bridge.Hex)));
+                        GameGlobal.AddMultiplayerCycle(NetworkMessageType.Data_AddNotification, 0, JsonUtility.ToJson(new Data_AddNotification(NotificationType.BridgeRemoved, null, true, "BRIDGE REMOVED", bridge.Hex)));
                     }
                     else
                     {
@@ -214,7 +214,7 @@ public static class BridgeManager
                     //Notify
                     if (unit.IsAxis != ScenarioData.IsPlayerAxis)
                     {
-                        GameGlobal.AddMultiplayerCycle(NetworkMessageType.Notification, 0, JsonUtility.ToJson(new Data_AddNotification(NotificationType.BridgeBuilt, null, true, "BRIDGE BUILT", bridge.Hex)));
+                        GameGlobal.AddMultiplayerCycle(NetworkMessageType.Data_AddNotification, 0, JsonUtility.ToJson(new Data_AddNotification(NotificationType.BridgeBuilt, null, true, "BRIDGE BUILT", bridge.Hex)));
                     }
                     else
                     {

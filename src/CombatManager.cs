@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 public static class CombatManager
 {
@@ -973,7 +972,7 @@ public static class CombatManager
         return waitTime;
     }
     //---------------------------------------------------------------------------------------------
-    public static float GetCombatRatio(Stack enemy, Stack response1, Stack response2)
+    public static float GetCombatRatio(Stack enemy, Stack response1, Stack response2 = null)
     {
         if (enemy == null)
         {
@@ -1033,20 +1032,20 @@ public static class CombatManager
             attacker.Target = attacker.DesignatedTarget;
             return;
         }
-        // FireAll defers to a HoldFire side default.
+        // Default defers to a HoldFire side default.
         if (stackDefenderNotRouting != null &&
             attacker.FireMode != FireModeType.HoldFire &&
-            (!(attacker.FireMode == FireModeType.FireAll && ScenarioData.DefaultFireMode(attacker.IsAxis) == FireModeType.HoldFire)))
+            (!(attacker.FireMode == FireModeType.Default && ScenarioData.DefaultFireMode(attacker.IsAxis) == FireModeType.HoldFire)))
         {
             attacker.Target = stackDefenderNotRouting;
             return;
         }
-        // Routing enemies are skipped in FireActive, including FireAll when the side default is
+        // Routing enemies are skipped in FireActive, including Default when the side default is
         // FireActive.
         if (stackDefenderRouting != null &&
             attacker.FireMode != FireModeType.HoldFire && attacker.FireMode != FireModeType.FireActive &&
-            (!(attacker.FireMode == FireModeType.FireAll && ScenarioData.DefaultFireMode(attacker.IsAxis) == FireModeType.HoldFire)) &&
-            (!(attacker.FireMode == FireModeType.FireAll && ScenarioData.DefaultFireMode(attacker.IsAxis) == FireModeType.FireActive)))
+            (!(attacker.FireMode == FireModeType.Default && ScenarioData.DefaultFireMode(attacker.IsAxis) == FireModeType.HoldFire)) &&
+            (!(attacker.FireMode == FireModeType.Default && ScenarioData.DefaultFireMode(attacker.IsAxis) == FireModeType.FireActive)))
         {
             attacker.Target = stackDefenderRouting;
             return;

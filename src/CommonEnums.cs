@@ -120,7 +120,9 @@ public enum ExplosionType
 {
 	None,
 	Artillery,
-	Air
+	Air,
+	StrikeFirst,
+	StrikeSecond
 }
 
 public enum OrderMode
@@ -173,6 +175,7 @@ public enum MovementCheck
 
 public enum MovementType
 {
+	None,
 	Foot,
 	Mech,
 	Mot
@@ -187,12 +190,14 @@ public enum SupplyWeight
 	Road = 1,
 	Terrain = 3,
     Minefield = 80,
+	Bridge = 3,
 	Impassable = 255
 }
 
 /// <summary>
 /// RoadStand and TrackMot are both 20, so ToString or a name lookup on 20 may return either name.
-/// Clear at 30 costs three motorised road steps. Superpassable adds no cost.
+/// Clear at 30 costs three motorised road steps. Superpassable adds no cost. An active bridge
+/// (Bridge, also 30) costs as much as clear ground.
 /// </summary>
 public enum MovementWeight
 {
@@ -204,6 +209,7 @@ public enum MovementWeight
 	Clear = 30,
 	SlopeRoughWadi = 60,
 	Minefield = 120,
+	Bridge = 30,
 	Impassable = 255
 }
 
@@ -241,4 +247,168 @@ public enum ScreenshotMode
 	None,
 	Single,
     Folder
+}
+
+/// <summary>
+/// Written as bytes into the combat grids; CombatManager tests the slope (1) and escarpment (2) values.
+/// </summary>
+public enum CombatWeight
+{
+	Clear = 0,
+	SlopeRoughWadi = 1,
+	Escarpment = 2,
+	Impassable = 255
+}
+
+public enum DijkstraGraphType
+{
+	Standard,
+	Clear,
+	AvoidNarrows
+}
+
+/// <summary>
+/// Luck 0 means not rolled yet; ArtilleryManager uses the same 1 to 3 scale as literals.
+/// </summary>
+public enum LuckType
+{
+	VeryBad = 1,
+	Normal = 2,
+	VeryGood = 3
+}
+
+public enum AirMissionType
+{
+	Strike,
+	Recon,
+	Ferry
+}
+
+/// <summary>
+/// The state of an air mission and of an air unit; an air unit that is Active is ready.
+/// </summary>
+public enum AirMissionState
+{
+	Active,
+	Damaged,
+	Destroyed
+}
+
+public enum AirMissionDirection
+{
+	ToTarget,
+	Work,
+	Return
+}
+
+public enum AirUnitType
+{
+	Bomber,
+	Recon
+}
+
+public enum AIEngagementType
+{
+	Enemy,
+	EnemySiege,
+	EnemyZOC,
+	DefenceBefore,
+	DefenceAfter,
+	DefenceBesiege,
+	Support,
+	Disengage,
+	RepositionArtillery,
+	RepositionReserve,
+	ClearMinefield,
+	BuildBridge,
+	RemoveBridge
+}
+
+public enum AIFormationType
+{
+	Default,
+	Road,
+	Line,
+	NoFormation
+}
+
+public enum AILevelType
+{
+	Easy,
+	Normal,
+	Hard
+}
+
+/// <summary>
+/// Parsed by name from AI scripts. RoadTrack is 0, which IsConnectedArea also counts as connected.
+/// </summary>
+public enum AILinkType
+{
+	RoadTrack,
+	Standard,
+	Narrow,
+	River,
+	Minefield,
+	CrossingRepair
+}
+
+public enum AIAreaHexType
+{
+	None,
+	Objective,
+	SupplySource,
+	Airfield,
+	Fort,
+	Box,
+	Town,
+	Village,
+	Terrain
+}
+
+public enum AIAgentType
+{
+	OffensiveSpearhead,
+	OffensiveFrontline,
+	OffensiveReserve,
+	DefensiveObjective,
+	DefensivePosition,
+	DefensiveMobile
+}
+
+public enum AIMissionType
+{
+	None,
+	Attack,
+	DefendAttack,
+	Defend,
+	DefendOnly,
+	Hold,
+	SiegeAttack,
+	Besiege,
+	ClearMinefield,
+	BuildBridge,
+	RemoveBridge,
+	Retreat,
+	Follow
+}
+
+public enum AIStrikeTriggerType
+{
+	AdjacentToFriendly,
+	InArea,
+	InHex
+}
+
+public enum AIGroupOrderType
+{
+	Move,
+	Engage,
+	Disengage
+}
+
+public enum AITrafficJamAvoidingType
+{
+	NoAvoiding,
+	Static,
+	Moving
 }

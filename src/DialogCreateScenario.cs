@@ -89,11 +89,11 @@ public class DialogCreateScenario : MonoBehaviour
         // cannot be parsed by DateTime.Parse throws and stops the whole fill.
         List<string> paths = new List<string>(Directory.GetFiles(GetFolder(), "*" + GameGlobal.ScenarioFileExtension));
         ScenarioSave save;
-        var files = new List<ScenarioFileInfo>();
+        var files = new List<CampaignFileInfo>();
         foreach (var path in paths)
         {
             save = DialogSave.GetScenarioSave(File.ReadAllText(path));
-            files.Add(new ScenarioFileInfo(Path.GetFileNameWithoutExtension(path), DateTime.Parse(save.GameStartTime)));
+            files.Add(new CampaignFileInfo(Path.GetFileNameWithoutExtension(path), DateTime.Parse(save.GameStartTime)));
         }
         // Scenarios are listed by GameStartTime, earliest first. From here on, paths holds names
         // without extensions.

@@ -69,7 +69,7 @@ public class DialogGameMenu : MonoBehaviour
 
     public void ButtonSave_Click()
     {
-        DialogSaveType dialogSaveType = GameGlobal.IsGameModeCampaign ? DialogSaveType.CampaignCreate : DialogSaveType.ScenarioCreate;
+        DialogSaveType dialogSaveType = GameGlobal.IsGameModeCampaign ? DialogSaveType.SaveCampaign : DialogSaveType.SaveGame;
         // A campaign is saved under the campaign save name. Other games are saved under the
         // scenario name taken from originalSave.
         GameGlobal.SaveLoadDialog.Show(dialogSaveType, GameGlobal.IsGameModeCampaign ? CampaignData.SaveName : _originalSave.ScenarioName, _originalSave);

@@ -140,7 +140,7 @@ public class DialogSave : MonoBehaviour
 
     #region Show/hide methods
 
-    public void Show(DialogSaveType dialogSaveType, string originalSaveName, ScenarioSave originalScenarioSave)
+    public void Show(DialogSaveType dialogSaveType, string originalSaveName, ScenarioSave originalScenarioSave = null)
     {
         _dialogSaveType = dialogSaveType;
         _originalScenarioSave = originalScenarioSave;

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static GameGlobal;
-using static Globals;
 
 /// <summary>
 /// Dialog that stays up while work runs and, when given a time, hides itself after that many

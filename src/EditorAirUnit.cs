@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static GameGlobal;
-using static Globals;
 
 /// <summary>
 /// Editor for a single air unit: creates a blank or duplicated unit, or edits an existing one in

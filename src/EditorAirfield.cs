@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static GameGlobal;
-using static Globals;
 
 /// <summary>
 /// Editor for a single airfield: creates a blank or duplicated airfield on a free hex, or edits an

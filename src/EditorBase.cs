@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static GameGlobal;
-using static Globals;
 
 /// <summary>
 /// Shared helpers for editor dialogs. Each control is expected under a child named Input, Toggle or

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static GameGlobal;
-using static Globals;
 
 /// <summary>
 /// Editor for a command group. Its Delete button is shown only when an existing group is being

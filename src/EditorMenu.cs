@@ -3,8 +3,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static GameData;
-using static HexMap.Port;
 using static TMPro.TMP_Asset;
 
 public class EditorMenu : EditorBase

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static GameData;
 
 /// <summary>
 /// This dialog creates, duplicates or edits a single objective. The list gets the objective only

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static GameData;
 
 /// <summary>
 /// This dialog edits the global scenario settings. Nothing is written until Save passes validation.

@@ -6,7 +6,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static GameData;
 
 /// <summary>
 /// This dialog edits the hex polygon of the offensive side's starting area, which is changed live

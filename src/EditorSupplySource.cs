@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static GameData;
 
 /// <summary>
 /// This dialog creates, duplicates or edits a supply source. The list gets the source only when a

@@ -35,3 +35,44 @@ public enum GameModeType
 	Tutorial,
 	ScenarioEditor
 }
+
+/// <summary>
+/// Stored as int in the options file; the order is the order the combat bar button cycles through.
+/// </summary>
+public enum CombatBarType
+{
+	HoverSelectOnly,
+	HoverSelectFull,
+	OnShowAll,
+	Always
+}
+
+public enum CursorType
+{
+	Default,
+	Hourglass,
+	Road,
+	Target
+}
+
+public enum DialogMessageType
+{
+	OKOnly,
+	OKCancel,
+	YesNoCancel
+}
+
+public enum DialogMessageButton
+{
+	OK,
+	Cancel,
+	Yes,
+	No
+}
+
+public enum DialogSaveType
+{
+	SaveGame,
+	SaveCustomScenario,
+	SaveCampaign
+}

@@ -2808,7 +2808,7 @@ public static class GameGlobal
     /// <param name="excludeStack">Exclude the following stack, e.g. the source that we are checking this for.</param>
     /// <param name="onlyVisible">Only if visible to player</param>
     /// <returns>List of visible stacks</returns>
-    public static StackList GetStacksInHex(HexCoordinates hex, Stack excludeStack, bool onlyVisible)
+    public static StackList GetStacksInHex(HexCoordinates hex, Stack excludeStack = null, bool onlyVisible = false)
     {
         // Returns null, not an empty list, when no stack is present. Callers must null-check.
         StackList stacks = MapManager.GetArray(_stacksInHex, hex.Col, hex.Row);

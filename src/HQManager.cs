@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using HexMap;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 public static class HQManager {
     /// <summary>

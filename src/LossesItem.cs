@@ -47,7 +47,7 @@ public class LossesItem : MonoBehaviour
 
         int tanks = 0;
         int men = 0;
-        Unit.StrengthInNumbers(unit.TypeOfUnit, unit.Country, unit.Strength, out tanks, out men);
+        Unit.StrengthInNumbers(unit.TypeOfUnit, unit.Country, unit.Strength, ref tanks, ref men);
         // The tanks count goes in brackets, while the men count is computed but not shown.
         transform.Find("Strength").GetComponent<TextMeshProUGUI>().text = unit.Strength + " (" + tanks + ")";
 
@@ -58,7 +58,7 @@ public class LossesItem : MonoBehaviour
         // Losses are the starting strength rounded up, minus the current strength. For example, a
         // start of 7.2 becomes 8, so with strength 5 the loss is 3.
         int losses2 = (int)Mathf.Ceil(unit.StartingStrengthFloat) - unit.Strength;
-        Unit.StrengthInNumbers(unit.TypeOfUnit, unit.Country, losses2, out tanks, out men);
+        Unit.StrengthInNumbers(unit.TypeOfUnit, unit.Country, losses2, ref tanks, ref men);
         transform.Find("Losses").GetComponent<TextMeshProUGUI>().text = losses2 + " (" + tanks + ")";
 
         losses += losses2;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using HexMap;
-using UI;
 using UnityEngine;
 /// <summary>
 /// Static store of per-hex terrain and feature flags for the active scenario map. It also builds,

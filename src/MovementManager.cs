@@ -5,9 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public enum MovementCheck
-{ OK = 0, BlockingEnemy, BlockingFriend, BlockingEnemyZOC }
-
 public enum BypassType
 { EnemyZOC, Enemy, Friend }
 
@@ -105,7 +102,7 @@ public static class MovementManager
 		}
 	}
 
-	public static MovementCheck CheckExecuteMovement(Stack stack, float gameTimeDelta, bool executeMovement)
+	public static MovementCheck CheckExecuteMovement(Stack stack, float gameTimeDelta = 0, bool executeMovement = false)
 	{
 		MovementCheck result = CheckExecuteMovement2(stack, gameTimeDelta, executeMovement);
 
@@ -383,7 +380,7 @@ public static class MovementManager
 	/// <summary>
 	/// Builds a world-position path using the stack's side and its current hex.
 	/// </summary>
-	public static List<Vector3> GetMovePath(Stack stack, HexCoordinates toHex, bool roadMove, bool avoidMinefield)
+	public static List<Vector3> GetMovePath(Stack stack, HexCoordinates toHex, bool roadMove, bool avoidMinefield = false)
 	{
 		return GetMovePath(stack.IsAxis, stack.HexCoord, toHex, roadMove, avoidMinefield);
 	}

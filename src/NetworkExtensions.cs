@@ -1,8 +1,3 @@
-using Battlehub.RTHandles;
-using Battlehub.UIControls;
-using Battlehub.UIControls.DockPanels;
-using Battlehub.UIControls.Dialogs;
-using DigitalRuby.Tween;
 using Hellmade.Sound;
 using Steamworks;
 using System;
@@ -20,7 +15,7 @@ using UI = UnityEngine.UI;
 
 public static class NetworkExtensions
 {
-    public static Stack ToStack(int stackId)
+    public static Stack ToStack(this int stackId)
     {
         Stack stack = ScenarioData.Stacks.Find(stackId);
         if (stack == null)
@@ -30,7 +25,7 @@ public static class NetworkExtensions
         return stack;
     }
 
-    public static Group ToGroup(int groupId)
+    public static Group ToGroup(this int groupId)
     {
         Group group = ScenarioData.Groups.FindById(groupId);
         if (group == null)

@@ -1,8 +1,3 @@
-using Battlehub.RTHandles;
-using Battlehub.UIControls;
-using Battlehub.UIControls.DockPanels;
-using Battlehub.UIControls.Dialogs;
-using DigitalRuby.Tween;
 using Hellmade.Sound;
 using HexMap;
 using Steamworks;

@@ -125,8 +125,11 @@ public enum NetworkMessageType : byte
 
     Data_EndDay,   // bidirectional
 
+    Data_AddNotification,   // 81
+
     /// <summary>
-    /// Last member, 81, which leaves 174 free byte values for new kinds.
+    /// Last member, 82: the tag of the whole data cycle message (NetworkData.SendDataCycle),
+    /// which leaves 173 free byte values for new kinds.
     /// </summary>
-    Data_AddNotification
+    LongDataStream
 }

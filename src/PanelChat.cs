@@ -105,7 +105,7 @@ public class PanelChat : MonoBehaviour
             BinaryWriter writer = new BinaryWriter(m);
             // Wire format: one type byte, an Int32 byte length, then the UTF-8 text bytes; the
             // reader must decode in the same order.
-            writer.Write((byte)NetworkMessageType.Chat);
+            writer.Write((byte)NetworkMessageType.Data_Chat);
             byte[] stringBytes = Encoding.UTF8.GetBytes(_chatInput.text);
             writer.Write(stringBytes.Length);
             writer.Write(stringBytes);

@@ -170,7 +170,7 @@ public class PanelCommand : MonoBehaviour
                 SelectButton(BtnPrepSupply.gameObject);
         }
         // PANEL UNIT (MOVEMENT)
-        else if (GameGlobal.State == GameState.Running &&
+        else if (GameGlobal.State == GameState.Battle &&
                 selectedStacks.Count > 0 && selectedStacks[0].IsAxis == ScenarioData.IsPlayerAxis && !selectedStacks.IsLocked())
         {
             PanelBattlePrep.gameObject.SetActive(false);
@@ -286,7 +286,7 @@ public class PanelCommand : MonoBehaviour
 
         }
         // PANEL AIRFIELD (AIR MISSIONS)
-        else if (GameGlobal.State == GameState.Running && selectedObj is Airfield && ((Airfield)selectedObj).IsAxis == ScenarioData.IsPlayerAxis)
+        else if (GameGlobal.State == GameState.Battle && selectedObj is Airfield && ((Airfield)selectedObj).IsAxis == ScenarioData.IsPlayerAxis)
         {
             PanelBattlePrep.gameObject.SetActive(false);
             PanelUnit.gameObject.SetActive(false);
@@ -312,7 +312,7 @@ public class PanelCommand : MonoBehaviour
                 !GameGlobal.GameManager._panelInfo.SelectedAirUnits[0].Mission.IsFlying);
         }
         // NO PANEL
-        else if (GameGlobal.State == GameState.Running)
+        else if (GameGlobal.State == GameState.Battle)
         {
             PanelBattlePrep.gameObject.SetActive(false);
             PanelUnit.gameObject.SetActive(false);
@@ -663,7 +663,7 @@ public class PanelCommand : MonoBehaviour
         if (!ScenarioData.ValidateScenario(true))
             return;
 
-        GameGlobal.SaveLoadDialog.Show(DialogSaveType.SaveScenario, ScenarioData.ScenarioName);
+        GameGlobal.SaveLoadDialog.Show(DialogSaveType.SaveCustomScenario, ScenarioData.ScenarioName);
     }
 
     private void SelectButton(GameObject go)

@@ -764,16 +764,16 @@ public class PanelInfo : MonoBehaviour
                 airButton.Find("TextName").GetComponent<TextMeshProUGUI>().text = GetAirUnitName(airUnit.Model);
                 airButton.Find("TextAvailableMissions").GetComponent<TextMeshProUGUI>().text = string.Format("{0}/{1}", airUnit.AvailableMissions, AirManager.DailyMissions);
                 airButton.Find("TextFactors").GetComponent<TextMeshProUGUI>().text = 
-                    (airUnit.State == AirMissionState.Ready && airUnit.Reloading) ? "R:" + (Mathf.CeilToInt(airUnit.ReadyInSeconds / 60f)).ToString() :
+                    (airUnit.State == AirMissionState.Active && airUnit.Reloading) ? "R:" + (Mathf.CeilToInt(airUnit.ReadyInSeconds / 60f)).ToString() :
                     airUnit.TypeOfUnit == AirUnitType.Bomber ? string.Format("{0}-{1}", airUnit.Firepower, airUnit.CombatRadius) : "RECON";
 
-                // Buttons can be toggled only during scenario setup or in the editor; in every
+                // Buttons can be toggled only during battle or in the editor; in every
                 // other game state they stay non-interactive.
-                if (GameGlobal.State == GameState.ScenarioSetup || GameGlobal.State == GameState.ScenarioEditor) airButton.GetComponent<Toggle>().interactable = true; // allow always in editor mode
+                if (GameGlobal.State == GameState.Battle || GameGlobal.State == GameState.ScenarioEditor) airButton.GetComponent<Toggle>().interactable = true; // allow always in editor mode
                 else airButton.GetComponent<Toggle>().interactable = false; // disable in preturn
-                airButton.Find("Mission").gameObject.SetActive(airUnit.State == AirMissionState.Ready && airUnit.OnMission);
-                airButton.Find("Reloading").gameObject.SetActive(airUnit.State == AirMissionState.Ready && airUnit.Reloading);
-                airButton.Find("Used").gameObject.SetActive(airUnit.State == AirMissionState.Ready && airUnit.Used);
+                airButton.Find("Mission").gameObject.SetActive(airUnit.State == AirMissionState.Active && airUnit.OnMission);
+                airButton.Find("Reloading").gameObject.SetActive(airUnit.State == AirMissionState.Active && airUnit.Reloading);
+                airButton.Find("Used").gameObject.SetActive(airUnit.State == AirMissionState.Active && airUnit.Used);
                 airButton.Find("Damaged").gameObject.SetActive(airUnit.State == AirMissionState.Damaged && !airUnit.Landed);
                 airButton.Find("Repairing").gameObject.SetActive(airUnit.State == AirMissionState.Damaged && airUnit.Landed);
 

@@ -136,12 +136,12 @@ public class PanelView : MonoBehaviour
         }
         else if (GameGlobal.TimeMode == TimeModeType.WeGo)
         {
-            // Turn length defaults to 1 hr; any value other than TwoHours or ThirtyMinutes is
+            // Turn length defaults to 1 hr; any value other than TwoHours or HalfHour is
             // shown as one hour.
             string turnLength = "1 hr";
             if (ScenarioData.WeGoDuration == WeGoTurn.TwoHours)
                 turnLength = "2 hr";
-            else if (ScenarioData.WeGoDuration == WeGoTurn.ThirtyMinutes)
+            else if (ScenarioData.WeGoDuration == WeGoTurn.HalfHour)
                 turnLength = "30 min";
             transform.Find("TextGameSpeed").GetComponent<TextMeshProUGUI>().text = turnLength;
         }
@@ -154,7 +154,7 @@ public class PanelView : MonoBehaviour
         double minutesDuration = 60;
         if (ScenarioData.WeGoDuration == WeGoTurn.TwoHours)
             minutesDuration = 120;
-        else if (ScenarioData.WeGoDuration == WeGoTurn.ThirtyMinutes)
+        else if (ScenarioData.WeGoDuration == WeGoTurn.HalfHour)
             minutesDuration = 30;
         // Fraction of the turn elapsed, clamped to 1. Example: 45 minutes into a 60-minute turn
         // gives 0.75, so the bar is about 35 of 47 units wide.
@@ -296,9 +296,9 @@ public class PanelView : MonoBehaviour
             if (ScenarioData.WeGoTurnActive)
                 return;
 
-            // Turn length steps by one enum value, bounded below by ThirtyMinutes; this relies on
+            // Turn length steps by one enum value, bounded below by HalfHour; this relies on
             // the enum's ordering.
-            if (ScenarioData.WeGoDuration > WeGoTurn.ThirtyMinutes)
+            if (ScenarioData.WeGoDuration > WeGoTurn.HalfHour)
                 ScenarioData.WeGoDuration -= 1;
         }
     }

@@ -1,4 +1,3 @@
-using DigitalRuby.Tween;
 using Hellmade.Sound;
 using Steamworks;
 using UnityEngine;

@@ -167,7 +167,7 @@ public class ScreenMain : MonoBehaviour
         // The message dialog is shared, so the handler must come off before other callers use it.
         GameGlobal.MessageDialog.OnPanelClosed -= BtnQuit_OnPanelClosed;
 
-        if (button == DialogMessageButton.Ok)
+        if (button == DialogMessageButton.OK)
         {
             // Options are saved before quitting because Application.Quit does nothing in the
             // editor and ends the process in a build.

@@ -1,4 +1,3 @@
-using CustomMainMenu;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -276,7 +276,7 @@ public class SoundManager : MonoBehaviour
 			// target volume and the current volume have reached zero. Requiring both lets a fade
 			// to zero finish before the stop.
 			if (!GameGlobal.InGame.activeSelf ||
-				GameGlobal.State != GameState.Normal ||
+				GameGlobal.State != GameState.Battle ||
 				ScenarioData.GameSpeed == 0 ||
 				(volume == 0.0f && audio.Volume == 0.0f))
 			{
@@ -288,7 +288,7 @@ public class SoundManager : MonoBehaviour
 			// Ambience starts only in normal in-game play at nonzero speed with an audible target
 			// volume. This avoids starting silent loops.
 			if (GameGlobal.InGame.activeSelf &&
-				GameGlobal.State == GameState.Normal &&
+				GameGlobal.State == GameState.Battle &&
 				ScenarioData.GameSpeed > 0 &&
 				volume > 0.0f)
 			{
@@ -344,7 +344,7 @@ public class SoundManager : MonoBehaviour
 		}
 	}
 
-	public void PlayButtonHover(Object obj)
+	public void PlayButtonHover(Object obj = null)
 	{
 		// Disabled controls stay silent on hover and click.
 		if ((obj is Button && !(obj as Button).interactable) ||
@@ -383,7 +383,7 @@ public class SoundManager : MonoBehaviour
 		EazySoundManager.PlayUISound(isGood ? UI_NotificationGood : UI_NotificationBad, 0.2f, GameGlobal.AudioMixerGroup_UI);
 	}
 
-	public void PlayMove(GameObject parentObject, Stack parentStack, AirMission parentAirMission)
+	public void PlayMove(GameObject parentObject, Stack parentStack, AirMission parentAirMission = null)
 	{
 		if (AudioListener.pause)
 		{
@@ -651,7 +651,7 @@ public class SoundManager : MonoBehaviour
 		}
 	}
 
-	public void PlayFireExplosion(GameObject parentObject, ExplosionType? typeOfIncoming)
+	public void PlayFireExplosion(GameObject parentObject, ExplosionType? typeOfIncoming = null)
 	{
 		if (AudioListener.pause)
 		{

@@ -664,7 +664,7 @@ public class Stack : MonoBehaviour {
 
         // Stacks whose unit is not yet available are kept inactive in a separate list. In the
         // scenario editor, every stack is active.
-        if (GameGlobal.State == GameState.ScenarioEditor || unit == null || unit.State == UnitState.Available) {
+        if (GameGlobal.State == GameState.ScenarioEditor || unit == null || unit.State == UnitState.Active) {
             ScenarioData.Stacks.Add(stack);
         } else {
             stack.gameObject.SetActive(false);
@@ -1371,7 +1371,7 @@ public class Stack : MonoBehaviour {
     /// Firing artillery, minefield clearing and bridge work all block movement. These checks return
     /// OK, not an error, so callers treat the order as accepted.
     /// </summary>
-    public MovementCheck OrderMovePath(List<Vector3> movePath, bool dropFromFormation, bool moveNonJoined, bool moveToPlanned) {
+    public MovementCheck OrderMovePath(List<Vector3> movePath, bool dropFromFormation, bool moveNonJoined, bool moveToPlanned = false) {
 
         if (this.HasFiringArtillery()) {
             return MovementCheck.OK;
@@ -1434,7 +1434,7 @@ public class Stack : MonoBehaviour {
     /// On a multiplayer client, the request is forwarded. Note that moveToPlanned is not part of
     /// the forwarded message.
     /// </summary>
-    public void OrderHalt(bool pathObstructed, bool joinStacks, bool moveNonJoined, bool dropFromFormation, bool haltRouted, bool moveToPlanned) {
+    public void OrderHalt(bool pathObstructed = false, bool joinStacks = true, bool moveNonJoined = true, bool dropFromFormation = true, bool haltRouted = false, bool moveToPlanned = false) {
         if (ScenarioData.IsMultiplayer() && !GameGlobal.Multiplayer_IsHost) {
             NetworkMessage.Send_OrderHalt(GameGlobal.Multiplayer_OpponentID, this, pathObstructed, joinStacks, moveNonJoined, dropFromFormation, haltRouted);
             return;
@@ -1510,7 +1510,7 @@ public class Stack : MonoBehaviour {
     /// rules: first empty hexes only, then occupied hexes, then pass-through and minefields. For
     /// example, rngNum 4 tries directions 5 to 10, which GetAdjacentHex is expected to wrap.
     /// </summary>
-    public bool MoveToAdjacentHex(bool dropFromFormation) {
+    public bool MoveToAdjacentHex(bool dropFromFormation = true) {
 
         int rngNum = UnityEngine.Random.Range(0, 6);
         for (int i = rngNum + 1; i <= rngNum + 6; i++) {

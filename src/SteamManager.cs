@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Steamworks;
 using UnityEngine;
-using CustomMainMenu;
 using UnityEngine.SceneManagement;
 
 /// <summary>

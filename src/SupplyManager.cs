@@ -77,7 +77,7 @@ public static class SupplyManager
                 {
                     //Send to other player
                     GameGlobal.AddMultiplayerCycle(
-                        NetworkMessageType.NTF_ADD,
+                        NetworkMessageType.Data_AddNotification,
                         0,
                         JsonUtility.ToJson(
                             new Data_AddNotification(
@@ -121,7 +121,7 @@ public static class SupplyManager
                 {
                     //Send to other player
                     GameGlobal.AddMultiplayerCycle(
-                        NetworkMessageType.NTF_ADD,
+                        NetworkMessageType.Data_AddNotification,
                         0,
                         JsonUtility.ToJson(
                             new Data_AddNotification(

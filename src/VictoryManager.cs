@@ -63,13 +63,13 @@ public static class VictoryManager
         // Add notification
         //
 
-        var type = isAxis ? NotificationType.AxisObjective : NotificationType.AllyObjective;
+        var type = isAxis ? NotificationType.ObjectiveAX : NotificationType.ObjectiveAL;
 
         // The remote copy flips the side test (isAxis != IsPlayerAxis) because the receiving
         // player is on the other side. A capture for the local player is a loss for the remote
         // one.
         GameGlobal.AddMultiplayerCycle(
-            NetworkMessageType.AddNotification, 0,
+            NetworkMessageType.Data_AddNotification, 0,
             JsonUtility.ToJson(new Data_AddNotification(type, isAxis != ScenarioData.IsPlayerAxis, true,
                 (isAxis != ScenarioData.IsPlayerAxis ? "OBJECTIVE CAPTURED: " : "OBJECTIVE LOST: ") + objective.ObjectiveName, objective.Hex)), 0);
 
@@ -122,7 +122,7 @@ public static class VictoryManager
         var type = NotificationType.SupplySource;
 
         GameGlobal.AddMultiplayerCycle(
-            NetworkMessageType.AddNotification, 0,
+            NetworkMessageType.Data_AddNotification, 0,
             JsonUtility.ToJson(new Data_AddNotification(type, isAxis != ScenarioData.IsPlayerAxis, true,
                 (isAxis != ScenarioData.IsPlayerAxis ? "SUPPLY DEPOT CAPTURED: " : "SUPPLY DEPOT LOST: ") + supplySource.SupplySourceName + notificationText, supplySource.Hex)), 0);
 
@@ -141,7 +141,7 @@ public static class VictoryManager
         var type = NotificationType.Airfield;
 
         GameGlobal.AddMultiplayerCycle(
-            NetworkMessageType.AddNotification, 0,
+            NetworkMessageType.Data_AddNotification, 0,
             JsonUtility.ToJson(new Data_AddNotification(type, isAxis != ScenarioData.IsPlayerAxis, true,
                 (isAxis != ScenarioData.IsPlayerAxis ? "AIRFIELD CAPTURED: " : "AIRFIELD LOST: ") + airfield.AirfieldName, airfield.Hex)), 0);
 

@@ -45,7 +45,7 @@ namespace Dijkstra
             // A duplicate name throws, as Dictionary.Add does.
             Nodes.Add(name, node);
         }
-        public void AddConnection(string fromNode, string toNode, int distance, bool twoWay)
+        public void AddConnection(string fromNode, string toNode, int distance, bool twoWay = false)
         {
             // Both names must already be nodes, or the lookup throws.
             Nodes[fromNode].AddConnection(Nodes[toNode], distance, twoWay);

@@ -1,0 +1,259 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using HexMap;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// The start: plays the engine's part. It builds the scene's two root objects with the real components,
+    /// runs frames, turns typed input into clicks and keys, and prints the screen. No game logic lives here.
+    /// </summary>
+    public static class Program
+    {
+        private const float FrameStep = 0.02f;
+
+        private static string _shownPath;
+
+        public static int Main(string[] args)
+        {
+            TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+            return Run(input, Console.Out);
+        }
+
+        /// <summary>
+        /// Starts the program, then runs the commands of the input, one a line, until it ends, a quit
+        /// command, or the program quits itself.
+        /// </summary>
+        public static int Run(TextReader input, TextWriter output)
+        {
+            Engine.Reset();
+            Engine.RuntimeTypes.UnionWith(new[] { typeof(Stack), typeof(Unit), typeof(AirMission), typeof(Airfield), typeof(ExplosionFlak) });
+            Engine.LoadScene(BuildScene);
+            Engine.Frame();
+
+            string line;
+            while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
+            {
+                string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0 || words[0].StartsWith("#"))
+                {
+                    continue;
+                }
+
+                try
+                {
+                    if (!Execute(words, line, output))
+                    {
+                        break;
+                    }
+                }
+                catch (Exception e)
+                {
+                    output.WriteLine("error: " + (e.InnerException ?? e).Message);
+                }
+            }
+
+            output.Flush();
+            return 0;
+        }
+
+        /// <summary>
+        /// The scene: SteamManager, then MainManager with what its fields name, the screens under the pre-game
+        /// object, the dialogs under the global dialogs (the message dialog last, above the others), and the
+        /// game manager under the in-game object.
+        /// </summary>
+        private static void BuildScene()
+        {
+            Engine.CreateSceneObject("SteamManager").AddComponent<SteamManager>();
+            MainManager main = Engine.CreateSceneObject("MainManager").AddComponent<MainManager>();
+            foreach (FieldInfo field in typeof(MainManager).GetFields())
+            {
+                string typeName = field.FieldType.Name;
+                Transform parent = typeName.StartsWith("Dialog") ? main._globalDialogs
+                    : typeName.StartsWith("Screen") ? main._preGame.transform
+                    : field.FieldType == typeof(GameManager) ? main._inGame.transform : null;
+                if (parent != null)
+                {
+                    ((Component)field.GetValue(main)).transform.SetParent(parent, false);
+                }
+            }
+            main._messageDialog.transform.SetAsLastSibling();
+        }
+
+        private static bool Execute(string[] words, string line, TextWriter output)
+        {
+            switch (words[0])
+            {
+                case "click":
+                    Click(words[1], words.Length > 2 ? line.Substring(line.IndexOf(words[1]) + words[1].Length).Trim() : null);
+                    Engine.Frame();
+                    return true;
+                case "set":
+                    Set(FindPath(words[1]), line.Substring(line.IndexOf(words[1]) + words[1].Length).Trim());
+                    Engine.Frame();
+                    return true;
+                case "key":
+                    Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+                    Engine.Frame();
+                    return true;
+                case "hex":
+                    Engine.MousePosition = Util.Position(HexCoordinates.FromOffsetCoordinates(int.Parse(words[1]), int.Parse(words[2])));
+                    Engine.PressMouse(words.Length > 3 && words[3] == "right" ? 1 : 0);
+                    Engine.Frame();
+                    return true;
+                case "wait":
+                    int frames = (int)Math.Round(float.Parse(words[1], CultureInfo.InvariantCulture) / FrameStep);
+                    for (int i = 0; i < frames && !Engine.QuitRequested; i++)
+                    {
+                        Engine.Frame();
+                    }
+                    return true;
+                case "show":
+                    _shownPath = words.Length > 1 ? words[1] : null;
+                    Show(words.Length > 1 ? FindPath(words[1]) : null, output);
+                    return true;
+                case "quit":
+                    return false;
+                default:
+                    output.WriteLine("error: unknown command " + words[0]);
+                    return true;
+            }
+        }
+
+        /// <summary>
+        /// What a button's listener does in the scene: calls the public method on the active instance of
+        /// the component type, with the one argument where the method takes one.
+        /// </summary>
+        private static void Click(string target, string argument)
+        {
+            int dot = target.LastIndexOf('.');
+            Type type = typeof(MainManager).Assembly.GetType(target.Substring(0, dot), true);
+            MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .First(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == (argument == null ? 0 : 1));
+            Component component = Engine.FindActive(type);
+            if (component == null)
+            {
+                throw new InvalidOperationException("no active " + type.Name);
+            }
+
+            object[] arguments = argument == null ? new object[0] : new[] { Convert(argument, method.GetParameters()[0].ParameterType) };
+            method.Invoke(component, arguments);
+        }
+
+        private static object Convert(string value, Type type)
+        {
+            if (type.IsEnum)
+            {
+                return Enum.Parse(type, value);
+            }
+
+            return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Sets a control's value as the player would, so that the control raises its change event.
+        /// </summary>
+        private static void Set(GameObject target, string value)
+        {
+            if (target.GetComponent<TMP_InputField>() is TMP_InputField inputField)
+            {
+                inputField.text = value;
+            }
+            else if (target.GetComponent<Toggle>() is Toggle toggle)
+            {
+                toggle.isOn = bool.Parse(value);
+            }
+            else if (target.GetComponent<TMP_Dropdown>() is TMP_Dropdown dropdown)
+            {
+                dropdown.value = int.Parse(value);
+            }
+            else if (target.GetComponent<Slider>() is Slider slider)
+            {
+                slider.value = float.Parse(value, CultureInfo.InvariantCulture);
+            }
+            else
+            {
+                throw new InvalidOperationException("no control at " + target.name);
+            }
+        }
+
+        /// <summary>
+        /// An object by its path from a root of the scene, e.g. MainManager/_mainScreen/TextVersion.
+        /// </summary>
+        private static GameObject FindPath(string path)
+        {
+            string[] names = path.Split('/', 2);
+            GameObject root = Engine.Roots.First(r => r.name == names[0]);
+            return names.Length == 1 ? root : root.transform.Find(names[1]).gameObject;
+        }
+
+        /// <summary>
+        /// The screen's stand-in: the texts and control values of the active objects below the path, and
+        /// each object on the map with the hex it stands on.
+        /// </summary>
+        private static void Show(GameObject root, TextWriter output)
+        {
+            foreach (GameObject gameObject in root != null ? new[] { root } : Engine.Roots.ToArray())
+            {
+                Show(gameObject.transform, root != null ? _shownPath : gameObject.name, output);
+            }
+        }
+
+        private static void Show(Transform transform, string path, TextWriter output)
+        {
+            if (!transform.gameObject.activeInHierarchy)
+            {
+                return;
+            }
+
+            foreach (Component component in transform.GetComponents<Component>())
+            {
+                string value = Describe(component);
+                if (value != null)
+                {
+                    output.WriteLine(path + " " + value);
+                }
+            }
+
+            foreach (Transform child in transform)
+            {
+                Show(child, path + "/" + child.name, output);
+            }
+        }
+
+        private static string Describe(Component component)
+        {
+            switch (component)
+            {
+                case TMP_InputField inputField:
+                    return "[" + inputField.text + "]";
+                case TMP_Dropdown dropdown:
+                    return "<" + (dropdown.options.Count > dropdown.value ? dropdown.options[dropdown.value].text : "") + ">";
+                case TMP_Text text:
+                    return string.IsNullOrEmpty(text.text) ? null : "\"" + text.text + "\"";
+                case Toggle toggle:
+                    return toggle.isOn ? "[x]" : "[ ]";
+                case Slider slider:
+                    return "= " + slider.value.ToString(CultureInfo.InvariantCulture);
+            }
+
+            // An object on the map: the first hex field or property its type declares.
+            MemberInfo hexMember = component.GetType().GetMembers(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+                .FirstOrDefault(m => (m as FieldInfo)?.FieldType == typeof(HexCoordinates) || (m as PropertyInfo)?.PropertyType == typeof(HexCoordinates));
+            if (hexMember == null)
+            {
+                return null;
+            }
+
+            HexCoordinates hex = (HexCoordinates)(hexMember is FieldInfo field ? field.GetValue(component) : ((PropertyInfo)hexMember).GetValue(component));
+            return component.GetType().Name + " at " + hex.Col + "," + hex.Row;
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using Steamworks;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// Starts the program through the host, in a data folder of the test's own, and returns what the
+    /// screen printed. The engine and the game keep static state, so tests run one at a time.
+    /// </summary>
+    public static class HostRun
+    {
+        public static string NewDataFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "hexwargame-tests", Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
+            return folder;
+        }
+
+        /// <summary>
+        /// Runs the program with these lines as its typed input. Only a test sets the Steam stand-in
+        /// to subscribed.
+        /// </summary>
+        public static string Start(bool subscribed, params string[] lines)
+        {
+            SteamApps.Subscribed = subscribed;
+            StringWriter output = new StringWriter();
+            Host.Program.Run(new StringReader(string.Join("\n", lines)), output);
+            return output.ToString();
+        }
+    }
+}
