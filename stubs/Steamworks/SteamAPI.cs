@@ -127,7 +127,7 @@ namespace Steamworks
             return true;
         }
 
-        public static bool GetAchievement(string pchName, out bool pbAchieved)
+        internal static bool GetAchievement(string pchName, out bool pbAchieved)
         {
             pbAchieved = Achievements.Contains(pchName);
             return true;
