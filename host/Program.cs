@@ -162,19 +162,20 @@ namespace Host
         /// </summary>
         private static void Set(GameObject target, string value)
         {
-            if (target.GetComponent<TMP_InputField>() is TMP_InputField inputField)
+            // GetComponent would add the asked control to a placeholder, so only controls already there count.
+            if (target.GetComponents<TMP_InputField>().FirstOrDefault() is TMP_InputField inputField)
             {
                 inputField.text = value;
             }
-            else if (target.GetComponent<Toggle>() is Toggle toggle)
+            else if (target.GetComponents<Toggle>().FirstOrDefault() is Toggle toggle)
             {
                 toggle.isOn = bool.Parse(value);
             }
-            else if (target.GetComponent<TMP_Dropdown>() is TMP_Dropdown dropdown)
+            else if (target.GetComponents<TMP_Dropdown>().FirstOrDefault() is TMP_Dropdown dropdown)
             {
                 dropdown.value = int.Parse(value);
             }
-            else if (target.GetComponent<Slider>() is Slider slider)
+            else if (target.GetComponents<Slider>().FirstOrDefault() is Slider slider)
             {
                 slider.value = float.Parse(value, CultureInfo.InvariantCulture);
             }

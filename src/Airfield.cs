@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -87,12 +86,26 @@ public class Airfield : MonoBehaviour
     /// </summary>
     public static Airfield Create(int airfieldId, string airfieldName, bool isAxis, bool isEntry, int col, int row)
     {
-        throw new NotImplementedException("issue 5: New game: ScreenScenario and GameManager");
+        GameObject go = Instantiate(GameGlobal.AirfieldTemplate, GameGlobal.DynamicFolder);
+        Airfield airfield = go.GetComponent<Airfield>();
+        airfield.AirfieldId = airfieldId;
+        airfield.AirfieldName = airfieldName;
+        // AirfieldId is set first so the queued update carries the right id.
+        airfield.IsAxis = isAxis;
+        airfield.IsEntry = isEntry;
+
+        airfield.Hex = HexMap.HexCoordinates.FromOffsetCoordinates(col, row);
+        go.transform.position = Util.Position(airfield.Hex);
+
+        return airfield;
     }
 
     public static void DestroyAirfield(Airfield airfield)
     {
-        throw new NotImplementedException("issue 5: New game: ScreenScenario and GameManager");
+        // Destroy takes effect at the end of the frame, so the object still exists when it leaves
+        // the list.
+        Destroy(airfield.gameObject);
+        ScenarioData.Airfields.Remove(airfield);
     }
 
     /// <summary>
@@ -109,6 +122,17 @@ public class Airfield : MonoBehaviour
     /// </summary>
     public int GetUnitCount()
     {
-        throw new NotImplementedException("issue 5: New game: ScreenScenario and GameManager");
+        // Counted as PanelInfo counts an airfield's totals: the side's units based here that are
+        // not destroyed, whether on a mission or not.
+        int count = 0;
+        foreach (AirUnit airUnit in ScenarioData.AirUnits)
+        {
+            if (airUnit.AirfieldId == AirfieldId && airUnit.IsAxis == IsAxis && airUnit.State != AirMissionState.Destroyed)
+            {
+                count++;
+            }
+        }
+
+        return count;
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -121,13 +120,43 @@ public class Bridge : MonoBehaviour
         get { return StatePercent >= 100; }
     }
 
+    /// <summary>
+    /// Builds a bridge from GameGlobal.BridgeTemplate and registers it, as Minefield.Create does.
+    /// The crossing grid and the pathfinders are left to the callers: BridgeManager updates them
+    /// when a bridge is finished or its removal begins, and a loaded scenario builds them from
+    /// ScenarioData.Bridges.
+    /// </summary>
     public static Bridge Create(int bridgeId, int map, int col, int row, bool isAxis, float statePercent, bool isBuilding, bool isRemoving, bool addToList = true)
     {
-        throw new NotImplementedException("issue 5: New game: ScreenScenario and GameManager");
+        GameGlobal.AddMultiplayerCycle(NetworkMessageType.Data_BridgeCreate, bridgeId, null, 0);
+
+        GameObject bridgeGameObject = Instantiate(GameGlobal.BridgeTemplate, GameGlobal.DynamicFolder);
+        Bridge bridge = bridgeGameObject.GetComponent<Bridge>();
+
+        // BridgeId is set first so the updates queued by the setters below carry the right id.
+        bridge.BridgeId = bridgeId;
+        bridge.Map = map;
+        bridge.IsAxis = isAxis;
+        bridge.StatePercent = statePercent;
+        bridge.IsBuilding = isBuilding;
+        bridge.IsRemoving = isRemoving;
+        bridge.Hex = HexMap.HexCoordinates.FromOffsetCoordinates(col, row);
+        bridgeGameObject.transform.position = Util.Position(bridge.Hex);
+
+        if (addToList)
+        {
+            ScenarioData.Bridges.Add(bridge);
+        }
+
+        return bridge;
     }
 
+    /// <summary>
+    /// Does not queue Data_BridgeDelete; BridgeManager.RemoveBridge does that before calling it.
+    /// </summary>
     public static void DestroyBridge(Bridge bridge)
     {
-        throw new NotImplementedException("issue 5: New game: ScreenScenario and GameManager");
+        Destroy(bridge.gameObject);
+        ScenarioData.Bridges.Remove(bridge);
     }
 }

@@ -1,11 +1,107 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Steamworks;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 // Player picks a scenario, a saved game, a tutorial or the next campaign battle and starts it.
 public class ScreenScenario : MonoBehaviour
 {
+    public GameObject _scenarioItemTemplate;
     private bool _isMultiplayer;
     private bool _isHost;
+    private string _filePath = "";
+    private GameObject _selectedItem;
+    private ScenarioSave _scenarioSave;
+    // The file behind each list item (its ItemText object): an original and a custom scenario may
+    // share a name, so the item's text alone does not tell the file.
+    private readonly Dictionary<GameObject, string> _itemPaths = new Dictionary<GameObject, string>();
+
+    #region Unity Events Handling
+
+    private void Start()
+    {
+        UpdateResolution();
+        GameGlobal.Sound.InitializeUISounds(transform);
+
+        // The orders and the difficulty text depend on the chosen side and AI level, so the form
+        // follows the toggles.
+        Transform side = transform.Find("ToggleGroupSide");
+        Transform difficulty = transform.Find("ToggleGroupDifficulty");
+        foreach (Transform toggle in new[] { side.Find("ToggleAxis"), side.Find("ToggleAllies"), difficulty.Find("ToggleEasy"), difficulty.Find("ToggleNormal"), difficulty.Find("ToggleHard") })
+        {
+            toggle.GetComponent<Toggle>().onValueChanged.AddListener((isOn) => { UpdateFormData(); });
+        }
+    }
+
+    private void Update()
+    {
+        // Keyboard navigation and Escape are ignored while a dialog is open, so Escape does not
+        // close this screen underneath a message.
+        if (GameGlobal.IsDialogVisible())
+        {
+            return;
+        }
+
+        if (Input.GetKeyDown(KeyCode.UpArrow))
+        {
+            SelectPreviousItem();
+        }
+        else if (Input.GetKeyDown(KeyCode.DownArrow))
+        {
+            SelectNextItem();
+        }
+        else if (Input.GetKeyDown(KeyCode.Escape))
+        {
+            ButtonBack_Click();
+        }
+
+        GameManager.CheckResolutionKeys();
+        Util.CheckScroll(transform.Find("ScrollScenarios"), 100);
+        UpdateResolution();
+    }
+
+    private void SelectPreviousItem()
+    {
+        Transform tr = transform.Find("ScrollScenarios").GetComponent<ScrollRect>().content.transform;
+
+        for (int i = 1; i < tr.childCount; ++i)
+        {
+            if (tr.GetChild(i).Find("ItemText").gameObject.Equals(_selectedItem))
+            {
+                SelectScrollItem(tr.GetChild(i - 1).Find("ItemText").gameObject);
+                break;
+            }
+        }
+    }
+
+    private void SelectNextItem()
+    {
+        Transform tr = transform.Find("ScrollScenarios").GetComponent<ScrollRect>().content.transform;
+
+        for (int i = 0; i < tr.childCount - 1; ++i)
+        {
+            if (tr.GetChild(i).Find("ItemText").gameObject.Equals(_selectedItem))
+            {
+                SelectScrollItem(tr.GetChild(i + 1).Find("ItemText").gameObject);
+                break;
+            }
+        }
+    }
+
+    private void UpdateResolution()
+    {
+        // Back is pinned to the bottom-left screen corner and Play to the bottom-right.
+        Vector3 v3 = GameGlobal.Camera.ViewportToScreenPoint(new Vector3(1, 1, 0));
+        transform.Find("ButtonBack").GetComponent<RectTransform>().position = new Vector3(0, 0);
+        transform.Find("ButtonPlay").GetComponent<RectTransform>().position = new Vector2(v3.x, 0);
+    }
+
+    #endregion
 
     /// <summary>
     /// isHost is true for the player who creates a multiplayer game; DialogScenario passes its
@@ -17,6 +113,11 @@ public class ScreenScenario : MonoBehaviour
         _isMultiplayer = isMultiplayer;
         _isHost = isHost;
 
+        // Filled before the screen shows, so a list that cannot be read leaves the previous
+        // screen in place.
+        ClearFormData();
+        FillScrollList();
+
         gameObject.SetActive(true);
     }
 
@@ -25,20 +126,273 @@ public class ScreenScenario : MonoBehaviour
         gameObject.SetActive(false);
     }
 
+    // The files the list offers in the current game mode.
+    private List<string> GetScenarioFiles()
+    {
+        switch (GameGlobal.GameMode)
+        {
+            case GameModeType.NewScenario:
+                // Originals first, then the player's own scenarios, each in order of start date.
+                return GetFilesByStart(GameGlobal.ScenarioFolder).Concat(GetFilesByStart(GameGlobal.CustomScenarioFolder)).ToList();
+            case GameModeType.LoadScenario:
+            case GameModeType.Tutorial:
+                throw new NotImplementedException("issue 7: Saved games and tutorials");
+            default:
+                throw new NotImplementedException("issue 9: Campaign");
+        }
+    }
+
+    private static List<string> GetFilesByStart(string folder)
+    {
+        if (!Directory.Exists(folder))
+        {
+            return new List<string>();
+        }
+
+        List<CampaignFileInfo> files = new List<CampaignFileInfo>();
+        foreach (string file in Directory.GetFiles(folder, "*" + GameGlobal.ScenarioFileExtension))
+        {
+            // A file that cannot be read is left out, so one broken custom scenario does not hide
+            // the others.
+            try
+            {
+                ScenarioSave save = DialogSave.GetScenarioSave(GetScenarioJson(file));
+                files.Add(new CampaignFileInfo(file, DateTime.Parse(save.GameStartTime)));
+            }
+            catch (Exception e)
+            {
+                Debug.Log("Scenario file skipped: " + file + ": " + e.Message);
+            }
+        }
+        // Ties keep the name order, so the list does not depend on the file system's order.
+        return files.OrderBy(x => x.Start).ThenBy(x => Path.GetFileName(x.Name)).Select(x => x.Name).ToList();
+    }
+
+    // Filling the list with the scenarios; the first one is selected.
+    private void FillScrollList()
+    {
+        List<string> files = GetScenarioFiles();
+
+        Transform tr = transform.Find("ScrollScenarios").GetComponent<ScrollRect>().content.transform;
+        foreach (Transform t in tr)
+        {
+            // Destroy takes effect at the end of the frame, so old items still exist while new
+            // ones are added below them.
+            Destroy(t.gameObject);
+        }
+        _itemPaths.Clear();
+        _selectedItem = null;
+
+        foreach (string file in files)
+        {
+            GameObject go = Instantiate(_scenarioItemTemplate, tr);
+            GameObject itemText = go.transform.Find("ItemText").gameObject;
+            itemText.GetComponent<TextMeshProUGUI>().text = Path.GetFileNameWithoutExtension(file);
+            _itemPaths[itemText] = file;
+
+            EventTrigger trigger = go.GetComponent<EventTrigger>();
+            EventTrigger.Entry entry = new EventTrigger.Entry();
+            entry.eventID = EventTriggerType.PointerDown;
+            entry.callback.AddListener((data) => { ScenarioItem_Click((PointerEventData)data); });
+            trigger.triggers.Add(entry);
+
+            if (_selectedItem == null)
+            {
+                SelectScrollItem(itemText);
+            }
+        }
+    }
+
+    #region Item Events
+
+    private void ScenarioItem_Click(PointerEventData data)
+    {
+        GameObject itemClicked = null;
+        if (data != null)
+        {
+            itemClicked = data.pointerCurrentRaycast.gameObject;
+        }
+        SelectScrollItem(itemClicked);
+    }
+
+    private void SelectScrollItem(GameObject selectedObject)
+    {
+        if (_selectedItem != null)
+        {
+            // Only the parent's background image marks the selection.
+            _selectedItem.transform.parent.GetComponent<Image>().enabled = false;
+        }
+        string filePath = "";
+        if (selectedObject != null && _itemPaths.ContainsKey(selectedObject))
+        {
+            selectedObject.transform.parent.GetComponent<Image>().enabled = true;
+            _selectedItem = selectedObject;
+            filePath = _itemPaths[selectedObject];
+        }
+        SetScenario(filePath);
+        GameGlobal.Sound.PlayButtonHover(null);
+    }
+
+    #endregion
+
+    // Load the scenario from its file and update the form.
+    private void SetScenario(string filePath)
+    {
+        // Cleared first, so a file that cannot be read leaves no scenario selected and Play
+        // reports that a scenario must be selected.
+        _scenarioSave = null;
+        _filePath = "";
+        if (filePath != "")
+        {
+            try
+            {
+                _scenarioSave = DialogSave.GetScenarioSave(GetScenarioJson(filePath));
+                _filePath = filePath;
+            }
+            catch (Exception e)
+            {
+                GameGlobal.MessageDialog.Show(DialogMessageType.OKOnly, "Error: " + e.Message);
+            }
+        }
+
+        UpdateFormData();
+    }
+
+    #region Update UI Data
+
+    // Clear the screen before the list is filled.
+    private void ClearFormData()
+    {
+        _scenarioSave = null;
+        _filePath = "";
+
+        transform.Find("ToggleGroupSide").Find("ToggleAxis").GetComponent<Toggle>().isOn = true;
+        transform.Find("ToggleGroupSide").Find("ToggleAllies").GetComponent<Toggle>().isOn = false;
+        transform.Find("ToggleGroupDifficulty").Find("ToggleEasy").GetComponent<Toggle>().isOn = false;
+        transform.Find("ToggleGroupDifficulty").Find("ToggleNormal").GetComponent<Toggle>().isOn = true;
+        transform.Find("ToggleGroupDifficulty").Find("ToggleHard").GetComponent<Toggle>().isOn = false;
+        // The computer plays no side in a multiplayer game.
+        transform.Find("ToggleGroupDifficulty").gameObject.SetActive(!_isMultiplayer);
+
+        UpdateFormData();
+    }
+
+    // Fill the screen with the selected scenario's data, for the chosen side and AI level.
+    private void UpdateFormData()
+    {
+        if (_scenarioSave == null)
+        {
+            transform.Find("TextTitle").GetComponent<TextMeshProUGUI>().text = "";
+            transform.Find("TextPeriod").GetComponent<TextMeshProUGUI>().text = "";
+            transform.Find("TextDifficulty").GetComponent<TextMeshProUGUI>().text = "";
+            transform.Find("Description").Find("TextDescription").GetComponent<TextMeshProUGUI>().text = "";
+            transform.Find("Orders").Find("TextOrders").GetComponent<TextMeshProUGUI>().text = "";
+            return;
+        }
+
+        bool isAxis = GetIsAxis();
+        transform.Find("TextTitle").GetComponent<TextMeshProUGUI>().text = _scenarioSave.ScenarioName;
+        transform.Find("TextPeriod").GetComponent<TextMeshProUGUI>().text = DateTime.Parse(_scenarioSave.GameStartTime).ToString("d MMMM yyyy") + " - " + DateTime.Parse(_scenarioSave.GameEndTime).ToString("d MMMM yyyy");
+        transform.Find("TextDifficulty").GetComponent<TextMeshProUGUI>().text = "Difficulty: " + GetScenarioDifficultyString(_scenarioSave.DifficultyAX, _scenarioSave.DifficultyAL, isAxis, GetAILevel());
+        transform.Find("Description").Find("TextDescription").GetComponent<TextMeshProUGUI>().text = _scenarioSave.Description;
+        transform.Find("Orders").Find("TextOrders").GetComponent<TextMeshProUGUI>().text = isAxis ? _scenarioSave.OrdersAX : _scenarioSave.OrdersAL;
+    }
+
+    #endregion
+
+    public void ButtonBack_Click()
+    {
+        if (_isMultiplayer)
+        {
+            GameGlobal.MultiplayerScreen.Show();
+        }
+        else
+        {
+            GameGlobal.MainScreen.Show();
+        }
+        Hide();
+    }
+
+    // Play the selected scenario.
+    public void ButtonPlay_Click()
+    {
+        if (_scenarioSave == null)
+        {
+            GameGlobal.MessageDialog.Show(DialogMessageType.OKOnly, "Scenario must be selected.");
+            return;
+        }
+
+        if (_isMultiplayer)
+        {
+            // The host's game is created through ScreenMultiplayer.CreateGame.
+            throw new NotImplementedException("issue 11: Multiplayer over the Steam stand-in");
+        }
+
+        PreGameManager.LoadInGame(_filePath, null, GetIsAxis(), GetAILevel(), false, false, CSteamID.Nil, GameGlobal.GameMode);
+        Hide();
+    }
+
+    #region Working with Data
+
+    private bool GetIsAxis()
+    {
+        return transform.Find("ToggleGroupSide").Find("ToggleAxis").GetComponent<Toggle>().isOn;
+    }
+
+    private AILevelType GetAILevel()
+    {
+        // Normal is the fallback when neither Easy nor Hard is on.
+        AILevelType result = AILevelType.Normal;
+        if (transform.Find("ToggleGroupDifficulty").Find("ToggleEasy").GetComponent<Toggle>().isOn)
+        {
+            result = AILevelType.Easy;
+        }
+        else if (transform.Find("ToggleGroupDifficulty").Find("ToggleHard").GetComponent<Toggle>().isOn)
+        {
+            result = AILevelType.Hard;
+        }
+        return result;
+    }
+
     /// <summary>
     /// The text of a scenario or saved game file, encrypted or plain; DialogSave.GetScenarioSave
     /// reads it.
     /// </summary>
     public static string GetScenarioJson(string scenarioPath)
     {
-        throw new NotImplementedException("issue 5: New game: ScreenScenario and GameManager");
+        return File.ReadAllText(scenarioPath);
     }
 
     /// <summary>
-    /// The text shown after "Difficulty: " for the player's side and AI level.
+    /// The text shown after "Difficulty: " for the player's side and AI level, e.g. "Very Hard
+    /// (AI Normal)": the scenario's difficulty is given for each side.
     /// </summary>
     public static string GetScenarioDifficultyString(ScenarioDifficulty difficultyAX, ScenarioDifficulty difficultyAL, bool isPlayerAxis, AILevelType aiLevel)
     {
-        throw new NotImplementedException("issue 5: New game: ScreenScenario and GameManager");
+        string difficulty;
+        switch (isPlayerAxis ? difficultyAX : difficultyAL)
+        {
+            case ScenarioDifficulty.VeryEasy:
+                difficulty = "Very Easy";
+                break;
+            case ScenarioDifficulty.Easy:
+                difficulty = "Easy";
+                break;
+            case ScenarioDifficulty.Balanced:
+                difficulty = "Balanced";
+                break;
+            case ScenarioDifficulty.Hard:
+                difficulty = "Hard";
+                break;
+            case ScenarioDifficulty.VeryHard:
+                difficulty = "Very Hard";
+                break;
+            default:
+                difficulty = "Not rated";
+                break;
+        }
+        return difficulty + " (AI " + aiLevel + ")";
     }
+
+    #endregion
 }

@@ -517,6 +517,11 @@ public class Unit : MonoBehaviour
         return unit;
     }
     
+    // The engine adds components through their parameterless constructor.
+    public Unit()
+    {
+    }
+
     /// <summary>
     /// Copies identity, combat, artillery, morale, supply and date fields plus Hex. Casualties,
     /// supply timing, paths, fire mode and the engineering targets are not copied.

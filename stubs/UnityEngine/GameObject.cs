@@ -90,7 +90,10 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             T found = FindComponent<T>();
-            if (found == null && IsPlaceholder && !IsDestroyed)
+            // A placeholder that already holds a component of the game's own is taken as complete for the
+            // game's types: code that asks an object which of its kinds it is must not make it all of them.
+            if (found == null && IsPlaceholder && !IsDestroyed
+                && (Serialization.IsStubType(typeof(T)) || !_components.Exists(c => !Serialization.IsStubType(c.GetType()))))
             {
                 found = (T)(object)Placeholders.AddFor(this, typeof(T));
             }

@@ -1,0 +1,62 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class ScenarioScreenTests
+    {
+        private const string Screen = "MainManager/_preGame/_scenarioScreen";
+
+        [Fact]
+        public void NewScenarioListsTheShippedScenarioAndStartsLoadingIt()
+        {
+            string folder = HostRun.NewDataFolder();
+            // A custom scenario of the player's is listed after the originals.
+            Directory.CreateDirectory(Path.Combine(folder, "CustomScenarios"));
+            File.Copy(Path.Combine(Application.streamingAssetsPath, "Scenarios", "Desert Crossroads.ics"), Path.Combine(folder, "CustomScenarios", "My Crossroads.ics"));
+
+            string screen = HostRun.Start(true,
+                "click ScreenMain.BtnScenario_Click",
+                "click DialogScenario.ButtonNewScenario_Click",
+                "show " + Screen,
+                "set " + Screen + "/ToggleGroupSide/ToggleAxis false",
+                "set " + Screen + "/ToggleGroupDifficulty/ToggleHard true",
+                "show " + Screen + "/TextDifficulty",
+                "click ScreenScenario.ButtonPlay_Click");
+
+            // The list holds the shipped scenario, selected, with its texts for the Axis side.
+            Assert.Contains("/ItemText \"Desert Crossroads\"", screen);
+            Assert.True(screen.IndexOf("/ItemText \"Desert Crossroads\"") < screen.IndexOf("/ItemText \"My Crossroads\""));
+            Assert.Contains(Screen + "/TextTitle \"Desert Crossroads\"", screen);
+            Assert.Contains(Screen + "/TextPeriod \"18 November 1941 - 19 November 1941\"", screen);
+            Assert.Contains(Screen + "/Description/TextDescription \"Two battle groups meet", screen);
+            Assert.Contains(Screen + "/Orders/TextOrders \"Take the crossroads", screen);
+            Assert.Contains(Screen + "/TextDifficulty \"Difficulty: Hard (AI Normal)\"", screen);
+            // Switching to the Allies and a hard AI changes the difficulty text.
+            Assert.Contains(Screen + "/TextDifficulty \"Difficulty: Easy (AI Hard)\"", screen);
+            Assert.DoesNotContain("error:", screen);
+
+            // Play hands the file, side and AI level to the loading dialog.
+            Assert.Equal(GameModeType.NewScenario, GameGlobal.GameMode);
+            Assert.Equal(Path.GetFullPath(Path.Combine(Application.streamingAssetsPath, "Scenarios", "Desert Crossroads.ics")), Path.GetFullPath(GameGlobal.NewGameScenario));
+            Assert.False(GameGlobal.NewGameIsAxis);
+            Assert.Equal(AILevelType.Hard, GameGlobal.NewGameAILevel);
+            Assert.False(GameGlobal.NewGameMultiplayer);
+            Assert.True(GameGlobal.LoadingGameDialog.gameObject.activeSelf);
+            Assert.False(GameGlobal.ScenarioScreen.gameObject.activeSelf);
+            Assert.Empty(Engine.Errors);
+
+            // The file is what the game's loading reads back.
+            ScenarioSave save = DialogSave.GetScenarioSave(ScreenScenario.GetScenarioJson(GameGlobal.NewGameScenario));
+            Assert.Equal("Desert Crossroads", save.ScenarioName);
+            Assert.Equal(17, save.Units.Count);
+            Assert.Equal(4, save.Groups.Count);
+            Assert.Equal(3, save.Objectives.Count);
+            Assert.Equal(2, save.SupplySources.Count);
+            Assert.Equal(2, save.Airfields.Count);
+            Assert.Equal(4, save.AirUnits.Count);
+            Assert.Equal(6, save.Units[0].Hex.Col);
+        }
+    }
+}
