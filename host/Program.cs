@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using HexMap;
 using TMPro;
 using UnityEngine;
@@ -85,6 +86,67 @@ namespace Host
                 }
             }
             main._messageDialog.transform.SetAsLastSibling();
+            BuildMap(main._gameManager);
+            BuildPrefabs(main._gameManager);
+        }
+
+        /// <summary>
+        /// What the prefabs hold beyond placeholders. Prefabs are assets, not scene objects: the
+        /// panels' button prefabs wait under an inactive root, out of the panels they clear out, and
+        /// the group button holds its click handler; the name of a unit model's body sprite ends in
+        /// the facing it shows.
+        /// </summary>
+        private static void BuildPrefabs(GameManager gameManager)
+        {
+            Transform prefabs = Engine.CreateSceneObject("Prefabs").transform;
+            prefabs.gameObject.SetActive(false);
+            gameManager._panelGroups._prefabGroupButton.transform.SetParent(prefabs, false);
+            gameManager._panelGroups._prefabGroupButton.AddComponent<GroupButton>();
+            gameManager._panelGroups._prefabGroupButton.AddComponent<PointerClickHandler>();
+            gameManager._panelAirfields._prefabAirfieldButton.transform.SetParent(prefabs, false);
+
+            foreach (FieldInfo field in typeof(GameManager).GetFields())
+            {
+                if (Regex.IsMatch(field.Name, "^_prefab(Tank|AntiTank|Infantry|Recon|Artillery)"))
+                {
+                    Transform body = ((GameObject)field.GetValue(gameManager)).transform.Find("_bodyTransform/BodySprite");
+                    Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero, 1);
+                    sprite.name = field.Name + "_1";
+                    body.GetComponent<SpriteRenderer>().sprite = sprite;
+                }
+            }
+        }
+
+        // The map's size in hexes: every hex the code and the scenarios name lies inside it.
+        private const int MapCols = 192;
+        private const int MapRows = 160;
+
+        /// <summary>
+        /// The map layers the game manager holds, as the scene has them: each its own object under
+        /// its map, named as in the scene (the game finds its backup copies by those names), sized,
+        /// and the land filled with blank Clear tiles. The art is not written, so every other layer
+        /// stays empty.
+        /// </summary>
+        private static void BuildMap(GameManager gameManager)
+        {
+            HexTile clear = new HexTile { name = "Clear" };
+            foreach (FieldInfo field in typeof(GameManager).GetFields())
+            {
+                if (field.FieldType == typeof(HexMap.HexMap))
+                {
+                    // E.g. the field _landMap1 holds the layer "Land" of map 1 (the object _map1).
+                    Match match = Regex.Match(field.Name, "^_(.)(.*?)(Map([0-9]))?$");
+                    string name = match.Groups[1].Value.ToUpperInvariant() + match.Groups[2].Value;
+                    Transform map = match.Groups[4].Success ? gameManager.transform.Find("_map" + match.Groups[4].Value) : gameManager.transform;
+                    HexMap.HexMap layer = map.Find(name).GetComponent<HexMap.HexMap>();
+                    layer.Resize(MapCols, MapRows);
+                    if (name == "Land")
+                    {
+                        layer.Fill(clear);
+                    }
+                    field.SetValue(gameManager, layer);
+                }
+            }
         }
 
         private static bool Execute(string[] words, string line, TextWriter output)

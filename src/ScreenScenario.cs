@@ -138,7 +138,9 @@ public class ScreenScenario : MonoBehaviour
             case GameModeType.Tutorial:
                 throw new NotImplementedException("issue 7: Saved games and tutorials");
             default:
-                throw new NotImplementedException("issue 9: Campaign");
+                // A campaign offers its next battle only: the copy in the campaign folder, saved
+                // there when the battle was left or saved.
+                return new List<string> { ScreenCampaign.GetScenarioPath(CampaignData.CurrentScenario) };
         }
     }
 
@@ -273,6 +275,15 @@ public class ScreenScenario : MonoBehaviour
         transform.Find("ToggleGroupDifficulty").Find("ToggleHard").GetComponent<Toggle>().isOn = false;
         // The computer plays no side in a multiplayer game.
         transform.Find("ToggleGroupDifficulty").gameObject.SetActive(!_isMultiplayer);
+        if (GameGlobal.IsGameModeCampaign)
+        {
+            // A campaign keeps the side and AI level chosen when it began.
+            transform.Find("ToggleGroupSide").Find("ToggleAxis").GetComponent<Toggle>().isOn = CampaignData.IsPlayerAxis;
+            transform.Find("ToggleGroupSide").Find("ToggleAllies").GetComponent<Toggle>().isOn = !CampaignData.IsPlayerAxis;
+            transform.Find("ToggleGroupDifficulty").Find("ToggleEasy").GetComponent<Toggle>().isOn = CampaignData.AILevel == AILevelType.Easy;
+            transform.Find("ToggleGroupDifficulty").Find("ToggleNormal").GetComponent<Toggle>().isOn = CampaignData.AILevel == AILevelType.Normal;
+            transform.Find("ToggleGroupDifficulty").Find("ToggleHard").GetComponent<Toggle>().isOn = CampaignData.AILevel == AILevelType.Hard;
+        }
 
         UpdateFormData();
     }
@@ -305,6 +316,10 @@ public class ScreenScenario : MonoBehaviour
         if (_isMultiplayer)
         {
             GameGlobal.MultiplayerScreen.Show();
+        }
+        else if (GameGlobal.IsGameModeCampaign)
+        {
+            GameGlobal.CampaignScreen.Show(GameModeType.ContinueCampaign, true);
         }
         else
         {

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 
@@ -206,10 +207,12 @@ namespace UnityEngine
                     Send(b, MessagesOf(b).Start);
                 }
             }
-            all = _behaviours.ToArray();
+            // Only what was running when the frame's updates began: a behaviour enabled by another's Update
+            // gets its first Update in the next frame.
+            all = _behaviours.Where(b => b.Started && b.EnabledNotified).ToArray();
             foreach (MonoBehaviour b in all)
             {
-                if (b.Started && b.EnabledNotified && !b.IsDestroyed)
+                if (b.EnabledNotified && !b.IsDestroyed)
                 {
                     Send(b, MessagesOf(b).Update);
                 }

@@ -1,0 +1,103 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class BattleTests
+    {
+        private const string InGame = "MainManager/_inGame/_gameManager";
+
+        // From the main menu (its welcome message closed) to the new game's battle preparation.
+        private static readonly string[] NewGame =
+        {
+            "click DialogMessage.BtnOK_Click",
+            "click ScreenMain.BtnScenario_Click",
+            "click DialogScenario.ButtonNewScenario_Click",
+            "click ScreenScenario.ButtonPlay_Click",
+            "wait 1.5",
+        };
+
+        private static string Start(params string[] lines)
+        {
+            HostRun.NewDataFolder();
+            string[] all = new string[NewGame.Length + lines.Length];
+            NewGame.CopyTo(all, 0);
+            lines.CopyTo(all, NewGame.Length);
+            return HostRun.Start(true, all);
+        }
+
+        [Fact]
+        public void TheDayRunsToSunsetAndTheNextDayWaitsThenSurrenderEndsTheBattle()
+        {
+            string screen = Start(
+                "show " + InGame + "/_panelStartDay",
+                "show " + InGame + "/_dynamicFolder",
+                "click PanelStartDay.ButtonStart_Click",
+                "key KeypadPlus", "key KeypadPlus", "key KeypadPlus", "key KeypadPlus",
+                "wait 20",
+                "show " + InGame + "/_panelView",
+                "key P",
+                "wait 1",
+                "show " + InGame + "/_panelView/TextGameTime",
+                "key P",
+                "wait 130",
+                "show " + InGame + "/_panelStartDay",
+                "key Escape",
+                "click DialogGameMenu.ButtonSurrender_Click",
+                "click DialogMessage.BtnOK_Click",
+                "show MainManager/_globalDialogs/_victoryDialog/PanelStats/Title");
+
+            // Battle preparation: the first day's panel, the map loaded from the scenario.
+            Assert.Contains(InGame + "/_panelStartDay/TextDay \"DAY 1/2\"", screen);
+            Assert.Contains(InGame + "/_panelStartDay/TextDate \"18/11/1941\"", screen);
+            Assert.Contains(InGame + "/_dynamicFolder/_stackTemplate(Clone) Stack at 6,9", screen);
+            Assert.Equal(13, ScenarioData.Stacks.Count);
+            // Four speed-ups make x256; 20 s of it is 85 game minutes after sunrise (06:55).
+            Assert.Contains(InGame + "/_panelView/TextGameTime \"08:20 <size=14>(17:24)\"", screen);
+            Assert.Contains(InGame + "/_panelView/TextGameSpeed \"x256\"", screen);
+            // P paused the clock after its cycle: a second later it still shows the same minute.
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(screen, "TextGameTime \"08:20 ").Count);
+            // At sunset the day ended: the next morning waits behind the start-day panel.
+            Assert.Contains(InGame + "/_panelStartDay/TextDay \"DAY 2/2\"", screen);
+            Assert.Contains(InGame + "/_panelStartDay/TextDate \"19/11/1941\"", screen);
+            Assert.Equal(new DateTime(1941, 11, 19) + Util.GetSunrise(new DateTime(1941, 11, 19)), ScenarioData.GameTime);
+            // The Axis player surrendered: the Allies win and the result shows.
+            Assert.Contains("/Title/ScenarioName \"Scenario: Desert Crossroads\"", screen);
+            Assert.True(GameGlobal.VictoryDialog.transform.Find("PanelStats/Title/Defeat").gameObject.activeSelf);
+            Assert.Equal(0, ScenarioData.GameSpeed);
+            Assert.DoesNotContain("error:", screen);
+            // The one error: the AI cannot set up its areas, whose map art is not written.
+            Assert.All(Engine.Errors, e => Assert.Contains("AIStratManager.Initialize", e.StackTrace));
+        }
+
+        [Fact]
+        public void TheGameMenuRestartsTheScenarioAndExitsToTheMainMenu()
+        {
+            string screen = Start(
+                "click PanelStartDay.ButtonStart_Click",
+                "wait 2",
+                "key Escape",
+                "click DialogGameMenu.ButtonRestart_Click",
+                "click DialogMessage.BtnOK_Click",
+                "wait 1.5",
+                "show " + InGame + "/_panelStartDay/TextDay",
+                "show " + InGame + "/_panelView/TextGameTime",
+                "click PanelView.BtnMenu_Click",
+                "click DialogGameMenu.ButtonExit_Click",
+                "show MainManager/_globalDialogs/_messageDialog/ImageBack/TextMessage",
+                "click DialogMessage.BtnOK_Click",
+                "show MainManager/_preGame/_mainScreen/TextVersion");
+
+            // The restart loaded the scenario afresh: the first morning again, each stack once.
+            Assert.Contains(InGame + "/_panelStartDay/TextDay \"DAY 1/2\"", screen);
+            Assert.Contains(InGame + "/_panelView/TextGameTime \"06:55", screen);
+            Assert.Contains("TextMessage \"Do you want to leave the current game? All unsaved progress will be lost.\"", screen);
+            // The exit left for the main menu and cleared the battle.
+            Assert.Contains("_mainScreen/TextVersion \"v.", screen);
+            Assert.False(GameGlobal.GameManager.gameObject.activeSelf);
+            Assert.Empty(ScenarioData.Stacks);
+            Assert.DoesNotContain("error:", screen);
+        }
+    }
+}
