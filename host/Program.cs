@@ -88,6 +88,8 @@ namespace Host
             main._messageDialog.transform.SetAsLastSibling();
             BuildMap(main._gameManager);
             BuildPrefabs(main._gameManager);
+            // The campaign map finds its battle markers by the prefab's name.
+            main._campaignScreen._campaignBattleTemplate.name = "CampaignBattle";
         }
 
         /// <summary>

@@ -164,7 +164,7 @@ namespace Tests
             Assert.True(MapObject("ArrowAxisAdvance").gameObject.activeSelf);
             Assert.True(MapObject("ArrowRidge").gameObject.activeSelf);
             Assert.Null(MapObject("ArrowAlliedAdvance"));
-            Transform marker = MapObject("_campaignBattleTemplate(Clone)");
+            Transform marker = MapObject("CampaignBattle(Clone)");
             Assert.Equal(new Vector2(120, -80), marker.GetComponent<RectTransform>().anchoredPosition);
             marker.GetComponent<CampaignBattle>().ShowTooltip();
             Assert.Equal(First, marker.Find("Battle1/TextScenario").GetComponent<TMPro.TextMeshProUGUI>().text);
@@ -229,7 +229,14 @@ namespace Tests
             Assert.Equal(ShippedScenario(Second), File.ReadAllText(BattleFile(folder, Second)));
 
             EndBattle(false, "1941-11-20 06:00", "1941-11-21 20:00");
-            string screen = Continue();
+            // Shown twice: the second showing reuses the first one's battle markers.
+            string screen = HostRun.Start(true,
+                "click ScreenMain.BtnHistoricalCampaign_Click",
+                "click DialogCampaign.ButtonContinueCampaign_Click",
+                "click ScreenCampaign.ButtonBack_Click",
+                "click ScreenMain.BtnHistoricalCampaign_Click",
+                "click DialogCampaign.ButtonContinueCampaign_Click",
+                "show " + Screen);
 
             saved = ReadCampaign(CampaignFile(folder));
             Assert.Equal("Draw", saved.CurrentScenario);
@@ -242,7 +249,7 @@ namespace Tests
             Assert.False(GameGlobal.CampaignScreen.transform.Find("ButtonPlay").gameObject.activeSelf);
             Assert.Contains(Screen + "/Stats/TextBattlesFought \"2\"", screen);
             Assert.True(MapObject("ArrowAlliedRetake").gameObject.activeSelf);
-            Assert.Equal(2, GameGlobal.CampaignScreen.transform.Find("MapObjects").Cast<Transform>().Count(x => x.name == "_campaignBattleTemplate(Clone)"));
+            Assert.Equal(2, GameGlobal.CampaignScreen.transform.Find("MapObjects").Cast<Transform>().Count(x => x.name == "CampaignBattle(Clone)"));
 
             // A finished campaign is not offered for loading.
             CampaignData.SaveName = "Finished";
