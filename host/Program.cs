@@ -87,6 +87,7 @@ namespace Host
             }
             main._messageDialog.transform.SetAsLastSibling();
             BuildMap(main._gameManager);
+            BuildBattleMaps(main._battleMapsDialog);
             BuildPrefabs(main._gameManager);
         }
 
@@ -115,6 +116,22 @@ namespace Host
                     body.GetComponent<SpriteRenderer>().sprite = sprite;
                 }
             }
+        }
+
+        /// <summary>
+        /// The battle maps' background art has a size in the scene, which the replay scales to the
+        /// screen: here 24 by 21 pixels a hex of each map's grid (an assumed size; the art is not
+        /// written).
+        /// </summary>
+        private static void BuildBattleMaps(DialogBattleMaps dialog)
+        {
+            Transform maps = dialog.transform.Find("Maps");
+            maps.Find("BattleMap1").GetComponent<RectTransform>().sizeDelta = new Vector2(140 * 24, 160 * 21);
+            foreach (string name in new[] { "BattleMap2", "BattleMap2_Late", "BattleMap2_LateRR" })
+            {
+                maps.Find(name).GetComponent<RectTransform>().sizeDelta = new Vector2(166 * 24, 76 * 21);
+            }
+            maps.Find("BattleMap3").GetComponent<RectTransform>().sizeDelta = new Vector2(200 * 24, 100 * 21);
         }
 
         // The map's size in hexes: every hex the code and the scenarios name lies inside it.

@@ -662,6 +662,7 @@ public partial class GameManager : MonoBehaviour
             _startWeGoOrdered--;
         }
         ActivateArrivedUnits();
+        RecordBattleMaps();
 
         if (ScenarioData.IsMultiplayer())
         {
@@ -1236,11 +1237,6 @@ public partial class GameManager : MonoBehaviour
             GameGlobal.Multiplayer_OpponentStatus = MultiplayerStatus.None;
             GameGlobal.MultiplayerDataList.Clear();
         }
-    }
-
-    public void ShowStats(InitialPanel initialPanel)
-    {
-        throw new NotImplementedException("issue 8: End of battle");
     }
 
     #endregion
