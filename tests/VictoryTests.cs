@@ -113,6 +113,8 @@ namespace Tests
                 "show " + Maps + "/Subtitle",
                 "key LeftArrow", "wait 0.1",
                 "show " + Maps,
+                "key Space", "wait 3.5",
+                "show " + Maps + "/Subtitle",
                 "click DialogBattleMaps.ButtonScreenshotToDesktop_Click",
                 "wait 0.1",
                 "show " + Message,
@@ -133,6 +135,8 @@ namespace Tests
             Assert.Contains("PanelAL/Casualties/Tank/Text \"0 of 256\"", screen);
             Assert.Contains("PanelAX/Casualties/FooterCasualties \"0% : No losses\"", screen);
             Assert.Contains("PanelLosses/Scroll/Viewport/Content/_lossesItemTemplate(Clone)/Group \"GROUP TOTAL:\"", screen);
+            // The intelligence page: the scenario has no map of its own, so the blank one.
+            Assert.Equal(1024, GameGlobal.VictoryDialog.transform.Find("PanelIntel/IntelMap").GetComponent<UnityEngine.UI.Image>().sprite.rect.width);
             // At the end the order of battle lists both sides.
             Assert.Contains("GroupName \"7th Armoured Brigade\"", screen);
             // The battle counted in the Steam stand-in: fought, not won, and the achievement.
@@ -140,11 +144,25 @@ namespace Tests
             SteamUserStats.GetStat("BattlesWonAX", out int wonAfter);
             Assert.Equal(wonBefore, wonAfter);
             Assert.Contains("ACH_AX_VETERAN", SteamUserStats.StoredAchievements);
-            // The replay: the first day, the second (the last: forward stays), back to the first.
+            // The replay: the first day, the second (the last: forward stays), back to the first,
+            // and played on to the second, where the slideshow stops.
             string[] subtitles = screen.Split('\n').Where(l => l.StartsWith(Maps + "/Subtitle")).ToArray();
-            Assert.Equal(new[] { "18 November 1941", "19 November 1941", "19 November 1941", "18 November 1941" },
+            Assert.Equal(new[] { "18 November 1941", "19 November 1941", "19 November 1941", "18 November 1941", "19 November 1941" },
                 subtitles.Select(l => l.Substring(l.IndexOf('"')).Trim('"')).ToArray());
+            // Four slots a day, at sunrise, a third and two thirds of the daylight, and sunset: the
+            // second day's first slot was the last; the next falls a third into that day.
+            DateTime day2 = new DateTime(1941, 11, 19);
+            Assert.Equal((1, 0), (ScenarioData.BattleMapsLastDay, ScenarioData.BattleMapsLastIndex));
+            Assert.Equal(day2 + Util.GetSunrise(day2) + (Util.GetSunset(day2) - Util.GetSunrise(day2)) / 3,
+                ScenarioData.BattleMapsNextTimestamp);
+            // One icon a group where the day began (KG 15 with two German tank units: German
+            // armour), one arrow a group, hidden as no group moved (the AI cannot plan here).
             Assert.Contains(Maps + "/Icons/3/TextName \"7 Armd\"", screen);
+            Transform maps = GameGlobal.BattleMapsDialog.transform;
+            Assert.True(maps.Find("Icons/1/GerT").gameObject.activeSelf);
+            Assert.False(maps.Find("Icons/1/GerI").gameObject.activeSelf);
+            Assert.Equal(4, maps.Find("Arrows").childCount);
+            Assert.All(maps.Find("Arrows").Cast<Transform>(), a => Assert.False(a.gameObject.activeSelf));
             // Screenshots: one to the desktop, and a folder with one image per day.
             Assert.Contains("TextMessage \"Screenshot saved to Desktop\"", screen);
             Assert.Contains("TextMessage \"Screenshot series saved to Desktop folder\"", screen);
