@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using HexMap;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host
@@ -163,11 +164,20 @@ namespace Host
                     return true;
                 case "key":
                     Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+                    // "key Return click ...": a listener that checks which key ended an input field's edit.
+                    if (words.Length > 3 && words[2] == "click")
+                    {
+                        Click(words[3], words.Length > 4 ? line.Substring(line.IndexOf(words[3]) + words[3].Length).Trim() : null);
+                    }
                     Engine.Frame();
                     return true;
                 case "hex":
                     Engine.MousePosition = Util.Position(HexCoordinates.FromOffsetCoordinates(int.Parse(words[1]), int.Parse(words[2])));
                     Engine.PressMouse(words.Length > 3 && words[3] == "right" ? 1 : 0);
+                    Engine.Frame();
+                    return true;
+                case "point":
+                    Point(FindPath(words[1]));
                     Engine.Frame();
                     return true;
                 case "wait":
@@ -207,6 +217,24 @@ namespace Host
 
             object[] arguments = argument == null ? new object[0] : new[] { Convert(argument, method.GetParameters()[0].ParameterType) };
             method.Invoke(component, arguments);
+        }
+
+        /// <summary>
+        /// A pointer click on the object at the path (a list item), as the event system gives it: to the
+        /// first click handler on the object or above it, with the object as what the pointer hit.
+        /// </summary>
+        private static void Point(GameObject target)
+        {
+            for (Transform transform = target.transform; transform != null; transform = transform.parent)
+            {
+                IPointerClickHandler handler = transform.GetComponents<Component>().OfType<IPointerClickHandler>().FirstOrDefault();
+                if (handler != null)
+                {
+                    handler.OnPointerClick(new PointerEventData(null) { pointerCurrentRaycast = new RaycastResult { gameObject = target } });
+                    return;
+                }
+            }
+            throw new InvalidOperationException("nothing to click at " + target.name);
         }
 
         private static object Convert(string value, Type type)

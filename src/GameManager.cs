@@ -399,6 +399,7 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     private void Update()
     {
+        ReceiveNetworkMessages();
         CheckHotkeys();
 
         if (GameGlobal.State == GameState.Battle && !_battleEnded && ScenarioData.GameSpeed > 0 && IsSimulating())

@@ -631,7 +631,8 @@ public class ScreenMultiplayer : MonoBehaviour
 
             if (networkMessageType == NetworkMessageType.JoinRequest)
             {
-                bool isAllowed = true;
+                // A player who no longer hosts a game has none to join.
+                bool isAllowed = _hostedLobby != CSteamID.Nil;
                 if (_hostedLobby != CSteamID.Nil)
                 {
                     if (_toggleLock.GetComponent<Toggle>().isOn)

@@ -339,8 +339,11 @@ public class ScreenScenario : MonoBehaviour
 
         if (_isMultiplayer)
         {
-            // The host's game is created through ScreenMultiplayer.CreateGame.
-            throw new NotImplementedException("issue 11: Multiplayer over the Steam stand-in");
+            // The host's game is opened in the lobby browser, where it waits for a player to join.
+            GameGlobal.MultiplayerScreen.CreateGame(_scenarioSave.ScenarioName, _filePath, GameGlobal.GameMode, GetIsAxis());
+            GameGlobal.MultiplayerScreen.Show();
+            Hide();
+            return;
         }
 
         PreGameManager.LoadInGame(_filePath, null, GetIsAxis(), GetAILevel(), false, false, CSteamID.Nil, GameGlobal.GameMode);

@@ -63,10 +63,20 @@ namespace Steamworks
         private static FileStream _lock;
         private static int _lockDepth;
 
+        // The user's settings as they were when SteamAPI.Init ran: two instances may share one
+        // process (each in its own load context, so each with its own copy of these), and the
+        // environment then holds only the last one's settings.
+        private static string _personaName;
+        private static ulong _steamId;
+
         public static string PersonaName
         {
             get
             {
+                if (_personaName != null)
+                {
+                    return _personaName;
+                }
                 string name = Environment.GetEnvironmentVariable("STEAM_PERSONA_NAME");
                 return string.IsNullOrEmpty(name) ? "Player" : name;
             }
@@ -76,10 +86,22 @@ namespace Steamworks
         {
             get
             {
+                if (_steamId != 0)
+                {
+                    return _steamId;
+                }
                 ulong id;
                 string text = Environment.GetEnvironmentVariable("STEAM_ID");
                 return ulong.TryParse(text, out id) ? id : DefaultSteamId;
             }
+        }
+
+        public static void KeepSettings()
+        {
+            _personaName = null;
+            _steamId = 0;
+            _personaName = PersonaName;
+            _steamId = SteamId;
         }
 
         public static string Folder

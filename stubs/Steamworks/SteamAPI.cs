@@ -1,6 +1,6 @@
 // Stand-in for the Steamworks wrapper's start-up, user, friends, ownership and stats calls.
 // Init always succeeds; the user's Steam ID and persona name come from STEAM_ID and
-// STEAM_PERSONA_NAME. Ownership stays in force: SteamApps.BIsSubscribedApp answers false unless
+// STEAM_PERSONA_NAME as they are when Init runs. Ownership stays in force: SteamApps.BIsSubscribedApp answers false unless
 // a test sets the internal flag SteamApps.Subscribed. Stats and achievements are kept in memory
 // for the life of the process.
 using System.Collections.Generic;
@@ -9,10 +9,15 @@ namespace Steamworks
 {
     public static class SteamAPI
     {
-        // Publishes the persona name for the other process and drops packets left from an
-        // earlier run in the user's inbox.
+        // Keeps the user's settings, publishes the persona name for the other process and drops
+        // packets left from an earlier run in the user's inbox.
         public static bool Init()
         {
+            // A program run again in the same process (as tests do) starts afresh: handlers of the
+            // earlier run's objects, its queued callbacks and its lobbies are not carried over.
+            SteamMatchmaking.LeaveAll();
+            CallbackQueue.Clear();
+            LobbyStore.KeepSettings();
             LobbyStore.PublishName();
             LobbyStore.ClearInbox();
             return true;

@@ -21,6 +21,9 @@ namespace Steamworks
 
         private static readonly Dictionary<ulong, Seen> _joined = new Dictionary<ulong, Seen>();
         private static List<ulong> _lobbyList = new List<ulong>();
+        // The data of each lobby as last listed: as with Steam's servers, what a lobby list brought
+        // stays readable here after the lobby is gone (a joining player reads the host's lobby so).
+        private static readonly Dictionary<ulong, LobbyFile> _listed = new Dictionary<ulong, LobbyFile>();
 
         public static SteamAPICall_t CreateLobby(ELobbyType eLobbyType, int cMaxMembers)
         {
@@ -37,7 +40,12 @@ namespace Steamworks
         // The result lists every lobby with a live member, oldest first (no filters are used).
         public static SteamAPICall_t RequestLobbyList()
         {
-            _lobbyList = LobbyStore.ListLive().Select(l => l.Id).ToList();
+            List<LobbyFile> lobbies = LobbyStore.ListLive();
+            _lobbyList = lobbies.Select(l => l.Id).ToList();
+            foreach (LobbyFile lobby in lobbies)
+            {
+                _listed[lobby.Id] = lobby;
+            }
 
             SteamAPICall_t call = CallbackQueue.NewCall();
             CallbackQueue.Enqueue(call.m_SteamAPICall, new LobbyMatchList_t { m_nLobbiesMatching = (uint)_lobbyList.Count });
@@ -79,6 +87,11 @@ namespace Steamworks
 
             SteamAPICall_t call = CallbackQueue.NewCall();
             CallbackQueue.Enqueue(call.m_SteamAPICall, new LobbyEnter_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID });
+            if (lobby != null)
+            {
+                // The lobby's data arrives after the entry, as it does from Steam's servers.
+                CallbackQueue.Enqueue(0, new LobbyDataUpdate_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID });
+            }
             return call;
         }
 
@@ -118,21 +131,21 @@ namespace Steamworks
         // "" when the key (or the lobby) is missing.
         public static string GetLobbyData(CSteamID steamIDLobby, string pchKey)
         {
-            LobbyFile lobby = LobbyStore.Read(steamIDLobby.m_SteamID);
+            LobbyFile lobby = ReadData(steamIDLobby.m_SteamID);
             LobbyEntry entry = lobby == null ? null : lobby.Data.Find(e => e.Key == pchKey);
             return entry == null ? "" : entry.Value;
         }
 
         public static int GetLobbyDataCount(CSteamID steamIDLobby)
         {
-            LobbyFile lobby = LobbyStore.Read(steamIDLobby.m_SteamID);
+            LobbyFile lobby = ReadData(steamIDLobby.m_SteamID);
             return lobby == null ? 0 : lobby.Data.Count;
         }
 
         // Key and value are cut to their buffer sizes less the terminating zero, as a C buffer would.
         public static bool GetLobbyDataByIndex(CSteamID steamIDLobby, int iLobbyData, out string pchKey, int cchKeyBufferSize, out string pchValue, int cchValueBufferSize)
         {
-            LobbyFile lobby = LobbyStore.Read(steamIDLobby.m_SteamID);
+            LobbyFile lobby = ReadData(steamIDLobby.m_SteamID);
             if (lobby == null || iLobbyData < 0 || iLobbyData >= lobby.Data.Count)
             {
                 pchKey = "";
@@ -256,6 +269,17 @@ namespace Steamworks
                 LeaveLobby(new CSteamID(lobbyId));
             }
             _lobbyList.Clear();
+            _listed.Clear();
+        }
+
+        private static LobbyFile ReadData(ulong lobbyId)
+        {
+            LobbyFile lobby = LobbyStore.Read(lobbyId);
+            if (lobby == null)
+            {
+                _listed.TryGetValue(lobbyId, out lobby);
+            }
+            return lobby;
         }
 
         // On entering, what is already there counts as seen: no history is replayed.

@@ -178,12 +178,15 @@ namespace UnityEngine
             get { return "1.0"; }
         }
 
-        // GAME_DATA_DIR, else ~/.local/share/hexwargame; made when missing, as the engine does.
+        // GAME_DATA_DIR as it was at Engine.Reset (two instances may share one process, each in its
+        // own load context), else ~/.local/share/hexwargame; made when missing, as the engine does.
+        private static string _dataDir;
+
         public static string persistentDataPath
         {
             get
             {
-                string dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+                string dir = _dataDir ?? Environment.GetEnvironmentVariable("GAME_DATA_DIR");
                 if (string.IsNullOrEmpty(dir))
                 {
                     dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "hexwargame");
@@ -253,6 +256,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             logMessageReceived = null;
+            _dataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
         }
     }
 
