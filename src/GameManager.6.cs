@@ -25,12 +25,12 @@ public partial class GameManager : MonoBehaviour
             byte[] buffer = new byte[size];
             uint read;
             CSteamID sender;
-            if (!SteamNetworking.ReadP2PPacket(buffer, size, out read, out sender) || read == 0)
+            if (!SteamNetworking.ReadP2PPacket(buffer, size, out read, out sender))
             {
-                continue;
+                break;
             }
             // Other lobby members may still send (a new game's notice), but only the opponent plays.
-            if (sender != GameGlobal.Multiplayer_OpponentID)
+            if (read == 0 || sender != GameGlobal.Multiplayer_OpponentID)
             {
                 continue;
             }

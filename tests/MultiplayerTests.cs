@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Steamworks;
 using Xunit;
 
 namespace Tests
@@ -55,15 +56,16 @@ namespace Tests
         }
 
         // Anna hosts the shipped scenario as Axis, Bert joins; both load it and start the first day.
-        private static void StartBattle(out Instance anna, out Instance bert, out string annaScreen, out string bertScreen)
+        private static void StartBattle(out Instance anna, out Instance bert)
         {
             Meet(out anna, out bert);
             anna.Run(CreateGame);
-            bertScreen = Join(bert);
-            annaScreen = anna.Run("wait 1.5", "show " + InGame + "/_panelStartDay/TextDay");
-            bertScreen += bert.Run("wait 2.5", "show " + InGame + "/_panelStartDay/TextDay", "click PanelStartDay.ButtonStart_Click");
-            annaScreen += anna.Run("show " + InGame + "/_panelStartDay/TextDay", "click PanelStartDay.ButtonStart_Click", "wait 0.5");
-            bertScreen += bert.Run("wait 0.5");
+            Join(bert);
+            anna.Run("wait 1.5");
+            bert.Run("wait 2.5", "click PanelStartDay.ButtonStart_Click");
+            anna.Run("click PanelStartDay.ButtonStart_Click", "wait 0.5");
+            bert.Run("wait 0.5");
+            Assert.Equal(GameState.Battle, GameGlobal.State);
         }
 
         [Fact]
@@ -94,6 +96,7 @@ namespace Tests
                 Assert.Contains("ItemText \"Desert Crossroads [Type: Scenario, Side: Axis , Host: Anna]\"", bertScreen);
                 Assert.Contains(Lobby + "/Info/Text3 \"<size=28>HOSTED BY ME\"", annaScreen);
                 Assert.DoesNotContain("error:", annaScreen + bertScreen);
+                Assert.Empty(anna.Errors().Concat(bert.Errors()));
             }
         }
 
@@ -129,6 +132,8 @@ namespace Tests
                 Assert.NotEqual("06:55", annaTime);
                 Assert.Contains("TextGameTime \"" + annaTime, bertScreen);
                 Assert.DoesNotContain("error:", annaScreen + bertScreen);
+                // The one error on each side: the AI cannot set up its areas, whose map art is not written.
+                Assert.All(anna.Errors().Concat(bert.Errors()), e => Assert.Contains("AIStratManager.Initialize", e));
             }
         }
 
@@ -141,19 +146,20 @@ namespace Tests
         [Fact]
         public void TheClientsOrderReachesTheHostAndTheHostsStateReachesTheClient()
         {
-            StartBattle(out Instance anna, out Instance bert, out string annaScreen, out string bertScreen);
+            StartBattle(out Instance anna, out Instance bert);
             using (anna)
             using (bert)
             {
-                // Bert splits one of his stacks, as the split buttons do: the order goes to Anna's game.
+                // Bert splits one of his stacks as the split buttons split the selection (selecting on the map
+                // is issue 6's): the order goes to Anna's game.
                 Stack stack = ScenarioData.Stacks.First(s => !s.IsAxis && s.Units.Count > 1);
                 string hex = "Stack at " + stack.HexCoord.Col + "," + stack.HexCoord.Row;
                 int stacks = ScenarioData.Stacks.Count;
                 PanelCommand.SplitStack(new StackList { stack });
                 bert.Run("wait 0.1");
                 Assert.Equal(stacks, ScenarioData.Stacks.Count);
-                annaScreen = anna.Run("wait 1", "show " + InGame + "/_dynamicFolder");
-                bertScreen = bert.Run("wait 1", "show " + InGame + "/_dynamicFolder");
+                string annaScreen = anna.Run("wait 1", "show " + InGame + "/_dynamicFolder");
+                string bertScreen = bert.Run("wait 1", "show " + InGame + "/_dynamicFolder");
 
                 // Anna's game split it, and the split came back to Bert: both see the same stacks.
                 Assert.Equal(2, Stacks(annaScreen).Count(x => x == hex));
@@ -161,22 +167,24 @@ namespace Tests
                 Assert.Equal(stacks + 1, ScenarioData.Stacks.Count);
                 Assert.Single(stack.Units);
                 Assert.DoesNotContain("error:", annaScreen + bertScreen);
+                // The one error on each side: the AI cannot set up its areas, whose map art is not written.
+                Assert.All(anna.Errors().Concat(bert.Errors()), e => Assert.Contains("AIStratManager.Initialize", e));
             }
         }
 
         [Fact]
         public void AChatLineInTheBattleReachesTheOpponent()
         {
-            StartBattle(out Instance anna, out Instance bert, out string annaScreen, out string bertScreen);
+            StartBattle(out Instance anna, out Instance bert);
             using (anna)
             using (bert)
             {
-                annaScreen = anna.Run(
+                string annaScreen = anna.Run(
                     "key Tab",
                     "set " + InGame + "/_panelChat/Chat/Input good luck",
                     "key Return click PanelChat.ChatInput_OnEndEdit good luck",
                     "show " + InGame + "/_panelChat");
-                bertScreen = bert.Run("wait 0.1", "show " + InGame + "/_panelChat");
+                string bertScreen = bert.Run("wait 0.1", "show " + InGame + "/_panelChat");
 
                 // Anna's line is in her open chat; Bert's closed chat shows it in the message strip.
                 Assert.Matches("_panelChat/Chat/.*/ItemText \"\\[Anna\\] good luck\"", annaScreen);
@@ -184,6 +192,8 @@ namespace Tests
                 Assert.Contains(InGame + "/_panelChat/Message/Text \"[Anna] good luck\"", bertScreen);
                 Assert.False(GameGlobal.GameManager._panelChat.IsOpen);
                 Assert.DoesNotContain("error:", annaScreen + bertScreen);
+                // The one error on each side: the AI cannot set up its areas, whose map art is not written.
+                Assert.All(anna.Errors().Concat(bert.Errors()), e => Assert.Contains("AIStratManager.Initialize", e));
             }
         }
 
@@ -214,7 +224,116 @@ namespace Tests
                 Assert.False(GameGlobal.GameManager.gameObject.activeSelf);
                 Assert.Contains(Lobby + "/TextStatus \"STATUS: OK\"", annaScreen);
                 Assert.DoesNotContain("error:", annaScreen + bertScreen);
+                Assert.Empty(anna.Errors().Concat(bert.Errors()));
             }
+        }
+
+        // The next packet waiting for this user: its message type, its body's start, its bytes.
+        private static byte[] ReadPacket(out NetworkMessageType type, out int index)
+        {
+            Assert.True(SteamNetworking.IsP2PPacketAvailable(out uint size));
+            byte[] buffer = new byte[size];
+            Assert.True(SteamNetworking.ReadP2PPacket(buffer, size, out uint read, out CSteamID sender));
+            Assert.Equal(SteamUser.GetSteamID(), sender);
+            index = 0;
+            type = NetworkMessage.Read_NetworkMessageType(ref index, buffer);
+            return buffer;
+        }
+
+        [Fact]
+        public void TheMessageRecordsReadBackAsWritten()
+        {
+            Environment.SetEnvironmentVariable("STEAM_LOBBY_DIR", Path.Combine(Path.GetTempPath(), "hexwargame-tests", Guid.NewGuid().ToString("N")));
+            CSteamID me = SteamUser.GetSteamID();
+            GameGlobal.TimeMode = TimeModeType.WeGo;
+
+            // A status is its type byte alone.
+            NetworkMessage.Send(me, NetworkMessageType.Status_StartDayClicked);
+            byte[] status = ReadPacket(out NetworkMessageType statusType, out int statusIndex);
+            Assert.Equal(NetworkMessageType.Status_StartDayClicked, statusType);
+            Assert.Single(status);
+
+            // The scenario travels as JSON inside the setup record.
+            string scenario = "{\"ScenarioName\":\"Desert \\\"Crossroads\\\"\",\"Units\":[1,2]}";
+            NetworkMessage.Send_SetupData(me, scenario);
+            byte[] setup = ReadPacket(out NetworkMessageType setupType, out int setupIndex);
+            Message_SetupData setupData = NetworkMessage.GetMessageObject<Message_SetupData>(setup, setupIndex);
+            Assert.Equal(NetworkMessageType.Status_SetupData, setupType);
+            Assert.Equal(scenario, setupData.JsonScenario);
+            Assert.Equal(TimeModeType.WeGo, setupData.TimeMode);
+
+            // An order: the stack, the target hex, the path and each switch.
+            Message_OrderMove order = new Message_OrderMove
+            {
+                StackId = 7,
+                Hex = HexMap.HexCoordinates.FromOffsetCoordinates(12, 5),
+                MovePath = new System.Collections.Generic.List<UnityEngine.Vector3> { new UnityEngine.Vector3(1.5f, -2f, 0f), new UnityEngine.Vector3(3f, 4.25f, 0f) },
+                RoadMove = true,
+                MoveToPlanned = true
+            };
+            NetworkMessage.SendDataObject(me, NetworkMessageType.Command_OrderMove, order);
+            byte[] move = ReadPacket(out NetworkMessageType moveType, out int moveIndex);
+            Message_OrderMove moveData = NetworkMessage.GetMessageObject<Message_OrderMove>(move, moveIndex);
+            Assert.Equal(NetworkMessageType.Command_OrderMove, moveType);
+            Assert.Equal(7, moveData.StackId);
+            Assert.Equal(12, moveData.Hex.Col);
+            Assert.Equal(5, moveData.Hex.Row);
+            Assert.Equal(order.MovePath, moveData.MovePath);
+            Assert.Equal(new[] { false, false, true, false, false, true },
+                new[] { moveData.DropFromFormation, moveData.CheckExistingOrder, moveData.RoadMove, moveData.MoveNonJoined, moveData.OverrideBypass, moveData.MoveToPlanned });
+            Assert.False(SteamNetworking.IsP2PPacketAvailable(out uint _));
+        }
+
+        [Fact]
+        public void TheDataCycleRecordsReadBackAsWritten()
+        {
+            Environment.SetEnvironmentVariable("STEAM_LOBBY_DIR", Path.Combine(Path.GetTempPath(), "hexwargame-tests", Guid.NewGuid().ToString("N")));
+            GameGlobal.Multiplayer_OpponentID = SteamUser.GetSteamID();
+            GameGlobal.MultiplayerDataList.Clear();
+
+            // Nothing queued: nothing is sent.
+            NetworkData.SendDataCycle();
+            Assert.False(SteamNetworking.IsP2PPacketAvailable(out uint _));
+
+            DateTime time = new DateTime(1941, 11, 18, 10, 31, 17);
+            ScenarioData.GameTime = time;
+            GameGlobal.GameTimeElapsed = 12345.5f;
+            ScenarioData.ScoreAX = 12;
+            ScenarioData.ScoreAL = 7;
+            ScenarioData.StrengthLossBrit_Tank = 3;
+            GameGlobal.MultiplayerDataList.Add(new DataItem(NetworkMessageType.Data_ScenarioDataFrequent, 0, null, 0));
+            // A box that is gone still has its delete record sent, by its id.
+            GameGlobal.MultiplayerDataList.Add(new DataItem(NetworkMessageType.Data_BoxDelete, 41, null, 0));
+            NetworkData.SendDataCycle();
+            Assert.Empty(GameGlobal.MultiplayerDataList);
+
+            byte[] cycle = ReadPacket(out NetworkMessageType type, out int index);
+            Assert.Equal(NetworkMessageType.LongDataStream, type);
+            // Each record: its type byte, its length, its JSON.
+            Assert.Equal(NetworkMessageType.Data_ScenarioDataFrequent, (NetworkMessageType)cycle[index]);
+            int first = index + 1;
+            int length = NetworkData.GetMessageLength(ref first, cycle);
+            int second = first + length;
+            Assert.Equal(NetworkMessageType.Data_BoxDelete, (NetworkMessageType)cycle[second]);
+            second++;
+            int secondLength = NetworkData.GetMessageLength(ref second, cycle);
+            Assert.Equal(41, UnityEngine.JsonUtility.FromJson<Data_Id>(System.Text.Encoding.ASCII.GetString(cycle, second, secondLength)).Id);
+            Assert.Equal(cycle.Length, second + secondLength);
+
+            // Read back, the records put the values in place again.
+            ScenarioData.GameTime = time.AddHours(3);
+            GameGlobal.GameTimeElapsed = 0;
+            ScenarioData.ScoreAX = 0;
+            ScenarioData.ScoreAL = 0;
+            ScenarioData.StrengthLossBrit_Tank = 0;
+            NetworkData.ReadDataCycle(index, cycle);
+            // The clock goes as whole seconds through a float (DateTimeToSeconds), which in the 1940s
+            // holds only every eighth second: it comes back rounded up to that step.
+            Assert.InRange(ScenarioData.GameTime, time, time.AddSeconds(7));
+            Assert.Equal(12345.5f, GameGlobal.GameTimeElapsed);
+            Assert.Equal(12, ScenarioData.ScoreAX);
+            Assert.Equal(7, ScenarioData.ScoreAL);
+            Assert.Equal(3, ScenarioData.StrengthLossBrit_Tank);
         }
     }
 }

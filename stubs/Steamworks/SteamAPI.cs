@@ -1,8 +1,8 @@
 // Stand-in for the Steamworks wrapper's start-up, user, friends, ownership and stats calls.
 // Init always succeeds; the user's Steam ID and persona name come from STEAM_ID and
-// STEAM_PERSONA_NAME as they are when Init runs. Ownership stays in force: SteamApps.BIsSubscribedApp answers false unless
-// a test sets the internal flag SteamApps.Subscribed. Stats and achievements are kept in memory
-// for the life of the process.
+// STEAM_PERSONA_NAME as they are when Init runs. Ownership stays in force:
+// SteamApps.BIsSubscribedApp answers false unless a test sets the internal flag
+// SteamApps.Subscribed. Stats and achievements are kept in memory for the life of the process.
 using System.Collections.Generic;
 
 namespace Steamworks
