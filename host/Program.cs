@@ -67,8 +67,8 @@ namespace Host
 
         /// <summary>
         /// The scene: SteamManager, then MainManager with what its fields name, the screens under the pre-game
-        /// object, the dialogs under the global dialogs (the message dialog last, above the others), and the
-        /// game manager under the in-game object.
+        /// object, the dialogs under the global dialogs (the message dialog last, above the others), the
+        /// game manager under the in-game object, and the editor dialogs under their container.
         /// </summary>
         private static void BuildScene()
         {
@@ -86,6 +86,11 @@ namespace Host
                 }
             }
             main._messageDialog.transform.SetAsLastSibling();
+            // The scenario editor's dialogs, which the game manager names, sit in their own container.
+            foreach (FieldInfo field in typeof(GameManager).GetFields().Where(f => typeof(EditorBase).IsAssignableFrom(f.FieldType)))
+            {
+                ((Component)field.GetValue(main._gameManager)).transform.SetParent(main._scenarioEditorDialogs, false);
+            }
             BuildMap(main._gameManager);
             BuildPrefabs(main._gameManager);
         }

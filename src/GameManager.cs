@@ -327,6 +327,7 @@ public partial class GameManager : MonoBehaviour
     private void Awake()
     {
         SetGlobalVariables();
+        SetEditorDialogs();
         FindCommandButtons();
     }
 
@@ -1130,6 +1131,11 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     public void FillBattleMaps()
     {
+        // A scenario saved from the editor has no battle yet, so no history to record.
+        if (GameGlobal.State == GameState.ScenarioEditor)
+        {
+            return;
+        }
         throw new NotImplementedException("issue 7: Saved games and tutorials");
     }
 
@@ -1241,20 +1247,6 @@ public partial class GameManager : MonoBehaviour
     public void ShowStats(InitialPanel initialPanel)
     {
         throw new NotImplementedException("issue 8: End of battle");
-    }
-
-    #endregion
-
-    #region Scenario editor
-
-    public void ShowScenarioPanel(EditorBase dialog, object data, bool createDuplicate, int col = 0, int row = 0)
-    {
-        throw new NotImplementedException("issue 10: Scenario editor");
-    }
-
-    public void UpdateAIHUD(bool show)
-    {
-        throw new NotImplementedException("issue 10: Scenario editor");
     }
 
     #endregion
