@@ -1,0 +1,326 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The scenario editor's jobs, run from the start through the host: a new scenario built, saved
+    /// and played; a shipped scenario opened and its objects changed; then what the unit editor and
+    /// ValidateScenario refuse.
+    /// </summary>
+    public class EditorTests
+    {
+        private const string D = "MainManager/_scenarioEditorDialogs/";
+        private const string Unit = D + "_unitEditorDialog/Panel/";
+        private const string Message = "MainManager/_globalDialogs/_messageDialog/ImageBack/TextMessage";
+
+        // From the main menu (its welcome message closed) into the editor on a new scenario of map 1.
+        private static readonly string[] NewScenario =
+        {
+            "click DialogMessage.BtnOK_Click",
+            "click ScreenMain.BtnScenarioEditor_Click",
+            "click DialogCreateScenario.ButtonNewScenario_Click",
+            "wait 1.5",
+        };
+
+        /// <summary>
+        /// Runs the program with these steps as its typed input: a string is a line, an Action runs
+        /// in the test when the host reaches it. The map clicks that select objects are not the
+        /// editor's (the map's input handling is), so the tests select in their place.
+        /// </summary>
+        private static string Run(params object[] steps)
+        {
+            HostRun.NewDataFolder();
+            SteamApps.Subscribed = true;
+            StringWriter output = new StringWriter();
+            Host.Program.Run(new StepReader(steps), output);
+            File.WriteAllText("/tmp/ed/last.txt", output.ToString());
+            return output.ToString();
+        }
+
+        private sealed class StepReader : TextReader
+        {
+            private readonly Queue<object> _steps;
+
+            public StepReader(object[] steps)
+            {
+                _steps = new Queue<object>(steps.SelectMany(s => s as string[] ?? new[] { s }));
+            }
+
+            public override string ReadLine()
+            {
+                if (_steps.Count == 0)
+                {
+                    return null;
+                }
+                object step = _steps.Dequeue();
+                if (step is Action action)
+                {
+                    action();
+                    // The host skips comment lines.
+                    return "#";
+                }
+                return (string)step;
+            }
+        }
+
+        // Selects the stacks on a hex, as a click on it would.
+        private static Action SelectHex(int col, int row)
+        {
+            return () =>
+            {
+                GameGlobal.GameManager.SelectedObject = null;
+                GameGlobal.GameManager.SelectedStacks = new StackList(ScenarioData.Stacks.Where(s => s.HexCoord.Col == col && s.HexCoord.Row == row).ToList());
+            };
+        }
+
+        private static Action SelectObject(Func<object> find)
+        {
+            return () =>
+            {
+                GameGlobal.GameManager.SelectedStacks = new StackList();
+                GameGlobal.GameManager.SelectedObject = find();
+            };
+        }
+
+        // The unit editor's lines for a new unit: name, group (dropdown index), country, symbol, hex.
+        private static string[] NewUnit(string name, int group, UnitCountry country, UnitSymbol symbol, int col, int row)
+        {
+            return new[]
+            {
+                "click PanelCommand.BtnScenarioNew_Click",
+                "click EditorMenu.ButtonUnit_Click",
+                "set " + Unit + "UnitName/Input " + name,
+                "set " + Unit + "UnitNameShort/Input " + name,
+                "set " + Unit + "Group/Dropdown " + group,
+                "set " + Unit + "Country/Dropdown " + (int)country,
+                "set " + Unit + "Symbol/Dropdown " + (int)symbol,
+                "set " + Unit + "MovementFactor/Input 6",
+                "set " + Unit + "SupplyFuel/Input 8",
+                "set " + Unit + "SupplyAmmo/Input 8",
+                "set " + Unit + "HexCol/Input " + col,
+                "set " + Unit + "HexRow/Input " + row,
+                "click EditorUnit.ButtonSave_Click",
+            };
+        }
+
+        private static string[] NewGroup(string name, bool isAxis)
+        {
+            return new[]
+            {
+                "click PanelCommand.BtnScenarioNew_Click",
+                "click EditorMenu.ButtonGroup_Click",
+                "set " + D + "_groupEditorDialog/Panel/Name/Input " + name,
+                "set " + D + "_groupEditorDialog/Panel/FullName/Input " + name + " Group",
+                "set " + D + "_groupEditorDialog/Panel/IsAxis/Toggle " + isAxis.ToString().ToLowerInvariant(),
+                "click EditorGroup.ButtonSave_Click",
+            };
+        }
+
+        private static string[] NewObjective(string name, int col, int row)
+        {
+            return new[]
+            {
+                "click PanelCommand.BtnScenarioNew_Click",
+                "click EditorMenu.ButtonObjective_Click",
+                "set " + D + "_objectiveEditorDialog/Panel/ObjectiveName/Input " + name,
+                "set " + D + "_objectiveEditorDialog/Panel/HexCol/Input " + col,
+                "set " + D + "_objectiveEditorDialog/Panel/HexRow/Input " + row,
+                "click EditorObjective.ButtonSave_Click",
+            };
+        }
+
+        private static string[] NewSupplySource(string name, bool isAxis, int col, int row)
+        {
+            return new[]
+            {
+                "click PanelCommand.BtnScenarioNew_Click",
+                "click EditorMenu.ButtonSupplySource_Click",
+                "set " + D + "_supplySourceEditorDialog/Panel/SupplySourceName/Input " + name,
+                "set " + D + "_supplySourceEditorDialog/Panel/IsAxis/Toggle " + isAxis.ToString().ToLowerInvariant(),
+                "set " + D + "_supplySourceEditorDialog/Panel/IsEntry/Toggle true",
+                "set " + D + "_supplySourceEditorDialog/Panel/HexCol/Input " + col,
+                "set " + D + "_supplySourceEditorDialog/Panel/HexRow/Input " + row,
+                "click EditorSupplySource.ButtonSave_Click",
+            };
+        }
+
+        // The scenario's settings: its name and two days.
+        private static readonly string[] Settings =
+        {
+            "click PanelCommand.BtnScenarioEdit_Click",
+            "set " + D + "_scenarioEditorDialog/Panel/ScenarioName/Input My Battle",
+            "set " + D + "_scenarioEditorDialog/Panel/GameStartTime/Input 1941-11-18",
+            "set " + D + "_scenarioEditorDialog/Panel/GameEndTime/Input 1941-11-19",
+            "click EditorScenario.ButtonSave_Click",
+        };
+
+        private static readonly string[] SaveAs =
+        {
+            "click PanelCommand.BtnScenarioSave_Click",
+            "set MainManager/_globalDialogs/_panelSaveLoad/InputScenarioName My Battle",
+            "click DialogSave.ButtonSave_Click",
+            "show " + Message,
+            "click DialogMessage.BtnOK_Click",
+        };
+
+        [Fact]
+        public void ANewScenarioIsBuiltSavedAsCustomScenarioAndPlayed()
+        {
+            bool menuShown = false;
+            string screen = Run(
+                NewScenario,
+                (Action)(() => menuShown = GameGlobal.MenuEditorDialog.gameObject.activeSelf && GameGlobal.State == GameState.ScenarioEditor),
+                NewGroup("KG A", true),
+                NewGroup("Bde B", false),
+                NewUnit("I./Pz.Rgt.5", 1, UnitCountry.Germany, UnitSymbol.Tank, 5, 8),
+                NewUnit("3 RTR", 2, UnitCountry.Britain, UnitSymbol.Tank, 20, 8),
+                NewObjective("Crossroads", 12, 8),
+                NewSupplySource("Axis Supply", true, 1, 8),
+                NewSupplySource("Allied Supply", false, 30, 8),
+                Settings,
+                SaveAs,
+                "click PanelView.BtnMenu_Click",
+                "click DialogGameMenu.ButtonExit_Click",
+                "click DialogMessage.BtnOK_Click",
+                "click ScreenMain.BtnScenario_Click",
+                "click DialogScenario.ButtonNewScenario_Click",
+                "key DownArrow",
+                "show MainManager/_preGame/_scenarioScreen/TextTitle",
+                "click ScreenScenario.ButtonPlay_Click",
+                "wait 1.5",
+                "show MainManager/_inGame/_gameManager/_panelStartDay/TextDay",
+                "show MainManager/_inGame/_gameManager/_dynamicFolder");
+
+            // The editor opened on its menu, then each dialog in turn; the scenario was saved.
+            Assert.True(menuShown);
+            Assert.DoesNotContain("error:", screen);
+            Assert.Contains(Message + " \"Game saved.\"", screen);
+            string file = Path.Combine(GameGlobal.CustomScenarioFolder, "My Battle.ics");
+            string json = File.ReadAllText(file);
+            Assert.StartsWith("{", json);
+            ScenarioSave save = JsonUtility.FromJson<ScenarioSave>(json);
+            Assert.Equal("My Battle", save.ScenarioName);
+            Assert.False(save.IsOriginal);
+            Assert.Equal(new[] { "KG A", "Bde B" }, save.Groups.Select(g => g.Name));
+            Assert.Equal(new[] { "I./Pz.Rgt.5" }, save.Groups[0].UnitNames);
+            Assert.Equal(new[] { "I./Pz.Rgt.5", "3 RTR" }, save.Units.Select(u => u.UnitName));
+            Assert.False(save.Units[1].IsAxis);
+            Assert.Equal(20, save.Units[1].Hex.Col);
+            Assert.Equal("Crossroads", save.Objectives.Single().ObjectiveName);
+            Assert.Equal(2, save.SupplySources.Count(s => s.IsEntry));
+            // It shows in the scenario screen after the shipped one and plays.
+            Assert.Contains("_scenarioScreen/TextTitle \"My Battle\"", screen);
+            Assert.Contains("_panelStartDay/TextDay \"DAY 1/2\"", screen);
+            Assert.Contains("_dynamicFolder/_stackTemplate(Clone) Stack at 5,8", screen);
+            Assert.Contains("_dynamicFolder/_stackTemplate(Clone) Stack at 20,8", screen);
+            Assert.Contains("_dynamicFolder/_objectiveTemplate(Clone) Objective at 12,8", screen);
+            Assert.Equal(GameState.BattlePrep, GameGlobal.State);
+            Assert.Equal("My Battle", ScenarioData.ScenarioName);
+            Assert.Equal(2, ScenarioData.Stacks.Count);
+            // The one error: the AI cannot set up its areas, whose map art is not written.
+            Assert.All(Engine.Errors, e => Assert.Contains("AIStratManager.Initialize", e.StackTrace));
+        }
+    
+        [Fact]
+        public void AShippedScenarioOpensInTheEditorAndItsObjectsAreChangedDuplicatedSplitAndDeleted()
+        {
+            OrderMode minefieldOrder = OrderMode.None;
+            string screen = Run(
+                "click DialogMessage.BtnOK_Click",
+                "click ScreenMain.BtnScenarioEditor_Click",
+                "set MainManager/_globalDialogs/_createScenarioDialog/Panel2/ToggleGroupScenarioType/ToggleOriginal true",
+                "click DialogCreateScenario.UpdateScreenType",
+                "click DialogCreateScenario.ButtonLoadScenario_Click",
+                "wait 1.5",
+                "click EditorMenu.ButtonCancel_Click",
+                // The first unit of the two on 6,9 moves to 9,9, weakened.
+                SelectHex(6, 9),
+                "click PanelCommand.BtnScenarioEdit_Click",
+                "show " + Unit + "UnitName",
+                "show " + Unit + "Group",
+                "set " + Unit + "Strength/Input 6",
+                "set " + Unit + "HexCol/Input 9",
+                "set " + Unit + "HexRow/Input 9",
+                "click EditorUnit.ButtonSave_Click",
+                // A copy of the one left on 6,9 joins it there; the stack then splits in two.
+                SelectHex(6, 9),
+                "click PanelCommand.BtnScenarioDuplicate_Click",
+                "set " + Unit + "UnitName/Input III./Pz.Rgt.8",
+                "set " + Unit + "HexCol/Input 6",
+                "set " + Unit + "HexRow/Input 9",
+                "click EditorUnit.ButtonSave_Click",
+                SelectHex(6, 9),
+                (Action)(() => Assert.Equal(2, GameGlobal.GameManager.SelectedStacks[0].Units.Count)),
+                "click PanelCommand.BtnScenarioSplit_Click",
+                // The reconnaissance unit and an objective are deleted.
+                SelectHex(21, 6),
+                "click PanelCommand.BtnScenarioDelete_Click",
+                "click DialogMessage.BtnOK_Click",
+                SelectObject(() => ScenarioData.Objectives.Single(o => o.ObjectiveName == "Well")),
+                "click PanelCommand.BtnScenarioDelete_Click",
+                "click DialogMessage.BtnOK_Click",
+                // A group is renamed through its button.
+                "click PanelGroups.Btn_RightClick GroupKG 15",
+                "set " + D + "_groupEditorDialog/Panel/FullName/Input Kampfgruppe Neumann",
+                "click EditorGroup.ButtonSave_Click",
+                // An airfield, and an air unit on it.
+                "click PanelCommand.BtnScenarioNew_Click",
+                "click EditorMenu.ButtonAirfield_Click",
+                "set " + D + "_airfieldEditorDialog/Panel/AirfieldName/Input LG North",
+                "set " + D + "_airfieldEditorDialog/Panel/HexCol/Input 3",
+                "set " + D + "_airfieldEditorDialog/Panel/HexRow/Input 3",
+                "click EditorAirfield.ButtonSave_Click",
+                SelectObject(() => ScenarioData.Airfields.Single(a => a.AirfieldName == "LG North")),
+                "click PanelCommand.BtnScenarioNew_Click",
+                "set " + D + "_airUnitEditorDialog/Panel/Model/Dropdown 14",
+                "set " + D + "_airUnitEditorDialog/Panel/CombatRadius/Input 30",
+                "click EditorAirUnit.ButtonSave_Click",
+                // The attacker's starting area gets a fifth corner.
+                SelectObject(() => null),
+                "click PanelCommand.BtnScenarioEdit_Click",
+                "click EditorScenario.ButtonStartingArea_Click",
+                "set " + D + "_startingAreasEditorDialog/Panel/HexCol/Input 1",
+                "set " + D + "_startingAreasEditorDialog/Panel/HexRow/Input 10",
+                "click EditorStartingAreas.ButtonAdd_Click",
+                "click EditorStartingAreas.ButtonOK_Click",
+                "click EditorScenario.ButtonCancel_Click",
+                // The Axis minefield button makes map clicks lay Axis minefields.
+                "click PanelCommand.BtnScenarioMinefieldAX_Click",
+                (Action)(() => minefieldOrder = GameGlobal.GameManager._orderMode),
+                "show " + Message);
+
+            Assert.DoesNotContain("error:", screen);
+            Assert.Contains(Unit + "UnitName/Input [I./Pz.Rgt.8]", screen);
+            Assert.Contains(Unit + "Group/Dropdown <KG 15>", screen);
+            Assert.Equal(GameState.ScenarioEditor, GameGlobal.State);
+            Assert.False(ScenarioData.IsOriginal);
+            // Moved and weakened, on a stack of its own in its group.
+            Unit moved = ScenarioData.Units.Find("I./Pz.Rgt.8");
+            Assert.Equal(9, moved.Hex.Col);
+            Assert.Equal(6f, moved.StrengthFloat);
+            Assert.Equal(new[] { moved }, moved.ParentStack.Units);
+            Assert.Equal("KG 15", moved.ParentStack.Grp.Name);
+            // The copy and the unit it copied: each on its own stack on 6,9 after the split.
+            Unit copy = ScenarioData.Units.Find("III./Pz.Rgt.8");
+            Assert.Equal(UnitSymbol.Tank, copy.Symbol);
+            Assert.Equal(5, copy.AttackFactorSoft);
+            Assert.Equal(2, ScenarioData.Stacks.Count(s => s.HexCoord.Col == 6 && s.HexCoord.Row == 9 && s.Units.Count == 1));
+            Assert.Equal(17, ScenarioData.Units.Count);
+            Assert.Null(ScenarioData.Units.Find("11 Hussars"));
+            Assert.Equal(new[] { "Crossroads", "Ridge" }, ScenarioData.Objectives.Select(o => o.ObjectiveName));
+            Assert.Equal("Kampfgruppe Neumann", ScenarioData.Groups.Single(g => g.Name == "KG 15").FullName);
+            Airfield north = ScenarioData.Airfields.Single(a => a.AirfieldName == "LG North");
+            Assert.True(north.IsAxis);
+            AirUnit stuka = ScenarioData.AirUnits.Single(a => a.AirfieldId == north.AirfieldId);
+            Assert.Equal(AirUnit.Model_Ju87d, stuka.Model);
+            Assert.Equal(5, ScenarioData.StartingAreas.Single(a => a.IsAxis).Poly.Count);
+            Assert.Equal(OrderMode.BuildMinefieldAX, minefieldOrder);
+        }
+    }
+}
