@@ -407,7 +407,7 @@ public partial class GameManager : MonoBehaviour
             DoCycle(Time.deltaTime * ScenarioData.GameSpeed);
         }
 
-        if (GameGlobal.State != GameState.ScenarioEditor && !_battleEnded)
+        if (!_battleEnded)
         {
             UpdatePanels();
         }

@@ -13,7 +13,7 @@ namespace Tests
     /// and played; a shipped scenario opened and its objects changed; then what the unit editor and
     /// ValidateScenario refuse.
     /// </summary>
-    public class EditorTests
+    public class EditorTests : IDisposable
     {
         private const string D = "MainManager/_scenarioEditorDialogs/";
         private const string Unit = D + "_unitEditorDialog/Panel/";
@@ -28,6 +28,13 @@ namespace Tests
             "wait 1.5",
         };
 
+        // Each test ends in the editor: its scenario's lists, kept in statics, are cleared for the
+        // tests that follow, as leaving the editor would.
+        public void Dispose()
+        {
+            ScenarioData.ClearLists();
+        }
+
         /// <summary>
         /// Runs the program with these steps as its typed input: a string is a line, an Action runs
         /// in the test when the host reaches it. The map clicks that select objects are not the
@@ -39,7 +46,6 @@ namespace Tests
             SteamApps.Subscribed = true;
             StringWriter output = new StringWriter();
             Host.Program.Run(new StepReader(steps), output);
-            File.WriteAllText("/tmp/ed/last.txt", output.ToString());
             return output.ToString();
         }
 
@@ -231,6 +237,7 @@ namespace Tests
         public void AShippedScenarioOpensInTheEditorAndItsObjectsAreChangedDuplicatedSplitAndDeleted()
         {
             OrderMode minefieldOrder = OrderMode.None;
+            bool splitOffered = true, splitOfferedSelected = false;
             string screen = Run(
                 "click DialogMessage.BtnOK_Click",
                 "click ScreenMain.BtnScenarioEditor_Click",
@@ -239,9 +246,11 @@ namespace Tests
                 "click DialogCreateScenario.ButtonLoadScenario_Click",
                 "wait 1.5",
                 "click EditorMenu.ButtonCancel_Click",
+                (Action)(() => splitOffered = GameGlobal.GameManager._panelCommand.BtnScenarioSplit.interactable),
                 // The first unit of the two on 6,9 moves to 9,9, weakened.
                 SelectHex(6, 9),
                 "click PanelCommand.BtnScenarioEdit_Click",
+                (Action)(() => splitOfferedSelected = GameGlobal.GameManager._panelCommand.BtnScenarioSplit.interactable),
                 "show " + Unit + "UnitName",
                 "show " + Unit + "Group",
                 "set " + Unit + "Strength/Input 6",
@@ -296,6 +305,9 @@ namespace Tests
                 "show " + Message);
 
             Assert.DoesNotContain("error:", screen);
+            // The command panel follows the selection: Split only with stacks selected.
+            Assert.False(splitOffered);
+            Assert.True(splitOfferedSelected);
             Assert.Contains(Unit + "UnitName/Input [I./Pz.Rgt.8]", screen);
             Assert.Contains(Unit + "Group/Dropdown <KG 15>", screen);
             Assert.Equal(GameState.ScenarioEditor, GameGlobal.State);
@@ -321,6 +333,140 @@ namespace Tests
             Assert.Equal(AirUnit.Model_Ju87d, stuka.Model);
             Assert.Equal(5, ScenarioData.StartingAreas.Single(a => a.IsAxis).Poly.Count);
             Assert.Equal(OrderMode.BuildMinefieldAX, minefieldOrder);
+            Assert.Empty(Engine.Errors);
+        }
+    
+        // A refused save: the message, closed; the dialog stays open.
+        private static string[] Refused(string click)
+        {
+            return new[] { click, "show " + Message, "click DialogMessage.BtnOK_Click" };
+        }
+
+        [Fact]
+        public void TheUnitEditorRefusesEmptyAndOutOfRangeFieldsThenSavesALaterArrival()
+        {
+            string[] save = Refused("click EditorUnit.ButtonSave_Click");
+            string screen = Run(
+                "click DialogMessage.BtnOK_Click",
+                "click ScreenMain.BtnScenarioEditor_Click",
+                "set MainManager/_globalDialogs/_createScenarioDialog/Panel2/ToggleGroupScenarioType/ToggleOriginal true",
+                "click DialogCreateScenario.UpdateScreenType",
+                "click DialogCreateScenario.ButtonLoadScenario_Click",
+                "wait 1.5",
+                "click EditorMenu.ButtonUnit_Click",
+                save,
+                "set " + Unit + "UnitName/Input 2 RTR", save,
+                "set " + Unit + "UnitName/Input I./A.R.75", save,
+                "set " + Unit + "UnitNameShort/Input I/75", save,
+                "set " + Unit + "Group/Dropdown 1", save,
+                "set " + Unit + "Country/Dropdown " + (int)UnitCountry.Britain, save,
+                "set " + Unit + "Country/Dropdown " + (int)UnitCountry.Germany, save,
+                "set " + Unit + "Symbol/Dropdown " + (int)UnitSymbol.Artillery,
+                "set " + Unit + "Strength/Input", save,
+                "set " + Unit + "Strength/Input 6", save,
+                "set " + Unit + "MovementFactor/Input 4",
+                "set " + Unit + "DefenceFactor/Input -1", save,
+                "set " + Unit + "DefenceFactor/Input 2", save,
+                "set " + Unit + "Firepower/Input 4",
+                "set " + Unit + "Range/Input 5",
+                "set " + Unit + "Experience/Input 5", save,
+                "set " + Unit + "Experience/Input 1", save,
+                "set " + Unit + "Morale/Input 75",
+                "set " + Unit + "SupplyAmmo/Input 9", save,
+                "set " + Unit + "SupplyAmmo/Input 4",
+                "set " + Unit + "WithdrawalDate/Input soon", save,
+                "set " + Unit + "ActivationDate/Input 1941-11-19",
+                "set " + Unit + "WithdrawalDate/Input 1941-11-18", save,
+                "set " + Unit + "WithdrawalDate/Input",
+                "set " + Unit + "HexCol/Input 500", save,
+                "set " + Unit + "HexCol/Input 4",
+                "set " + Unit + "HexRow/Input 12",
+                "click EditorUnit.ButtonSave_Click",
+                "show " + Message);
+
+            Assert.DoesNotContain("error:", screen);
+            string[] refusals = screen.Split('\n').Where(l => l.StartsWith(Message)).Select(l => l.Substring(Message.Length + 1).Trim('"')).ToArray();
+            Assert.Equal(new[]
+            {
+                "UnitName is not defined",
+                "UnitName is not unique",
+                "UnitNameShort is not defined",
+                "Group is not defined",
+                "Country is not defined",
+                "Country must be from the same side as Group",
+                "Symbol is not defined",
+                "Strength is not defined",
+                "MovementFactor is not defined",
+                "DefenceFactor must not be negative",
+                "Artillery needs Firepower and Range",
+                "Experience must be from 1 to 4",
+                "Morale must be from 1 to 75",
+                "SupplyAmmo must be at most 4",
+                "WithdrawalDate must be a date (yyyy-MM-dd)",
+                "WithdrawalDate must not be before ActivationDate",
+                "Hex Position is not allowed",
+            }, refusals);
+            // Only the last save made a unit: in KG 15, arriving on the second day.
+            Assert.Equal(18, ScenarioData.Units.Count);
+            Unit unit = ScenarioData.Units.Find("I./A.R.75");
+            Assert.True(unit.IsAxis);
+            Assert.Equal(UnitState.Inactive, unit.State);
+            Assert.Equal("KG 15", unit.ParentStack.Grp.Name);
+            Assert.Equal(4, unit.Hex.Col);
+            Assert.False(GameGlobal.UnitEditorDialog.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void SavingRefusesAScenarioThatCannotBePlayed()
+        {
+            string[] save = Refused("click PanelCommand.BtnScenarioSave_Click");
+            string screen = Run(
+                NewScenario,
+                "click EditorMenu.ButtonCancel_Click",
+                save,
+                Settings, save,
+                NewObjective("Crossroads", 12, 8), save,
+                NewSupplySource("Axis Supply", true, 1, 8), save,
+                NewSupplySource("Allied Supply", false, 30, 8), save,
+                NewGroup("KG A", true),
+                NewGroup("Bde B", false), save,
+                NewUnit("I./Pz.Rgt.5", 1, UnitCountry.Germany, UnitSymbol.Tank, 5, 8), save,
+                NewUnit("3 RTR", 2, UnitCountry.Britain, UnitSymbol.Tank, 20, 8),
+                NewGroup("KG C", true), save,
+                SelectObject(() => null),
+                "click PanelGroups.Btn_RightClick GroupKG C",
+                "click EditorGroup.ButtonDelete_Click",
+                "click DialogMessage.BtnOK_Click",
+                // The map's borders leave the Allied unit outside.
+                "click PanelCommand.BtnScenarioEdit_Click",
+                "set " + D + "_scenarioEditorDialog/Panel2/Border1Col/Input 2",
+                "set " + D + "_scenarioEditorDialog/Panel2/Border1Row/Input 30",
+                "set " + D + "_scenarioEditorDialog/Panel2/Border2Col/Input 15",
+                "set " + D + "_scenarioEditorDialog/Panel2/Border2Row/Input 5",
+                "click EditorScenario.ButtonSave_Click", save,
+                "click PanelCommand.BtnScenarioEdit_Click",
+                "set " + D + "_scenarioEditorDialog/Panel2/Border2Col/Input 40",
+                "click EditorScenario.ButtonSave_Click",
+                NewObjective("Ridge", 12, 8), save);
+
+            Assert.DoesNotContain("error:", screen);
+            string[] refusals = screen.Split('\n').Where(l => l.StartsWith(Message)).Select(l => l.Substring(Message.Length + 1).Trim('"')).ToArray();
+            Assert.Equal(new[]
+            {
+                "Error: GameEndTime must be after GameStartTime",
+                "Error: Scenario must have at least one Objective",
+                "Error: Scenario must have one AXIS Primary SupplySource",
+                "Error: Scenario must have one ALLIED Primary SupplySource",
+                "Error: AXIS has no Groups",
+                "Error: AXIS has no Units",
+                "Error: ALLIED has no Units",
+                "Error: Group has no Stacks: KG C",
+                "Error: Unit outside area borders: 3 RTR",
+                "Error: Two Objectives on same hex: 12, 8",
+            }, refusals);
+            // The save dialog never opened, and nothing was written.
+            Assert.False(GameGlobal.SaveLoadDialog.gameObject.activeSelf);
+            Assert.Empty(Directory.GetFiles(GameGlobal.CustomScenarioFolder, "*.ics"));
         }
     }
 }
