@@ -327,6 +327,7 @@ public partial class GameManager : MonoBehaviour
     private void Awake()
     {
         SetGlobalVariables();
+        SetEditorDialogs();
         FindCommandButtons();
     }
 
@@ -407,7 +408,7 @@ public partial class GameManager : MonoBehaviour
             DoCycle(Time.deltaTime * ScenarioData.GameSpeed);
         }
 
-        if (GameGlobal.State != GameState.ScenarioEditor && !_battleEnded)
+        if (!_battleEnded)
         {
             UpdatePanels();
         }
@@ -1132,6 +1133,11 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     public void FillBattleMaps()
     {
+        // A scenario saved from the editor has no battle yet, so no history to record.
+        if (GameGlobal.State == GameState.ScenarioEditor)
+        {
+            return;
+        }
         throw new NotImplementedException("issue 7: Saved games and tutorials");
     }
 
@@ -1238,20 +1244,6 @@ public partial class GameManager : MonoBehaviour
             GameGlobal.Multiplayer_OpponentStatus = MultiplayerStatus.None;
             GameGlobal.MultiplayerDataList.Clear();
         }
-    }
-
-    #endregion
-
-    #region Scenario editor
-
-    public void ShowScenarioPanel(EditorBase dialog, object data, bool createDuplicate, int col = 0, int row = 0)
-    {
-        throw new NotImplementedException("issue 10: Scenario editor");
-    }
-
-    public void UpdateAIHUD(bool show)
-    {
-        throw new NotImplementedException("issue 10: Scenario editor");
     }
 
     #endregion
