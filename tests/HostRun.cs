@@ -27,6 +27,8 @@ namespace Tests
         public static string Start(bool subscribed, params string[] lines)
         {
             SteamApps.Subscribed = subscribed;
+            // A program starts with no scenario loaded; in one test process a battle's lists outlive its run.
+            ScenarioData.ClearLists();
             StringWriter output = new StringWriter();
             Host.Program.Run(new StringReader(string.Join("\n", lines)), output);
             return output.ToString();
