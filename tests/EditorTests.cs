@@ -197,6 +197,7 @@ namespace Tests
                 "click ScreenMain.BtnScenario_Click",
                 "click DialogScenario.ButtonNewScenario_Click",
                 "key DownArrow",
+                "key DownArrow",
                 "show MainManager/_preGame/_scenarioScreen/TextTitle",
                 "click ScreenScenario.ButtonPlay_Click",
                 "wait 1.5",
@@ -220,7 +221,7 @@ namespace Tests
             Assert.Equal(20, save.Units[1].Hex.Col);
             Assert.Equal("Crossroads", save.Objectives.Single().ObjectiveName);
             Assert.Equal(2, save.SupplySources.Count(s => s.IsEntry));
-            // It shows in the scenario screen after the shipped one and plays.
+            // It shows in the scenario screen after the shipped ones and plays.
             Assert.Contains("_scenarioScreen/TextTitle \"My Battle\"", screen);
             Assert.Contains("_panelStartDay/TextDay \"DAY 1/2\"", screen);
             Assert.Contains("_dynamicFolder/_stackTemplate(Clone) Stack at 5,8", screen);
