@@ -124,8 +124,8 @@ namespace Host
         /// <summary>
         /// The map layers the game manager holds, as the scene has them: each its own object under
         /// its map, named as in the scene (the game finds its backup copies by those names), sized,
-        /// and the land filled with blank Clear tiles. The art is not written, so every other layer
-        /// stays empty.
+        /// the land filled with blank Clear tiles and map 1's area layer (the only map a scenario
+        /// uses) with the AI's areas. The art is not written, so every other layer stays empty.
         /// </summary>
         private static void BuildMap(GameManager gameManager)
         {
@@ -144,7 +144,51 @@ namespace Host
                     {
                         layer.Fill(clear);
                     }
+                    else if (field.Name == "_areaMap1")
+                    {
+                        FillAreas(layer);
+                    }
                     field.SetValue(gameManager, layer);
+                }
+            }
+        }
+
+        // Map 1's AI areas, each its id and central hex, as AIData.InitializeAreas makes them.
+        private static readonly int[,] AreaCentres1 =
+        {
+            { 1, 7, 19 }, { 2, 10, 4 }, { 3, 23, 26 }, { 4, 34, 21 }, { 5, 34, 8 }, { 7, 44, 44 }, { 8, 54, 32 },
+            { 9, 56, 26 }, { 10, 43, 67 }, { 11, 57, 64 }, { 12, 74, 52 }, { 13, 36, 88 }, { 14, 55, 84 },
+            { 15, 71, 85 }, { 16, 37, 110 }, { 17, 55, 115 }, { 18, 10, 10 }, { 19, 95, 116 }, { 20, 66, 130 },
+            { 21, 84, 131 }, { 22, 100, 145 }, { 23, 108, 82 }, { 24, 118, 91 }, { 25, 115, 116 },
+            { 26, 127, 145 }, { 27, 133, 138 }, { 28, 133, 118 }, { 29, 132, 100 }, { 30, 91, 69 },
+            { 31, 90, 45 }, { 33, 120, 80 },
+        };
+
+        /// <summary>
+        /// Map 1's area layer as the art paints it: every hex belongs to the area whose central hex is
+        /// nearest, in a blank tile named "Area" and the two-digit id, the name AIData reads back.
+        /// </summary>
+        private static void FillAreas(HexMap.HexMap layer)
+        {
+            int[,] centres = AreaCentres1;
+            HexTile[] tiles = new HexTile[centres.GetLength(0)];
+            for (int i = 0; i < tiles.Length; i++)
+            {
+                tiles[i] = new HexTile { name = "Area" + centres[i, 0].ToString("00") };
+            }
+            for (int col = 0; col < layer.Width; col++)
+            {
+                for (int row = 0; row < layer.Height; row++)
+                {
+                    int nearest = 0;
+                    for (int i = 1; i < tiles.Length; i++)
+                    {
+                        if (Util.HexOffsetDistance(col, row, centres[i, 1], centres[i, 2]) < Util.HexOffsetDistance(col, row, centres[nearest, 1], centres[nearest, 2]))
+                        {
+                            nearest = i;
+                        }
+                    }
+                    layer.SetTileAt(col, row, tiles[nearest], false);
                 }
             }
         }

@@ -90,8 +90,12 @@ public static partial class AIStratManager
                 freeAreas.Remove(area);
             }
             // ToList gives the group its own copy, so later additions to the agent's list do not
-            // change the group's list.
-            group.AIGroup.StartingAreaList = closestAgent.StartingAreaList.ToList();
+            // change the group's list. A group new to the script has no AIGroup yet:
+            // GenerateScriptOffensive makes it from the agent's list.
+            if (group.AIGroup != null)
+            {
+                group.AIGroup.StartingAreaList = closestAgent.StartingAreaList.ToList();
+            }
 
             // The group is removed from both lists so that the loop shrinks and ends, and so that
             // step 3 does not assign it again.
@@ -128,7 +132,10 @@ public static partial class AIStratManager
                 }
                 freeAreas.Remove(area);
             }
-            group.AIGroup.StartingAreaList = agent.StartingAreaList.ToList();
+            if (group.AIGroup != null)
+            {
+                group.AIGroup.StartingAreaList = agent.StartingAreaList.ToList();
+            }
 
             groupList.Remove(group);
             mobileGroups.Remove(group);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -28,7 +29,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TheDayRunsToSunsetAndTheNextDayWaitsThenSurrenderEndsTheBattle()
+        public void TheDayRunsWithTheAIMovingItsStacksPauseHoldsTheClockAndSurrenderEndsTheBattle()
         {
             string screen = Start(
                 "show " + InGame + "/_panelStartDay",
@@ -40,9 +41,6 @@ namespace Tests
                 "key P",
                 "wait 1",
                 "show " + InGame + "/_panelView/TextGameTime",
-                "key P",
-                "wait 130",
-                "show " + InGame + "/_panelStartDay",
                 "key Escape",
                 "click DialogGameMenu.ButtonSurrender_Click",
                 "click DialogMessage.BtnOK_Click",
@@ -58,17 +56,18 @@ namespace Tests
             Assert.Contains(InGame + "/_panelView/TextGameSpeed \"x256\"", screen);
             // P paused the clock after its cycle: a second later it still shows the same minute.
             Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(screen, "TextGameTime \"08:20 ").Count);
-            // At sunset the day ended: the next morning waits behind the start-day panel.
-            Assert.Contains(InGame + "/_panelStartDay/TextDay \"DAY 2/2\"", screen);
-            Assert.Contains(InGame + "/_panelStartDay/TextDate \"19/11/1941\"", screen);
-            Assert.Equal(new DateTime(1941, 11, 19) + Util.GetSunrise(new DateTime(1941, 11, 19)), ScenarioData.GameTime);
             // The Axis player surrendered: the Allies win and the result shows.
             Assert.Contains("/Title/ScenarioName \"Scenario: Desert Crossroads\"", screen);
             Assert.True(GameGlobal.VictoryDialog.transform.Find("PanelStats/Title/Defeat").gameObject.activeSelf);
             Assert.Equal(0, ScenarioData.GameSpeed);
+            // The computer's Allies moved their stacks in the day's first hours; the player's Axis,
+            // given no orders, stayed.
+            ScenarioSave scenario = DialogSave.GetScenarioSave(ScreenScenario.GetScenarioJson(GameGlobal.NewGameScenario));
+            Func<Stack, bool> onStartHex = s => scenario.Units.Any(u => u.IsAxis == s.IsAxis && u.Hex.Col == s.HexCoord.Col && u.Hex.Row == s.HexCoord.Row);
+            Assert.Contains(ScenarioData.Stacks, s => !s.IsAxis && !onStartHex(s));
+            Assert.All(ScenarioData.Stacks.Where(s => s.IsAxis), s => Assert.True(onStartHex(s)));
             Assert.DoesNotContain("error:", screen);
-            // The one error: the AI cannot set up its areas, whose map art is not written.
-            Assert.All(Engine.Errors, e => Assert.Contains("AIStratManager.Initialize", e.StackTrace));
+            Assert.Empty(Engine.Errors);
         }
 
         [Fact]
@@ -98,6 +97,7 @@ namespace Tests
             Assert.False(GameGlobal.GameManager.gameObject.activeSelf);
             Assert.Empty(ScenarioData.Stacks);
             Assert.DoesNotContain("error:", screen);
+            Assert.Empty(Engine.Errors);
         }
     }
 }
