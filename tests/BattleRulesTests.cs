@@ -12,10 +12,17 @@ namespace Tests
     /// one's: a WeGo turn, the end of the battle by time and by immediate victory, and the
     /// scenario screen's refusal of a wrong pick.
     /// </summary>
-    public class BattleRulesTests
+    public class BattleRulesTests : IDisposable
     {
         private const string InGame = "MainManager/_inGame/_gameManager";
         private const string Message = "MainManager/_globalDialogs/_messageDialog/ImageBack/TextMessage";
+
+        // A battle leaves its map objects in the game's static lists, which the next test's start
+        // of the program (in this same process) would find destroyed; a real start has them empty.
+        public void Dispose()
+        {
+            ScenarioData.ClearLists();
+        }
 
         // Writes a custom scenario: the shipped one under another name, with text replacements.
         private static string WriteScenario(string folder, string name, params string[] replacements)

@@ -5,9 +5,16 @@ using Xunit;
 
 namespace Tests
 {
-    public class BattleTests
+    public class BattleTests : IDisposable
     {
         private const string InGame = "MainManager/_inGame/_gameManager";
+
+        // A battle leaves its map objects in the game's static lists, which the next test's start
+        // of the program (in this same process) would find destroyed; a real start has them empty.
+        public void Dispose()
+        {
+            ScenarioData.ClearLists();
+        }
 
         // From the main menu (its welcome message closed) to the new game's battle preparation.
         private static readonly string[] NewGame =
@@ -50,7 +57,7 @@ namespace Tests
             Assert.Contains(InGame + "/_panelStartDay/TextDay \"DAY 1/2\"", screen);
             Assert.Contains(InGame + "/_panelStartDay/TextDate \"18/11/1941\"", screen);
             Assert.Contains(InGame + "/_dynamicFolder/_stackTemplate(Clone) Stack at 6,9", screen);
-            Assert.Equal(13, ScenarioData.Stacks.Count);
+            Assert.Equal(13, System.Text.RegularExpressions.Regex.Matches(screen, "/_dynamicFolder/_stackTemplate\\(Clone\\) Stack at").Count);
             // Four speed-ups make x256; 20 s of it is 85 game minutes after sunrise (06:55).
             Assert.Contains(InGame + "/_panelView/TextGameTime \"08:20 <size=14>(17:24)\"", screen);
             Assert.Contains(InGame + "/_panelView/TextGameSpeed \"x256\"", screen);
