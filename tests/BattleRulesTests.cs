@@ -50,6 +50,7 @@ namespace Tests
                 "click ScreenMain.BtnScenario_Click",
                 "click DialogScenario.ButtonNewScenario_Click",
                 "key DownArrow",
+                "key DownArrow",
                 "click ScreenScenario.ButtonPlay_Click",
                 "wait 1.5",
                 // Turn-based from the start; the turn length steps down to its shortest.
@@ -99,6 +100,7 @@ namespace Tests
                 "click DialogScenario.ButtonNewScenario_Click",
                 "#delete",
                 "key DownArrow",
+                "key DownArrow",
                 "show " + Message,
                 "click DialogMessage.BtnOK_Click",
                 "click ScreenScenario.ButtonPlay_Click",
@@ -136,6 +138,7 @@ namespace Tests
                 "click DialogMessage.BtnOK_Click",
                 "click ScreenMain.BtnScenario_Click",
                 "click DialogScenario.ButtonNewScenario_Click",
+                "key DownArrow",
                 "key DownArrow",
                 "click ScreenScenario.ButtonPlay_Click",
                 "wait 1.5",

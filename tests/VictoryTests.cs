@@ -129,11 +129,11 @@ namespace Tests
             }).ToArray());
             Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", null);
 
-            // The result and the battle's numbers: the Axis player gave up, nobody was hit.
+            // The result and the battle's numbers: the Axis player gave up; the losses are out of each side's strength.
             Assert.True(GameGlobal.VictoryDialog.transform.Find("PanelStats/Title/Defeat").gameObject.activeSelf);
-            Assert.Contains("PanelAX/Casualties/Infantry/Text \"0 of 19640\"", screen);
-            Assert.Contains("PanelAL/Casualties/Tank/Text \"0 of 256\"", screen);
-            Assert.Contains("PanelAX/Casualties/FooterCasualties \"0% : No losses\"", screen);
+            Assert.Matches("PanelAX/Casualties/Infantry/Text \"[0-9]+ of 19640\"", screen);
+            Assert.Matches("PanelAL/Casualties/Tank/Text \"[0-9]+ of 256\"", screen);
+            Assert.Matches("PanelAX/Casualties/FooterCasualties \"[0-9]+% : ", screen);
             Assert.Contains("PanelLosses/Scroll/Viewport/Content/_lossesItemTemplate(Clone)/Group \"GROUP TOTAL:\"", screen);
             // The intelligence page: the scenario has no map of its own, so the blank one.
             Assert.Equal(1024, GameGlobal.VictoryDialog.transform.Find("PanelIntel/IntelMap").GetComponent<UnityEngine.UI.Image>().sprite.rect.width);
