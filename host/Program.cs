@@ -216,6 +216,12 @@ namespace Host
                 return Enum.Parse(type, value);
             }
 
+            // A control that the scene passes to its own listener (e.g. a toggle), by its path.
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                return FindPath(value).GetComponents<Component>().First(c => type.IsInstanceOfType(c));
+            }
+
             return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
 

@@ -294,10 +294,14 @@ public enum AirMissionState
 	Destroyed
 }
 
+/// <summary>
+/// A mission starts ToTarget and AirManager flies the outbound leg as Work: the two name the
+/// same phase, nothing else switching from one to the other.
+/// </summary>
 public enum AirMissionDirection
 {
 	ToTarget,
-	Work,
+	Work = ToTarget,
 	Return
 }
 

@@ -400,6 +400,7 @@ public partial class GameManager : MonoBehaviour
     private void Update()
     {
         CheckHotkeys();
+        CheckMapInput();
 
         if (GameGlobal.State == GameState.Battle && !_battleEnded && ScenarioData.GameSpeed > 0 && IsSimulating())
         {
@@ -629,6 +630,11 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     private void DoCycle(float gameTimeDelta)
     {
+        // A WeGo turn starts with its first cycle (PanelView.NextTurn orders it).
+        if (ScenarioData.WeGoTurnActive && _startWeGoOrdered == GameGlobal.WeGoCycles)
+        {
+            ScenarioData.WeGoStartTime = ScenarioData.GameTime;
+        }
         // The day ends at sunset and a WeGo turn at its length: the last cycle stops there.
         DateTime sunset = ScenarioData.GameTime.Date + Util.GetSunset(ScenarioData.GameTime);
         DateTime stopTime = sunset;
@@ -1024,101 +1030,6 @@ public partial class GameManager : MonoBehaviour
             ScenarioData.StacksInactive.Add(stack);
             stack.gameObject.SetActive(false);
         }
-    }
-
-    #endregion
-
-    #region Orders and selection
-
-    /// <summary>
-    /// Sets the order being given; the cursor shows whether a map click will pick a target.
-    /// </summary>
-    public void ChangeOrder(OrderMode orderMode)
-    {
-        _orderMode = orderMode;
-        _orderTarget = null;
-        GameGlobal.SetCursor(orderMode == OrderMode.None ? CursorType.Default : CursorType.Target);
-    }
-
-    public void SetSelected(Airfield airfield)
-    {
-        throw new NotImplementedException("issue 6: Orders on the map");
-    }
-
-    public void SetSelected(Group group)
-    {
-        throw new NotImplementedException("issue 6: Orders on the map");
-    }
-
-    /// <summary>
-    /// The selected stacks, or the stacks under the mouse when nothing is selected.
-    /// </summary>
-    public StackList GetSelectedHoverStacks()
-    {
-        // NullHex: the mouse is over no hex (nor is the map built yet while a game loads).
-        if (SelectedStacks.Count > 0 || SelectedObject != null || _hoverHexCoordinates.Equals(GameGlobal.NullHex))
-        {
-            return SelectedStacks;
-        }
-        return GameGlobal.GetStacksInHex(_hoverHexCoordinates, null, true) ?? new StackList();
-    }
-
-    /// <summary>
-    /// The selected map object, or the one under the mouse when nothing is selected.
-    /// </summary>
-    public object GetSelectedHoverObject()
-    {
-        if (SelectedObject != null || SelectedStacks.Count > 0 || _hoverHexCoordinates.Equals(GameGlobal.NullHex))
-        {
-            return SelectedObject;
-        }
-        int col = _hoverHexCoordinates.Col;
-        int row = _hoverHexCoordinates.Row;
-        return (object)ScenarioData.Airfields.InHex(col, row) ?? (object)ScenarioData.Objectives.InHex(col, row) ?? ScenarioData.SupplySources.InHex(col, row);
-    }
-
-    /// <summary>
-    /// Places a stack on a hex at once, without a move order. fromNetwork is true when the call
-    /// carries out a message from the other player, so it is not sent back.
-    /// </summary>
-    public static void TranslateStackPosition(Stack stack, HexCoordinates targetHex, bool allowJoining, Vector3? targetPosition = null, bool fromNetwork = false)
-    {
-        throw new NotImplementedException("issue 6: Orders on the map");
-    }
-
-    public static void ToggleDefaultFireMode(bool isAxis)
-    {
-        throw new NotImplementedException("issue 6: Orders on the map");
-    }
-
-    public static void CreateBox(bool isAxis, HexCoordinates hex)
-    {
-        throw new NotImplementedException("issue 6: Orders on the map");
-    }
-
-    public static void RemoveBox(bool isAxis, HexCoordinates hex)
-    {
-        throw new NotImplementedException("issue 6: Orders on the map");
-    }
-
-    public static void CreateSupplySource(bool isAxis, HexCoordinates hex)
-    {
-        throw new NotImplementedException("issue 6: Orders on the map");
-    }
-
-    public static void RemoveSupplySource(bool isAxis, HexCoordinates hex)
-    {
-        throw new NotImplementedException("issue 6: Orders on the map");
-    }
-
-    public static void CreateMinefieldInitial(bool isAxis, HexCoordinates hex)
-    {
-        throw new NotImplementedException("issue 6: Orders on the map");
-    }
-
-    public static void RemoveMinefield(bool isAxis, HexCoordinates hex)
-    {
-        throw new NotImplementedException("issue 6: Orders on the map");
     }
 
     #endregion

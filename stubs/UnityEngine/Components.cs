@@ -21,6 +21,12 @@ namespace UnityEngine
             return position;
         }
 
+        // The stand-in's screen is the world, one to one.
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            return position;
+        }
+
         public Vector3 ViewportToScreenPoint(Vector3 position)
         {
             return new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);

@@ -71,6 +71,8 @@ namespace UnityEngine
         F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
         RightShift = 303,
         LeftShift = 304,
+        RightControl = 305,
+        LeftControl = 306,
         RightAlt = 307,
         LeftAlt = 308,
     }
