@@ -14,8 +14,15 @@ namespace Tests
     /// the allowances, minefields, a bridge, a second Axis airfield with a third air unit, and two
     /// Allied units near the Axis lines. The AI does not act in these battles.
     /// </summary>
-    public class OrdersTests
+    public class OrdersTests : IDisposable
     {
+        // The battle's lists are static: the next test (e.g. a main-menu one) must not find its
+        // stacks, whose objects the next start destroys.
+        public void Dispose()
+        {
+            ScenarioData.ClearLists();
+        }
+
         private const string InGame = "MainManager/_inGame/_gameManager";
         private const string AirUnitButton = InGame + "/_panelInfo/PanelAirfield/AirUnitButton";
 
@@ -167,7 +174,7 @@ namespace Tests
             Vector3 cameraBefore = Vector3.zero;
             string screen = Start(null, Concat(StartDayPaused, new[]
             {
-                "click PanelView.BtnTimeMode_Click", "click PanelView.BtnMinus_Click", "key Return",
+                "click PanelView.BtnTimeMode_Click", "click PanelView.BtnMinus_Click", "click PanelView.BtnMinus_Click", "key Return",
                 // In the turn: no move, split or artillery order is taken.
                 "hex 8 14", "hex 12 14 right",
                 "hex 6 9", "key S", "click PanelCommand.BtnUnitSplit_Click",
