@@ -34,6 +34,7 @@ namespace Tests
             "click ScreenMain.BtnScenario_Click",
             "click DialogScenario.ButtonNewScenario_Click",
             "key DownArrow",
+            "key DownArrow",
             "click ScreenScenario.ButtonPlay_Click",
             "wait 1.5",
         };
@@ -75,7 +76,7 @@ namespace Tests
             Assert.Equal(2, Stacks(6, 9).Count);
             Assert.Contains("TextUnitName \"II./Pz.Rgt.8\"", screen);
             Assert.Equal("II./Pz.Rgt.8", Stacks(6, 9)[0].Grp.HQUnit.UnitName);
-            AssertOnlyAIErrors(screen);
+            AssertNoErrors(screen);
         }
 
         [Fact]
@@ -112,13 +113,14 @@ namespace Tests
             Assert.Equal(FireModeType.FireActive, ScenarioData.DefaultFireModeAX);
             Assert.Contains("Default Fire Mode: FIRE ACTIVE", screen);
             Assert.Equal("11 Hussars", second.DesignatedTarget.Units[0].UnitName);
-            AssertOnlyAIErrors(screen);
+            AssertNoErrors(screen);
         }
 
         [Fact]
         public void StrikesAirMissionsAndEngineersCarryOutTheirOrdersAsTheClockRuns()
         {
             bool reconSeen = false;
+            bool ferried = false;
             string screen = Start(RiverAt9_13, Concat(StartDayPaused, new[]
             {
                 // The Italian guns reach 4 hexes: the riflemen are out of range; the German guns
@@ -148,7 +150,12 @@ namespace Tests
                 "key P", "wait 10", "#hook", "wait 10", "#hook", "wait 10", "#hook", "wait 10", "#hook", "wait 10", "#hook", "wait 10", "#hook", "wait 10", "#hook",
                 // The event log.
                 "click PanelMinimap.BtnNotification_Click", "show " + InGame + "/_panelNotification",
-            }), () => reconSeen |= ScenarioData.GetUnitStack("65 A/Tk Regt").VisibleToEnemy);
+            }), () =>
+            {
+                reconSeen |= ScenarioData.GetUnitStack("65 A/Tk Regt").VisibleToEnemy;
+                // The enemy may take the northern airfield later in the day.
+                ferried |= ScenarioData.AirUnits.Find("I./St.G.1").AirfieldId == 3;
+            });
 
             Assert.Equal(3, ScenarioData.Units.Find("I./46 Artiglieria").ArtilleryStrikeAvailable);
             Assert.Equal(2, ScenarioData.Units.Find("I./A.R.33").ArtilleryStrikeAvailable);
@@ -160,12 +167,12 @@ namespace Tests
             Assert.True(ScenarioData.Bridges.InHex(9, 13).IsActive);
             Assert.Null(ScenarioData.Bridges.InHex(9, 12));
             Assert.True(reconSeen);
-            Assert.Equal(3, ScenarioData.AirUnits.Find("I./St.G.1").AirfieldId);
+            Assert.True(ferried);
             Assert.Equal(2, ScenarioData.AirUnits.Find("Ricognizione 1").AvailableMissions);
             Assert.Contains("MINEFIELD CLEARED", screen);
             Assert.Contains("BRIDGE REMOVED", screen);
             Assert.Contains("BRIDGE BUILT", screen);
-            AssertOnlyAIErrors(screen);
+            AssertNoErrors(screen);
         }
 
         [Fact]
@@ -200,7 +207,7 @@ namespace Tests
             Assert.Contains("Unit View: COUNTERS", screen);
             Assert.Equal(4, GameGlobal.CameraController.CurrentZoomLevel);
             Assert.True(GameGlobal.CameraController.transform.position.x > cameraBefore.x);
-            AssertOnlyAIErrors(screen);
+            AssertNoErrors(screen);
         }
 
         // ---- the battle and its hooks ----
@@ -256,12 +263,10 @@ namespace Tests
             return json;
         }
 
-        // The AI cannot set up its areas, whose map art is not written: its errors are the only
-        // ones.
-        private static void AssertOnlyAIErrors(string screen)
+        private static void AssertNoErrors(string screen)
         {
             Assert.DoesNotContain("error:", screen);
-            Assert.All(Engine.Errors, e => Assert.Matches("AIStratManager.Initialize|AIData.UpdateMinefieldLinks", e.StackTrace));
+            Assert.Empty(Engine.Errors);
         }
 
         private static string[] Concat(string[] first, string[] second)
