@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using HexMap;
 using Steamworks;
 using UnityEngine;
 using Xunit;
@@ -303,6 +304,7 @@ namespace Tests
                 // The Axis minefield button makes map clicks lay Axis minefields.
                 "click PanelCommand.BtnScenarioMinefieldAX_Click",
                 (Action)(() => minefieldOrder = GameGlobal.GameManager._orderMode),
+                "hex 12 3",
                 "show " + Message);
 
             Assert.DoesNotContain("error:", screen);
@@ -334,6 +336,7 @@ namespace Tests
             Assert.Equal(AirUnit.Model_Ju87d, stuka.Model);
             Assert.Equal(5, ScenarioData.StartingAreas.Single(a => a.IsAxis).Poly.Count);
             Assert.Equal(OrderMode.BuildMinefieldAX, minefieldOrder);
+            Assert.True(ScenarioData.Minefields.InHex(HexCoordinates.FromOffsetCoordinates(12, 3)).IsAxis);
             Assert.Empty(Engine.Errors);
         }
     
