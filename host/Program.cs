@@ -36,6 +36,7 @@ namespace Host
         {
             Engine.Reset();
             Engine.RuntimeTypes.UnionWith(new[] { typeof(Stack), typeof(Unit), typeof(AirMission), typeof(Airfield), typeof(ExplosionFlak) });
+            Engine.AssetProvider = ProvideAsset;
             Engine.LoadScene(BuildScene);
             Engine.Frame();
 
@@ -88,6 +89,23 @@ namespace Host
             main._messageDialog.transform.SetAsLastSibling();
             BuildMap(main._gameManager);
             BuildPrefabs(main._gameManager);
+        }
+
+        /// <summary>
+        /// The scene's text assets: MainManager's _fileTutorialN holds the text of the file
+        /// StreamingAssets/Tutorials/Tutorial N - ....ict, named after that file as the engine names
+        /// an asset. Every other asset is a blank one.
+        /// </summary>
+        private static UnityEngine.Object ProvideAsset(Type type, string name)
+        {
+            Match match = Regex.Match(name, "^_fileTutorial([0-9])$");
+            if (type != typeof(TextAsset) || !match.Success)
+            {
+                return null;
+            }
+
+            string file = Directory.GetFiles(Path.Combine(Application.streamingAssetsPath, "Tutorials"), "Tutorial " + match.Groups[1].Value + " *" + GameGlobal.TutorialExtension).Single();
+            return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) };
         }
 
         /// <summary>

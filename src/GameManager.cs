@@ -655,6 +655,7 @@ public partial class GameManager : MonoBehaviour
         FOWManager.ShowFogOfWar(false);
         FOWManager.UpdateLOS();
         VictoryData victoryData = VictoryManager.CheckVictory();
+        FillBattleMaps();
 
         ExecuteAI(false);
         if (_startWeGoOrdered > 0)
@@ -1119,18 +1120,6 @@ public partial class GameManager : MonoBehaviour
     public static void RemoveMinefield(bool isAxis, HexCoordinates hex)
     {
         throw new NotImplementedException("issue 6: Orders on the map");
-    }
-
-    #endregion
-
-    #region Saved games
-
-    /// <summary>
-    /// Fills ScenarioData.BattleMapsItems for the battle-map history.
-    /// </summary>
-    public void FillBattleMaps()
-    {
-        throw new NotImplementedException("issue 7: Saved games and tutorials");
     }
 
     #endregion

@@ -135,13 +135,32 @@ public class ScreenScenario : MonoBehaviour
                 // Originals first, then the player's own scenarios, each in order of start date.
                 return GetFilesByStart(GameGlobal.ScenarioFolder).Concat(GetFilesByStart(GameGlobal.CustomScenarioFolder)).ToList();
             case GameModeType.LoadScenario:
+                return GetSavedGames();
             case GameModeType.Tutorial:
-                throw new NotImplementedException("issue 7: Saved games and tutorials");
+                // The tutorials are assets of the game, named as their files: the path is the
+                // asset's name with the tutorial extension, and GetScenarioJson gives its text.
+                return GetTutorials().Select(x => x.name + GameGlobal.TutorialExtension).ToList();
             default:
                 // A campaign offers its next battle only: the copy in the campaign folder, saved
                 // there when the battle was left or saved.
                 return new List<string> { ScreenCampaign.GetScenarioPath(CampaignData.CurrentScenario) };
         }
+    }
+
+    // The saved games, the latest first.
+    private static List<string> GetSavedGames()
+    {
+        if (!Directory.Exists(GameGlobal.SaveFolder))
+        {
+            return new List<string>();
+        }
+        return Directory.GetFiles(GameGlobal.SaveFolder, "*" + GameGlobal.SaveGameExtension)
+            .OrderByDescending(x => File.GetLastWriteTimeUtc(x)).ThenBy(x => Path.GetFileName(x)).ToList();
+    }
+
+    private static List<TextAsset> GetTutorials()
+    {
+        return new[] { GameGlobal.FileTutorial1, GameGlobal.FileTutorial2, GameGlobal.FileTutorial3 }.Where(x => x != null).ToList();
     }
 
     private static List<string> GetFilesByStart(string folder)
@@ -250,6 +269,12 @@ public class ScreenScenario : MonoBehaviour
             {
                 _scenarioSave = DialogSave.GetScenarioSave(GetScenarioJson(filePath));
                 _filePath = filePath;
+                // A saved game goes on, and a tutorial is played, with the side and AI level its
+                // file holds.
+                if (GameGlobal.GameMode == GameModeType.LoadScenario || GameGlobal.GameMode == GameModeType.Tutorial)
+                {
+                    SetSideAndAILevel(_scenarioSave.IsPlayerAxis, _scenarioSave.AILevel);
+                }
             }
             catch (Exception e)
             {
@@ -278,14 +303,19 @@ public class ScreenScenario : MonoBehaviour
         if (GameGlobal.IsGameModeCampaign)
         {
             // A campaign keeps the side and AI level chosen when it began.
-            transform.Find("ToggleGroupSide").Find("ToggleAxis").GetComponent<Toggle>().isOn = CampaignData.IsPlayerAxis;
-            transform.Find("ToggleGroupSide").Find("ToggleAllies").GetComponent<Toggle>().isOn = !CampaignData.IsPlayerAxis;
-            transform.Find("ToggleGroupDifficulty").Find("ToggleEasy").GetComponent<Toggle>().isOn = CampaignData.AILevel == AILevelType.Easy;
-            transform.Find("ToggleGroupDifficulty").Find("ToggleNormal").GetComponent<Toggle>().isOn = CampaignData.AILevel == AILevelType.Normal;
-            transform.Find("ToggleGroupDifficulty").Find("ToggleHard").GetComponent<Toggle>().isOn = CampaignData.AILevel == AILevelType.Hard;
+            SetSideAndAILevel(CampaignData.IsPlayerAxis, CampaignData.AILevel);
         }
 
         UpdateFormData();
+    }
+
+    private void SetSideAndAILevel(bool isAxis, AILevelType aiLevel)
+    {
+        transform.Find("ToggleGroupSide").Find("ToggleAxis").GetComponent<Toggle>().isOn = isAxis;
+        transform.Find("ToggleGroupSide").Find("ToggleAllies").GetComponent<Toggle>().isOn = !isAxis;
+        transform.Find("ToggleGroupDifficulty").Find("ToggleEasy").GetComponent<Toggle>().isOn = aiLevel == AILevelType.Easy;
+        transform.Find("ToggleGroupDifficulty").Find("ToggleNormal").GetComponent<Toggle>().isOn = aiLevel == AILevelType.Normal;
+        transform.Find("ToggleGroupDifficulty").Find("ToggleHard").GetComponent<Toggle>().isOn = aiLevel == AILevelType.Hard;
     }
 
     // Fill the screen with the selected scenario's data, for the chosen side and AI level.
@@ -375,6 +405,16 @@ public class ScreenScenario : MonoBehaviour
     /// </summary>
     public static string GetScenarioJson(string scenarioPath)
     {
+        if (Path.GetExtension(scenarioPath) == GameGlobal.TutorialExtension)
+        {
+            string name = Path.GetFileNameWithoutExtension(scenarioPath);
+            TextAsset tutorial = GetTutorials().FirstOrDefault(x => x.name == name);
+            if (tutorial == null)
+            {
+                throw new FileNotFoundException("Tutorial not found: " + name);
+            }
+            return tutorial.text;
+        }
         return File.ReadAllText(scenarioPath);
     }
 
