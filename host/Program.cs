@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using HexMap;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host
@@ -68,8 +69,8 @@ namespace Host
 
         /// <summary>
         /// The scene: SteamManager, then MainManager with what its fields name, the screens under the pre-game
-        /// object, the dialogs under the global dialogs (the message dialog last, above the others), and the
-        /// game manager under the in-game object.
+        /// object, the dialogs under the global dialogs (the message dialog last, above the others), the
+        /// game manager under the in-game object, and the editor dialogs under their container.
         /// </summary>
         private static void BuildScene()
         {
@@ -87,8 +88,16 @@ namespace Host
                 }
             }
             main._messageDialog.transform.SetAsLastSibling();
+            // The scenario editor's dialogs, which the game manager names, sit in their own container.
+            foreach (FieldInfo field in typeof(GameManager).GetFields().Where(f => typeof(EditorBase).IsAssignableFrom(f.FieldType)))
+            {
+                ((Component)field.GetValue(main._gameManager)).transform.SetParent(main._scenarioEditorDialogs, false);
+            }
             BuildMap(main._gameManager);
+            BuildBattleMaps(main._battleMapsDialog);
             BuildPrefabs(main._gameManager);
+            // The campaign map finds its battle markers by the prefab's name.
+            main._campaignScreen._campaignBattleTemplate.name = "CampaignBattle";
         }
 
         /// <summary>
@@ -133,6 +142,22 @@ namespace Host
                     body.GetComponent<SpriteRenderer>().sprite = sprite;
                 }
             }
+        }
+
+        /// <summary>
+        /// The battle maps' background art has a size in the scene, which the replay scales to the
+        /// screen: here 24 by 21 pixels a hex of each map's grid (an assumed size; the art is not
+        /// written).
+        /// </summary>
+        private static void BuildBattleMaps(DialogBattleMaps dialog)
+        {
+            Transform maps = dialog.transform.Find("Maps");
+            maps.Find("BattleMap1").GetComponent<RectTransform>().sizeDelta = new Vector2(140 * 24, 160 * 21);
+            foreach (string name in new[] { "BattleMap2", "BattleMap2_Late", "BattleMap2_LateRR" })
+            {
+                maps.Find(name).GetComponent<RectTransform>().sizeDelta = new Vector2(166 * 24, 76 * 21);
+            }
+            maps.Find("BattleMap3").GetComponent<RectTransform>().sizeDelta = new Vector2(200 * 24, 100 * 21);
         }
 
         // The map's size in hexes: every hex the code and the scenarios name lies inside it.
@@ -181,11 +206,20 @@ namespace Host
                     return true;
                 case "key":
                     Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+                    // "key Return click ...": a listener that checks which key ended an input field's edit.
+                    if (words.Length > 3 && words[2] == "click")
+                    {
+                        Click(words[3], words.Length > 4 ? line.Substring(line.IndexOf(words[3]) + words[3].Length).Trim() : null);
+                    }
                     Engine.Frame();
                     return true;
                 case "hex":
                     Engine.MousePosition = Util.Position(HexCoordinates.FromOffsetCoordinates(int.Parse(words[1]), int.Parse(words[2])));
                     Engine.PressMouse(words.Length > 3 && words[3] == "right" ? 1 : 0);
+                    Engine.Frame();
+                    return true;
+                case "point":
+                    Point(FindPath(words[1]));
                     Engine.Frame();
                     return true;
                 case "wait":
@@ -225,6 +259,24 @@ namespace Host
 
             object[] arguments = argument == null ? new object[0] : new[] { Convert(argument, method.GetParameters()[0].ParameterType) };
             method.Invoke(component, arguments);
+        }
+
+        /// <summary>
+        /// A pointer click on the object at the path (a list item), as the event system gives it: to the
+        /// first click handler on the object or above it, with the object as what the pointer hit.
+        /// </summary>
+        private static void Point(GameObject target)
+        {
+            for (Transform transform = target.transform; transform != null; transform = transform.parent)
+            {
+                IPointerClickHandler handler = transform.GetComponents<Component>().OfType<IPointerClickHandler>().FirstOrDefault();
+                if (handler != null)
+                {
+                    handler.OnPointerClick(new PointerEventData(null) { pointerCurrentRaycast = new RaycastResult { gameObject = target } });
+                    return;
+                }
+            }
+            throw new InvalidOperationException("nothing to click at " + target.name);
         }
 
         private static object Convert(string value, Type type)

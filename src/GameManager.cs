@@ -327,6 +327,7 @@ public partial class GameManager : MonoBehaviour
     private void Awake()
     {
         SetGlobalVariables();
+        SetEditorDialogs();
         FindCommandButtons();
     }
 
@@ -399,6 +400,7 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     private void Update()
     {
+        ReceiveNetworkMessages();
         CheckHotkeys();
 
         if (GameGlobal.State == GameState.Battle && !_battleEnded && ScenarioData.GameSpeed > 0 && IsSimulating())
@@ -406,7 +408,7 @@ public partial class GameManager : MonoBehaviour
             DoCycle(Time.deltaTime * ScenarioData.GameSpeed);
         }
 
-        if (GameGlobal.State != GameState.ScenarioEditor && !_battleEnded)
+        if (!_battleEnded)
         {
             UpdatePanels();
         }
@@ -655,7 +657,6 @@ public partial class GameManager : MonoBehaviour
         FOWManager.ShowFogOfWar(false);
         FOWManager.UpdateLOS();
         VictoryData victoryData = VictoryManager.CheckVictory();
-        FillBattleMaps();
 
         ExecuteAI(false);
         if (_startWeGoOrdered > 0)
@@ -663,6 +664,7 @@ public partial class GameManager : MonoBehaviour
             _startWeGoOrdered--;
         }
         ActivateArrivedUnits();
+        RecordBattleMaps();
 
         if (ScenarioData.IsMultiplayer())
         {
@@ -1225,25 +1227,6 @@ public partial class GameManager : MonoBehaviour
             GameGlobal.Multiplayer_OpponentStatus = MultiplayerStatus.None;
             GameGlobal.MultiplayerDataList.Clear();
         }
-    }
-
-    public void ShowStats(InitialPanel initialPanel)
-    {
-        throw new NotImplementedException("issue 8: End of battle");
-    }
-
-    #endregion
-
-    #region Scenario editor
-
-    public void ShowScenarioPanel(EditorBase dialog, object data, bool createDuplicate, int col = 0, int row = 0)
-    {
-        throw new NotImplementedException("issue 10: Scenario editor");
-    }
-
-    public void UpdateAIHUD(bool show)
-    {
-        throw new NotImplementedException("issue 10: Scenario editor");
     }
 
     #endregion

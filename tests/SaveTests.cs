@@ -15,7 +15,7 @@ namespace Tests
     /// menu and loaded from the scenario screen, a plain save of the time before encryption, the
     /// tutorials; and the options and help opened from a running game.
     /// </summary>
-    public class SaveTests : IDisposable
+    public class SaveTests
     {
         private const string InGame = "MainManager/_inGame/_gameManager";
         private const string SaveDialog = "MainManager/_globalDialogs/_panelSaveLoad";
@@ -61,16 +61,11 @@ namespace Tests
         private static string Run(Action<string> act, params string[] lines)
         {
             SteamApps.Subscribed = true;
+            // As HostRun.Start: a program starts with no scenario loaded.
+            ScenarioData.ClearLists();
             StringWriter output = new StringWriter();
             Host.Program.Run(new InputWithActions(string.Join("\n", lines), act), output);
             return output.ToString();
-        }
-
-        // A test that ends in a game clears it while its scene lives: the game's lists are static,
-        // and the next test's start would otherwise meet the destroyed objects in them.
-        public void Dispose()
-        {
-            ScenarioData.ClearLists();
         }
 
         // Each stack on the map with its hex and units.
@@ -164,7 +159,7 @@ namespace Tests
             Assert.Equal(2, Regex.Matches(screen, "\"Game saved.\"").Count);
             Assert.Equal(new[] { "Evening Attack.icg" }, Directory.GetFiles(Path.Combine(folder, "SavedGames")).Select(Path.GetFileName));
             // The file is encrypted; it holds the game at its time and the history's first map, of
-            // sunrise: KG 15 round the centre of its units then, before the tanks moved.
+            // sunrise: KG 15 where its headquarters stood.
             string text = File.ReadAllText(file);
             Assert.DoesNotContain("Desert Crossroads", text);
             ScenarioSave save = DialogSave.GetScenarioSave(text);
@@ -172,7 +167,7 @@ namespace Tests
             Assert.True(savedTime > DateTime.Parse("1941-11-18 07:00"));
             Assert.Equal(new[] { 1, 2, 3, 4 }, save.BattleMapsItems.Where(x => x.Day == 0 && x.Index == 0).Select(x => x.ItemId));
             HexSave kg15 = save.BattleMapsItems.Single(x => x.ItemId == 1).Hex;
-            Assert.Equal((6, 10), (kg15.Col, kg15.Row));
+            Assert.Equal((4, 10), (kg15.Col, kg15.Row));
 
             // Loaded: the same units on the same hexes, the same day and time; the move goes on.
             Assert.Contains("/ItemText \"Evening Attack\"", screen);
@@ -233,12 +228,11 @@ namespace Tests
             Assert.Contains("Stack at 23,8", screen);
             Assert.False(ScenarioData.IsPlayerAxis);
             Assert.Equal(AILevelType.Hard, ScenarioData.AILevel);
-            // Saved again, the game gets the battle-map history it had none of: each of the four
-            // groups in every slot passed, four on the first day and the second day's sunrise.
+            // Saved again before the day starts, the game's history is brought up to its clock: the
+            // second day's sunrise, the next slot later that day.
             Assert.True(File.Exists(Path.Combine(folder, "SavedGames", "Desert Crossroads.icg")));
             Assert.Equal((1, 0), (ScenarioData.BattleMapsLastDay, ScenarioData.BattleMapsLastIndex));
-            Assert.Equal(5 * 4, ScenarioData.BattleMapsItems.Count);
-            Assert.Equal(4, ScenarioData.BattleMapsItems.Count(x => x.Day == 0 && x.Index == 3));
+            Assert.Equal(4, ScenarioData.BattleMapsItems.Count(x => x.Day == 1 && x.Index == 0));
             Assert.Equal(DateTime.Parse("1941-11-19"), ScenarioData.BattleMapsNextTimestamp.Date);
             Assert.True(ScenarioData.BattleMapsNextTimestamp > ScenarioData.GameTime);
             Assert.DoesNotContain("error:", screen);
