@@ -927,9 +927,10 @@ public static class Util
     }
 
     /// <summary>
-    /// Removes members whose value is "", [] or {} (also objects left empty by that), as the
-    /// engine's JSON writer emits them for null strings, lists and objects; a missing member
-    /// keeps its default when read back. Array elements are kept. Re-indented with 4 spaces.
+    /// Removes members whose value is "" or {} (also objects left empty by that), as the engine's
+    /// JSON writer emits them for null strings and objects; a missing member keeps its default
+    /// when read back. Lists stay, empty ones too: the load reads a saved list without a null
+    /// check, and a missing one would read back null. Re-indented with 4 spaces.
     /// Text that is not JSON is returned unchanged.
     /// </summary>
     public static string JsonRemoveEmpty(string json)
@@ -1041,10 +1042,9 @@ public static class Util
         {
             return raw == "\"\"";
         }
-        List<object> items = value as List<object>;
-        if (items != null)
+        if (value is List<object>)
         {
-            return items.Count == 0;
+            return false;
         }
         return ((List<KeyValuePair<string, object>>)value).Count == 0;
     }

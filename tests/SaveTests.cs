@@ -182,10 +182,10 @@ namespace Tests
             HexCoordinates goal = ScenarioData.Units.Find("I./Pz.Rgt.8").ParentStack.MovePathHex.Last();
             Assert.Equal((14, 9), (goal.Col, goal.Row));
             Assert.DoesNotContain(tanks, Stacks());
+            // The computer's side goes on with the script it had: its groups' orders came back.
+            Assert.Equal(new[] { "5 Ind", "7 Armd" }, AIStratManager.Script.GroupsAL.Select(x => x.Name).OrderBy(x => x));
             Assert.DoesNotContain("error:", screen);
-            // The errors: the AI cannot set up, as its map art is not written (nor is its script
-            // saved, so the load stops where it reads it).
-            Assert.All(Engine.Errors, e => Assert.Contains("GameManager.InitializeAI", e.StackTrace));
+            Assert.Empty(Engine.Errors);
         }
 
         [Fact]
@@ -236,7 +236,7 @@ namespace Tests
             Assert.Equal(DateTime.Parse("1941-11-19"), ScenarioData.BattleMapsNextTimestamp.Date);
             Assert.True(ScenarioData.BattleMapsNextTimestamp > ScenarioData.GameTime);
             Assert.DoesNotContain("error:", screen);
-            Assert.All(Engine.Errors, e => Assert.Contains("GameManager.InitializeAI", e.StackTrace));
+            Assert.Empty(Engine.Errors);
         }
 
         [Fact]
@@ -293,7 +293,7 @@ namespace Tests
             Assert.Contains(Message + " \"Do you want to leave the tutorial?\"", screen);
             Assert.Contains("_mainScreen/TextVersion \"v.", screen);
             Assert.DoesNotContain("error:", screen);
-            Assert.All(Engine.Errors, e => Assert.Contains("GameManager.InitializeAI", e.StackTrace));
+            Assert.Empty(Engine.Errors);
         }
 
         [Fact]
@@ -340,7 +340,7 @@ namespace Tests
             }, states);
             Assert.Contains("\"uiScaleLevel\": 5", File.ReadAllText(Path.Combine(folder, "GameOptions.json")));
             Assert.DoesNotContain("error:", screen);
-            Assert.All(Engine.Errors, e => Assert.Contains("GameManager.InitializeAI", e.StackTrace));
+            Assert.Empty(Engine.Errors);
         }
     }
 }
