@@ -34,9 +34,8 @@ namespace Tests
         };
 
         /// <summary>
-        /// The typed input, whose comment lines ("# ...") the test acts on as the host reads them:
-        /// orders on the map are not written yet (issue 6), so the test gives the move order a map
-        /// click would, and it notes the map at the time of the save.
+        /// The typed input, whose comment lines ("# ...") the test acts on as the host reads them,
+        /// to note the game's state at that point of the run.
         /// </summary>
         private sealed class InputWithActions : StringReader
         {
@@ -74,11 +73,6 @@ namespace Tests
             return ScenarioData.Stacks.Select(x => x.HexCoord.Col + "," + x.HexCoord.Row + " " + string.Join("+", x.Units.Select(u => u.UnitName))).OrderBy(x => x).ToArray();
         }
 
-        private static Stack StackAt(int col, int row)
-        {
-            return ScenarioData.Stacks.First(x => x.HexCoord.Equals(HexCoordinates.FromOffsetCoordinates(col, row)));
-        }
-
         [Fact]
         public void ASavedGameLoadsWithItsUnitsOnTheirHexesAtItsTime()
         {
@@ -91,11 +85,7 @@ namespace Tests
             string screen = Run(
                 line =>
                 {
-                    if (line == "# order")
-                    {
-                        StackAt(6, 9).OrderMove(HexCoordinates.FromOffsetCoordinates(14, 9), null, true, false, false, false, false, false);
-                    }
-                    else if (line == "# saved")
+                    if (line == "# saved")
                     {
                         saved = Stacks();
                         savedTime = ScenarioData.GameTime;
@@ -109,7 +99,8 @@ namespace Tests
                 NewGame.Concat(new[]
                 {
                     "click PanelStartDay.ButtonStart_Click",
-                    "# order",
+                    // The tanks are sent east.
+                    "hex 6 9", "hex 14 9 right",
                     "key KeypadPlus", "key KeypadPlus", "key KeypadPlus", "key KeypadPlus",
                     "wait 6",
                     // An empty name is refused; the dialog offers the scenario's name first.
