@@ -67,10 +67,10 @@ namespace Tests
             return output.ToString();
         }
 
-        // Each stack on the map with its hex and units.
-        private static string[] Stacks()
+        // Each unit on the map with the hex it stands on.
+        private static string[] Units()
         {
-            return ScenarioData.Stacks.Select(x => x.HexCoord.Col + "," + x.HexCoord.Row + " " + string.Join("+", x.Units.Select(u => u.UnitName))).OrderBy(x => x).ToArray();
+            return ScenarioData.UnitsActive.Select(x => x.UnitName + " at " + x.Hex.Col + "," + x.Hex.Row).OrderBy(x => x).ToArray();
         }
 
         [Fact]
@@ -87,12 +87,12 @@ namespace Tests
                 {
                     if (line == "# saved")
                     {
-                        saved = Stacks();
+                        saved = Units();
                         savedTime = ScenarioData.GameTime;
                     }
                     else if (line == "# loaded")
                     {
-                        loaded = Stacks();
+                        loaded = Units();
                         loadedTime = ScenarioData.GameTime;
                     }
                 },
@@ -162,8 +162,9 @@ namespace Tests
 
             // Loaded: the same units on the same hexes, the same day and time; the move goes on.
             Assert.Contains("/ItemText \"Evening Attack\"", screen);
-            string tanks = saved.Single(x => x.EndsWith(" I./Pz.Rgt.8+II./Pz.Rgt.8"));
-            Assert.NotEqual("6,9 I./Pz.Rgt.8+II./Pz.Rgt.8", tanks);
+            Assert.Equal(17, saved.Length);
+            string tanks = saved.Single(x => x.StartsWith("I./Pz.Rgt.8 at "));
+            Assert.NotEqual("I./Pz.Rgt.8 at 6,9", tanks);
             Assert.Equal(saved, loaded);
             Assert.Contains(InGame + "/_panelStartDay/TextDay \"DAY 1/2\"", screen);
             Assert.Equal(savedTime.ToString("yyyy-MM-dd HH:mm:ss"), loadedTime.ToString("yyyy-MM-dd HH:mm:ss"));
@@ -172,7 +173,7 @@ namespace Tests
             Assert.Equal(GameModeType.LoadScenario, GameGlobal.GameMode);
             HexCoordinates goal = ScenarioData.Units.Find("I./Pz.Rgt.8").ParentStack.MovePathHex.Last();
             Assert.Equal((14, 9), (goal.Col, goal.Row));
-            Assert.DoesNotContain(tanks, Stacks());
+            Assert.DoesNotContain(tanks, Units());
             // The computer's side goes on with the script it had: its groups' orders came back.
             Assert.Equal(new[] { "5 Ind", "7 Armd" }, AIStratManager.Script.GroupsAL.Select(x => x.Name).OrderBy(x => x));
             Assert.DoesNotContain("error:", screen);
