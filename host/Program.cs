@@ -37,6 +37,7 @@ namespace Host
         {
             Engine.Reset();
             Engine.RuntimeTypes.UnionWith(new[] { typeof(Stack), typeof(Unit), typeof(AirMission), typeof(Airfield), typeof(ExplosionFlak) });
+            Engine.AssetProvider = ProvideAsset;
             Engine.LoadScene(BuildScene);
             Engine.Frame();
 
@@ -97,6 +98,23 @@ namespace Host
             BuildPrefabs(main._gameManager);
             // The campaign map finds its battle markers by the prefab's name.
             main._campaignScreen._campaignBattleTemplate.name = "CampaignBattle";
+        }
+
+        /// <summary>
+        /// The scene's text assets: MainManager's _fileTutorialN holds the text of the file
+        /// StreamingAssets/Tutorials/Tutorial N - ....ict, named after that file as the engine names
+        /// an asset. Every other asset is a blank one.
+        /// </summary>
+        private static UnityEngine.Object ProvideAsset(Type type, string name)
+        {
+            Match match = Regex.Match(name, "^_fileTutorial([0-9])$");
+            if (type != typeof(TextAsset) || !match.Success)
+            {
+                return null;
+            }
+
+            string file = Directory.GetFiles(Path.Combine(Application.streamingAssetsPath, "Tutorials"), "Tutorial " + match.Groups[1].Value + " *" + GameGlobal.TutorialExtension).Single();
+            return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) };
         }
 
         /// <summary>

@@ -1037,23 +1037,6 @@ public partial class GameManager : MonoBehaviour
 
     #endregion
 
-    #region Saved games
-
-    /// <summary>
-    /// Fills ScenarioData.BattleMapsItems for the battle-map history.
-    /// </summary>
-    public void FillBattleMaps()
-    {
-        // A scenario saved from the editor has no battle yet, so no history to record.
-        if (GameGlobal.State == GameState.ScenarioEditor)
-        {
-            return;
-        }
-        throw new NotImplementedException("issue 7: Saved games and tutorials");
-    }
-
-    #endregion
-
     #region End of battle
 
     /// <summary>
