@@ -644,10 +644,12 @@ public partial class GameManager : MonoBehaviour
         {
             stopTime = WeGoTurnEnd();
         }
-        gameTimeDelta = Mathf.Max(0f, Mathf.Min(gameTimeDelta, (float)(stopTime - ScenarioData.GameTime).TotalSeconds));
+        float remaining = (float)(stopTime - ScenarioData.GameTime).TotalSeconds;
+        gameTimeDelta = Mathf.Max(0f, Mathf.Min(gameTimeDelta, remaining));
 
         GameGlobal.GameTimeElapsed += gameTimeDelta;
-        ScenarioData.GameTime = GameGlobal.ElapsedToDateTime(GameGlobal.GameTimeElapsed);
+        // The float clock cannot always land on the stop time: the cycle that reaches it stands there.
+        ScenarioData.GameTime = gameTimeDelta >= remaining ? stopTime : GameGlobal.ElapsedToDateTime(GameGlobal.GameTimeElapsed);
         GameGlobal.GameCycle++;
 
         MovementManager.DoMovement(gameTimeDelta);
