@@ -150,7 +150,7 @@ namespace Tests
                 Assert.Equal(2, loaded.ScenarioMap);
                 Assert.Equal(70, loaded.OddsAX);
                 Assert.Equal((3, 5), (loaded.BorderHex1.Col, loaded.BorderHex1.Row));
-                // Lists left out by JsonRemoveEmpty come back empty, not null.
+                // Empty lists come back empty, not null.
                 Assert.Empty(loaded.Units);
             }
         }
