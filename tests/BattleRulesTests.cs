@@ -161,36 +161,7 @@ namespace Tests
         // outside the program) when the input reaches the line "#delete".
         private static string Run(Action action, params string[] lines)
         {
-            SteamApps.Subscribed = true;
-            StringWriter output = new StringWriter();
-            Host.Program.Run(new InputWithAction(lines, action), output);
-            return output.ToString();
-        }
-
-        private sealed class InputWithAction : TextReader
-        {
-            private readonly Queue<string> _lines;
-            private readonly Action _action;
-
-            public InputWithAction(IEnumerable<string> lines, Action action)
-            {
-                _lines = new Queue<string>(lines);
-                _action = action;
-            }
-
-            public override string ReadLine()
-            {
-                if (_lines.Count == 0)
-                {
-                    return null;
-                }
-                string line = _lines.Dequeue();
-                if (line == "#delete")
-                {
-                    _action();
-                }
-                return line;
-            }
+            return HostRun.Start(true, line => { if (line == "#delete") { action(); } }, lines);
         }
     }
 }

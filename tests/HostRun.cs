@@ -26,12 +26,41 @@ namespace Tests
         /// </summary>
         public static string Start(bool subscribed, params string[] lines)
         {
+            return Start(subscribed, (Action<string>)null, lines);
+        }
+
+        /// <summary>
+        /// As Start; onComment is called with each comment line ("#...") as the host reads it, so
+        /// that the test acts, or notes the game's state, at that point of the run.
+        /// </summary>
+        public static string Start(bool subscribed, Action<string> onComment, params string[] lines)
+        {
             SteamApps.Subscribed = subscribed;
             // A program starts with no scenario loaded; in one test process a battle's lists outlive its run.
             ScenarioData.ClearLists();
             StringWriter output = new StringWriter();
-            Host.Program.Run(new StringReader(string.Join("\n", lines)), output);
+            Host.Program.Run(new CommentHook(string.Join("\n", lines), onComment), output);
             return output.ToString();
+        }
+
+        private sealed class CommentHook : StringReader
+        {
+            private readonly Action<string> _onComment;
+
+            public CommentHook(string text, Action<string> onComment) : base(text)
+            {
+                _onComment = onComment;
+            }
+
+            public override string ReadLine()
+            {
+                string line = base.ReadLine();
+                if (line != null && line.StartsWith("#") && _onComment != null)
+                {
+                    _onComment(line);
+                }
+                return line;
+            }
         }
     }
 }

@@ -235,10 +235,7 @@ namespace Tests
             List<string> all = new List<string>(NewGame);
             all.Add("#load");
             all.AddRange(lines);
-            Steamworks.SteamApps.Subscribed = true;
-            StringWriter output = new StringWriter();
-            Host.Program.Run(new HookReader(all, line => (line == "#load" ? afterLoad : line == "#hook" ? hook : null)?.Invoke()), output);
-            return output.ToString();
+            return HostRun.Start(true, line => (line == "#load" ? afterLoad : line == "#hook" ? hook : null)?.Invoke(), all.ToArray());
         }
 
         private static string TestScenario()
@@ -282,31 +279,6 @@ namespace Tests
         private static string Hex(HexCoordinates hex)
         {
             return hex.Col + "," + hex.Row;
-        }
-
-        // The typed input, calling back when the host reads a marker line (which it skips as a
-        // comment).
-        private sealed class HookReader : TextReader
-        {
-            private readonly Queue<string> _lines;
-            private readonly Action<string> _onLine;
-
-            public HookReader(IEnumerable<string> lines, Action<string> onLine)
-            {
-                _lines = new Queue<string>(lines);
-                _onLine = onLine;
-            }
-
-            public override string ReadLine()
-            {
-                if (_lines.Count == 0)
-                {
-                    return null;
-                }
-                string line = _lines.Dequeue();
-                _onLine(line);
-                return line;
-            }
         }
     }
 }

@@ -33,38 +33,9 @@ namespace Tests
             "wait 1.5",
         };
 
-        /// <summary>
-        /// The typed input, whose comment lines ("# ...") the test acts on as the host reads them,
-        /// to note the game's state at that point of the run.
-        /// </summary>
-        private sealed class InputWithActions : StringReader
-        {
-            private readonly Action<string> _act;
-
-            public InputWithActions(string text, Action<string> act) : base(text)
-            {
-                _act = act;
-            }
-
-            public override string ReadLine()
-            {
-                string line = base.ReadLine();
-                if (line != null && line.StartsWith("#"))
-                {
-                    _act(line);
-                }
-                return line;
-            }
-        }
-
         private static string Run(Action<string> act, params string[] lines)
         {
-            SteamApps.Subscribed = true;
-            // As HostRun.Start: a program starts with no scenario loaded.
-            ScenarioData.ClearLists();
-            StringWriter output = new StringWriter();
-            Host.Program.Run(new InputWithActions(string.Join("\n", lines), act), output);
-            return output.ToString();
+            return HostRun.Start(true, act, lines);
         }
 
         // Each unit on the map with the hex it stands on.
