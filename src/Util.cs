@@ -840,9 +840,9 @@ public static class Util
         float length = change.magnitude;
         Vector3 limitedTarget = length > maxChange && length > 0f ? current - change * (maxChange / length) : target;
         Vector3 result = new Vector3(
-            SmoothDamp(current.x, limitedTarget.x, ref vx, smoothTime),
-            SmoothDamp(current.y, limitedTarget.y, ref vy, smoothTime),
-            SmoothDamp(current.z, limitedTarget.z, ref vz, smoothTime));
+            Mathf.SmoothDamp(current.x, limitedTarget.x, ref vx, smoothTime),
+            Mathf.SmoothDamp(current.y, limitedTarget.y, ref vy, smoothTime),
+            Mathf.SmoothDamp(current.z, limitedTarget.z, ref vz, smoothTime));
         velocity = new Vector3(vx, vy, vz);
         if ((result - target).magnitude < snapDistance)
         {
@@ -862,33 +862,11 @@ public static class Util
         float change = target - current;
         float maxChange = maxSpeed * smoothTime;
         float limitedTarget = Math.Abs(change) > maxChange ? current + Math.Sign(change) * maxChange : target;
-        float result = SmoothDamp(current, limitedTarget, ref velocity, smoothTime);
+        float result = Mathf.SmoothDamp(current, limitedTarget, ref velocity, smoothTime);
         if (Math.Abs(result - target) < 0.001f)
         {
             velocity = 0f;
             return target;
-        }
-        return result;
-    }
-
-    /// <summary>
-    /// One step of a critically damped spring (a cubic fit of exp(-x)) that does not overshoot.
-    /// </summary>
-    private static float SmoothDamp(float current, float target, ref float velocity, float smoothTime)
-    {
-        float deltaTime = Time.deltaTime;
-        smoothTime = Math.Max(0.0001f, smoothTime);
-        float omega = 2f / smoothTime;
-        float x = omega * deltaTime;
-        float decay = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-        float change = current - target;
-        float temp = (velocity + omega * change) * deltaTime;
-        velocity = (velocity - omega * temp) * decay;
-        float result = target + (change + temp) * decay;
-        if ((target - current > 0f) == (result > target))
-        {
-            result = target;
-            velocity = 0f;
         }
         return result;
     }

@@ -407,12 +407,13 @@ namespace UnityEngine
         public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime)
         {
             target = current + DeltaAngle(current, target);
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, Time.deltaTime);
+            return SmoothDamp(current, target, ref currentVelocity, smoothTime);
         }
 
-        // Critically damped spring, stepped by deltaTime (the usual closed-form approximation).
-        private static float SmoothDamp(float current, float target, ref float velocity, float smoothTime, float deltaTime)
+        // Critically damped spring, stepped by the frame's deltaTime (the usual closed-form approximation).
+        public static float SmoothDamp(float current, float target, ref float velocity, float smoothTime)
         {
+            float deltaTime = Time.deltaTime;
             smoothTime = Max(0.0001f, smoothTime);
             float omega = 2f / smoothTime;
             float x = omega * deltaTime;
