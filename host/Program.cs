@@ -96,6 +96,7 @@ namespace Host
             BuildMap(main._gameManager);
             BuildBattleMaps(main._battleMapsDialog);
             BuildPrefabs(main._gameManager);
+            BuildToggleGroups(main);
             // The campaign map finds its battle markers by the prefab's name.
             main._campaignScreen._campaignBattleTemplate.name = "CampaignBattle";
         }
@@ -141,6 +142,34 @@ namespace Host
                     sprite.name = field.Name + "_1";
                     body.GetComponent<SpriteRenderer>().sprite = sprite;
                 }
+            }
+        }
+
+        /// <summary>
+        /// The scene's toggle groups: each set of sibling toggles that the code reads one by one as a single
+        /// choice, so that turning one on turns the others off. Map 1 is the create-scenario dialog's default
+        /// map, and custom the other scenario type.
+        /// </summary>
+        private static void BuildToggleGroups(MainManager main)
+        {
+            foreach (Component screen in new Component[] { main._scenarioScreen, main._campaignScreen })
+            {
+                BuildToggleGroup(screen.transform.Find("ToggleGroupSide"), "ToggleAxis", "ToggleAllies");
+                BuildToggleGroup(screen.transform.Find("ToggleGroupDifficulty"), "ToggleEasy", "ToggleNormal", "ToggleHard");
+            }
+            BuildToggleGroup(main._createScenarioDialog.transform.Find("Panel/ToggleGroupMap"), "ToggleMap1", "ToggleMap2", "ToggleMap3");
+            BuildToggleGroup(main._createScenarioDialog.transform.Find("Panel2/ToggleGroupScenarioType"), "ToggleOriginal", "ToggleCustom");
+            Transform misc = main._optionsDialog.transform.Find("PanelMisc/Misc");
+            BuildToggleGroup(misc.Find("ToggleUIScale"), "ToggleUIScale1", "ToggleUIScale2", "ToggleUIScale3", "ToggleUIScale4", "ToggleUIScale5");
+            BuildToggleGroup(misc.Find("ToggleUnitScale"), "ToggleUnitScale1", "ToggleUnitScale2", "ToggleUnitScale3", "ToggleUnitScale4", "ToggleUnitScale5");
+        }
+
+        private static void BuildToggleGroup(Transform parent, params string[] toggles)
+        {
+            ToggleGroup group = parent.gameObject.AddComponent<ToggleGroup>();
+            foreach (string toggle in toggles)
+            {
+                parent.Find(toggle).GetComponent<Toggle>().group = group;
             }
         }
 

@@ -619,14 +619,9 @@ public class DialogOptions : MonoBehaviour
     // Update counter text after changed scale
     GameGlobal.GameManager._panelCommand.UpdateTooltipsHotkeys();
     GameGlobal.GameManager._panelView.UpdateTooltipsHotkeys();
-    // The panels show the running game; opened from the main menu there is none, and a new game
-    // fills them when it starts.
-    if (GameGlobal.InGame.activeSelf)
-    {
-      GameGlobal.GameManager._panelCommand.UpdatePanel();
-      GameGlobal.GameManager._panelGroups.UpdatePanel();
-      GameGlobal.GameManager._panelAirfields.UpdatePanel();
-    }
+    GameGlobal.GameManager._panelCommand.UpdatePanel();
+    GameGlobal.GameManager._panelGroups.UpdatePanel();
+    GameGlobal.GameManager._panelAirfields.UpdatePanel();
 
     // Closing here runs the same Hide path as Cancel, including the OnPanelClosed(true) callback.
     this.Hide();

@@ -396,12 +396,26 @@ public class ScreenCampaign : MonoBehaviour
 
         if (GameGlobal.GameMode == GameModeType.LoadCampaign || GameGlobal.GameMode == GameModeType.ContinueCampaign)
         {
-            // Every toggle is set, on or off: GetIsAxis and GetDifficulty read them one by one.
-            transform.Find("ToggleGroupSide").Find("ToggleAxis").GetComponent<Toggle>().isOn = _campaignSave.IsPlayerAxis;
-            transform.Find("ToggleGroupSide").Find("ToggleAllies").GetComponent<Toggle>().isOn = !_campaignSave.IsPlayerAxis;
-            transform.Find("ToggleGroupDifficulty").Find("ToggleEasy").GetComponent<Toggle>().isOn = _campaignSave.AILevel == AILevelType.Easy;
-            transform.Find("ToggleGroupDifficulty").Find("ToggleNormal").GetComponent<Toggle>().isOn = _campaignSave.AILevel == AILevelType.Normal;
-            transform.Find("ToggleGroupDifficulty").Find("ToggleHard").GetComponent<Toggle>().isOn = _campaignSave.AILevel == AILevelType.Hard;
+            if (_campaignSave.IsPlayerAxis)
+            {
+                transform.Find("ToggleGroupSide").Find("ToggleAxis").GetComponent<Toggle>().isOn = true;
+            }
+            else
+            {
+                transform.Find("ToggleGroupSide").Find("ToggleAllies").GetComponent<Toggle>().isOn = true;
+            }
+            switch (_campaignSave.AILevel)
+            {
+                case AILevelType.Easy:
+                    transform.Find("ToggleGroupDifficulty").Find("ToggleEasy").GetComponent<Toggle>().isOn = true;
+                    break;
+                case AILevelType.Normal:
+                    transform.Find("ToggleGroupDifficulty").Find("ToggleNormal").GetComponent<Toggle>().isOn = true;
+                    break;
+                default:
+                    transform.Find("ToggleGroupDifficulty").Find("ToggleHard").GetComponent<Toggle>().isOn = true;
+                    break;
+            }
         }
 
         bool isNewSave = GameGlobal.GameMode == GameModeType.NewCampaign;

@@ -23,9 +23,7 @@ namespace Tests
             "click ScreenMain.BtnHistoricalCampaign_Click",
             "click DialogCampaign.ButtonNewCampaign_Click",
             "show " + Screen,
-            "set " + Screen + "/ToggleGroupSide/ToggleAxis false",
             "set " + Screen + "/ToggleGroupSide/ToggleAllies true",
-            "set " + Screen + "/ToggleGroupDifficulty/ToggleNormal false",
             "set " + Screen + "/ToggleGroupDifficulty/ToggleHard true",
             "click ScreenCampaign.ButtonPlay_Click",
         };

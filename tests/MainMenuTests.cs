@@ -44,8 +44,6 @@ namespace Tests
                 "click DialogOptions.ButtonResolutionPrevious_Click",
                 "set " + Options + "PanelMisc/Volume/SliderMasterVolume 0.5",
                 "set " + Options + "PanelMisc/Volume/SliderEffectsVolume 0.1",
-                // The scene's toggle group turns the former choice off.
-                "set " + Options + "PanelMisc/Misc/ToggleUIScale/ToggleUIScale3 false",
                 "set " + Options + "PanelMisc/Misc/ToggleUIScale/ToggleUIScale5 true",
                 "set " + Options + "PanelMisc/Misc/ToggleCustomLog false",
                 "click DialogOptions.ButtonNotifications_Click",
@@ -112,7 +110,7 @@ namespace Tests
                 Console.SetOut(standardOut);
             }
 
-            Assert.Contains("OpenURL: " + Application.streamingAssetsPath + "/Manual & EULA/AaD North Africa Manual.pdf", console.ToString());
+            Assert.Contains("OpenURL: " + GameGlobal.GameManualPath, console.ToString());
             Assert.False(Engine.QuitRequested);
         }
 

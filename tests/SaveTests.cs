@@ -274,7 +274,6 @@ namespace Tests
                     "#",
                     "key Escape",
                     "click DialogGameMenu.ButtonOptions_Click",
-                    "set MainManager/_globalDialogs/_optionsDialog/PanelMisc/Misc/ToggleUIScale/ToggleUIScale3 false",
                     "set MainManager/_globalDialogs/_optionsDialog/PanelMisc/Misc/ToggleUIScale/ToggleUIScale5 true",
                     "click DialogOptions.ButtonApply_Click",
                     "#",

@@ -20,10 +20,11 @@ namespace Tests
                 "click ScreenMain.BtnScenario_Click",
                 "click DialogScenario.ButtonNewScenario_Click",
                 "show " + Screen,
-                "set " + Screen + "/ToggleGroupSide/ToggleAxis false",
+                "set " + Screen + "/ToggleGroupSide/ToggleAllies true",
                 "set " + Screen + "/ToggleGroupDifficulty/ToggleHard true",
                 "show " + Screen + "/TextDifficulty",
-                "click ScreenScenario.ButtonPlay_Click");
+                "click ScreenScenario.ButtonPlay_Click",
+                "wait 1.5");
 
             // The list holds the shipped scenario, selected, with its texts for the Axis side.
             Assert.Contains("/ItemText \"Desert Crossroads\"", screen);
@@ -37,14 +38,15 @@ namespace Tests
             Assert.Contains(Screen + "/TextDifficulty \"Difficulty: Easy (AI Hard)\"", screen);
             Assert.DoesNotContain("error:", screen);
 
-            // Play hands the file, side and AI level to the loading dialog.
+            // Play hands the file, side and AI level to the loading dialog, and the battle starts as the Allies.
             Assert.Equal(GameModeType.NewScenario, GameGlobal.GameMode);
             Assert.Equal(Path.GetFullPath(Path.Combine(Application.streamingAssetsPath, "Scenarios", "Desert Crossroads.ics")), Path.GetFullPath(GameGlobal.NewGameScenario));
             Assert.False(GameGlobal.NewGameIsAxis);
             Assert.Equal(AILevelType.Hard, GameGlobal.NewGameAILevel);
             Assert.False(GameGlobal.NewGameMultiplayer);
-            Assert.True(GameGlobal.LoadingGameDialog.gameObject.activeSelf);
             Assert.False(GameGlobal.ScenarioScreen.gameObject.activeSelf);
+            Assert.True(GameGlobal.GameManager.gameObject.activeSelf);
+            Assert.False(ScenarioData.IsPlayerAxis);
             Assert.Empty(Engine.Errors);
 
             // The file is what the game's loading reads back.

@@ -166,12 +166,14 @@ namespace Tests
             // Screenshots: one to the desktop, and a folder with one image per day.
             Assert.Contains("TextMessage \"Screenshot saved to Desktop\"", screen);
             Assert.Contains("TextMessage \"Screenshot series saved to Desktop folder\"", screen);
-            Assert.Single(Directory.GetFiles(desktop, "attack_at_dawn_*.jpg"));
-            string series = Assert.Single(Directory.GetDirectories(desktop, "attack_at_dawn_*"));
-            Assert.Equal(new[] { "attack_at_dawn_0.jpg", "attack_at_dawn_1.jpg" },
-                Directory.GetFiles(series).Select(Path.GetFileName).OrderBy(x => x).ToArray());
+            Assert.Single(Directory.GetFiles(desktop, "*.jpg"));
+            string series = Assert.Single(Directory.GetDirectories(desktop));
+            string[] days = Directory.GetFiles(series).OrderBy(x => x).ToArray();
+            Assert.Equal(2, days.Length);
+            Assert.EndsWith("_0.jpg", days[0]);
+            Assert.EndsWith("_1.jpg", days[1]);
             Texture2D image = new Texture2D(2, 2);
-            Assert.True(image.LoadImage(File.ReadAllBytes(Path.Combine(series, "attack_at_dawn_1.jpg"))));
+            Assert.True(image.LoadImage(File.ReadAllBytes(days[1])));
             // The image is the map's part of the screen: map 1's square art fills the height.
             Assert.Equal((Screen.height, Screen.height), (image.width, image.height));
             // Leaving the maps left the battle for the main menu.

@@ -15,6 +15,19 @@ namespace UnityEngine.UI
         [SerializeField]
         private bool _isOn;
 
+        private ToggleGroup _group;
+
+        // The group of the toggle's choice, if any: turned on, the toggle turns the group's others off.
+        public ToggleGroup group
+        {
+            get { return _group; }
+            set
+            {
+                _group = value;
+                _group?.RegisterToggle(this);
+            }
+        }
+
         public bool isOn
         {
             get { return _isOn; }
@@ -26,6 +39,10 @@ namespace UnityEngine.UI
                     return;
                 }
                 _isOn = value;
+                if (value && _group != null)
+                {
+                    _group.NotifyToggleOn(this);
+                }
                 onValueChanged.Invoke(value);
             }
         }
