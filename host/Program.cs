@@ -68,13 +68,15 @@ namespace Host
         }
 
         /// <summary>
-        /// The scene: SteamManager, then MainManager with what its fields name, the screens under the pre-game
-        /// object, the dialogs under the global dialogs (the message dialog last, above the others), the
-        /// game manager under the in-game object, and the editor dialogs under their container.
+        /// The scene: SteamManager, the handler that forwards the engine's log to the game's log, then
+        /// MainManager with what its fields name, the screens under the pre-game object, the dialogs under
+        /// the global dialogs (the message dialog last, above the others), the game manager under the
+        /// in-game object, and the editor dialogs under their container.
         /// </summary>
         private static void BuildScene()
         {
             Engine.CreateSceneObject("SteamManager").AddComponent<SteamManager>();
+            Engine.CreateSceneObject("GlobalExceptionHandler").AddComponent<GlobalExceptionHandler>();
             MainManager main = Engine.CreateSceneObject("MainManager").AddComponent<MainManager>();
             foreach (FieldInfo field in typeof(MainManager).GetFields())
             {
@@ -97,6 +99,7 @@ namespace Host
             BuildBattleMaps(main._battleMapsDialog);
             BuildPrefabs(main._gameManager);
             BuildToggleGroups(main);
+            WireControls(main);
             // The campaign map finds its battle markers by the prefab's name.
             main._campaignScreen._campaignBattleTemplate.name = "CampaignBattle";
         }
@@ -162,6 +165,17 @@ namespace Host
             Transform misc = main._optionsDialog.transform.Find("PanelMisc/Misc");
             BuildToggleGroup(misc.Find("ToggleUIScale"), "ToggleUIScale1", "ToggleUIScale2", "ToggleUIScale3", "ToggleUIScale4", "ToggleUIScale5");
             BuildToggleGroup(misc.Find("ToggleUnitScale"), "ToggleUnitScale1", "ToggleUnitScale2", "ToggleUnitScale3", "ToggleUnitScale4", "ToggleUnitScale5");
+        }
+
+        /// <summary>
+        /// The change events that the scene wires to handlers no code calls: the create-scenario dialog's
+        /// scenario type, the options' debug log and the lobby's lock.
+        /// </summary>
+        private static void WireControls(MainManager main)
+        {
+            main._createScenarioDialog.transform.Find("Panel2/ToggleGroupScenarioType/ToggleOriginal").GetComponent<Toggle>().onValueChanged.AddListener(isOn => main._createScenarioDialog.UpdateScreenType());
+            main._optionsDialog.transform.Find("PanelMisc/Misc/ToggleCustomLog").GetComponent<Toggle>().onValueChanged.AddListener(main._optionsDialog.ToggleCustomLog_ValueChanged);
+            main._multiplayerScreen.transform.Find("Info/ToggleLock").GetComponent<Toggle>().onValueChanged.AddListener(main._multiplayerScreen.ToggleLock_ValueChanged);
         }
 
         private static void BuildToggleGroup(Transform parent, params string[] toggles)
@@ -284,6 +298,11 @@ namespace Host
                     {
                         Click(words[3], words.Length > 4 ? line.Substring(line.IndexOf(words[3]) + words[3].Length).Trim() : null);
                     }
+                    Engine.Frame();
+                    return true;
+                case "hold":
+                case "release":
+                    Engine.SetKeyHeld((KeyCode)Enum.Parse(typeof(KeyCode), words[1]), words[0] == "hold");
                     Engine.Frame();
                     return true;
                 case "hex":

@@ -225,8 +225,7 @@ public partial class GameManager : MonoBehaviour
         SetSelected(stacks, null);
     }
 
-    // The one place the selection changes: the stacks' markers follow it and a pending order
-    // ends.
+    // The one place the selection changes: the markers follow it and a pending order ends.
     private void SetSelected(StackList stacks, object selectedObject)
     {
         foreach (Stack stack in SelectedStacks)
@@ -240,6 +239,8 @@ public partial class GameManager : MonoBehaviour
         {
             stack.ShowSelect(true);
         }
+        ShowSelect(SelectedObject, false);
+        ShowSelect(selectedObject, true);
         SelectedStacks = stacks;
         SelectedObject = selectedObject;
         if (EventSystem.current != null)
@@ -247,6 +248,19 @@ public partial class GameManager : MonoBehaviour
             EventSystem.current.SetSelectedGameObject(null);
         }
         ChangeOrder(OrderMode.None);
+    }
+
+    // An objective's or a supply source's marker follows the selection as a stack's does.
+    private static void ShowSelect(object selectedObject, bool show)
+    {
+        if (selectedObject is Objective objective && objective != null)
+        {
+            objective.ShowSelect(show);
+        }
+        else if (selectedObject is SupplySource supplySource && supplySource != null)
+        {
+            supplySource.ShowSelect(show);
+        }
     }
 
     /// <summary>

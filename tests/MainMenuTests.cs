@@ -82,6 +82,27 @@ namespace Tests
         }
 
         [Fact]
+        public void AnEngineErrorReachesTheDebugLogWhileTheOptionIsOn()
+        {
+            HostRun.NewDataFolder();
+            int errors = 0;
+
+            HostRun.Start(true, line => Debug.LogError("Supply line cut " + ++errors),
+                "click DialogMessage.BtnOK_Click",
+                "#",
+                "click ScreenMain.BtnOptions_Click",
+                "set " + Options + "PanelMisc/Misc/ToggleCustomLog false",
+                "click DialogOptions.ButtonApply_Click",
+                "#");
+
+            // The debug log is on at the first start; switched off, it hides its folder's link and logs no more.
+            string log = File.ReadAllText(DialogOptions.CustomLogPath);
+            Assert.Contains("GlobalExceptionHandler: type=Error , condition=Supply line cut 1 ,", log);
+            Assert.DoesNotContain("Supply line cut 2", log);
+            Assert.False(GameGlobal.OptionsDialog.transform.Find("PanelMisc/Misc/LinkCustomLog").gameObject.activeSelf);
+        }
+
+        [Fact]
         public void CreditsOpenAndEscapeClosesThem()
         {
             HostRun.NewDataFolder();

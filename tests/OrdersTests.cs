@@ -82,11 +82,12 @@ namespace Tests
         [Fact]
         public void SelectionInspectsTheMapAndTheSelectedStacksMoveHaltAndTakeUnitOrders()
         {
+            List<string> marked = new List<string>();
             string screen = Start(RiverAt9_13, Concat(StartDayPaused, new[]
             {
-                "hex 15 10", "show " + InGame + "/_panelInfo/PanelObjective",
-                "hex 1 10", "show " + InGame + "/_panelInfo/PanelSupplySource",
-                "click PanelGroups.Btn_Click GroupKG 15", "show " + InGame + "/_panelInfo/PanelGroup",
+                "hex 15 10", "show " + InGame + "/_panelInfo/PanelObjective", "#hook",
+                "hex 1 10", "show " + InGame + "/_panelInfo/PanelSupplySource", "#hook",
+                "click PanelGroups.Btn_Click GroupKG 15", "show " + InGame + "/_panelInfo/PanelGroup", "#hook",
                 // The river is refused; the stack then moves for 10 s at x256 and halts.
                 "hex 8 14", "hex 9 13 right", "hex 12 14 right",
                 "click PanelView.BtnPlus_Click", "click PanelView.BtnPlus_Click", "click PanelView.BtnPlus_Click", "click PanelView.BtnPlus_Click",
@@ -96,8 +97,11 @@ namespace Tests
                 // The second click picks the other half of the split; it fights the Hussars first.
                 "hex 6 9", "hex 7 9 right",
                 "show " + InGame + "/_panelNotification",
-            }));
+            }), () => marked.Add(string.Join(" ", ScenarioData.Objectives.Where(x => x.IsSelected).Select(x => x.ObjectiveName)
+                .Concat(ScenarioData.SupplySources.Where(x => x.IsSelected).Select(x => Hex(x.Hex))))));
 
+            // The selected objective or supply source is marked until the selection moves on.
+            Assert.Equal(new[] { "Crossroads", "1,10", "" }, marked);
             Assert.Contains("PanelObjective/TextObjective \"Crossroads\"", screen);
             Assert.Contains("PanelSupplySource/TextSupplySource \"<u>Axis Supply\"", screen);
             Assert.Contains("PanelGroup/TextGroup \"Kampfgruppe 15. Pz.Div.\"", screen);
@@ -207,6 +211,20 @@ namespace Tests
             Assert.Contains("Unit View: COUNTERS", screen);
             Assert.Equal(4, GameGlobal.CameraController.CurrentZoomLevel);
             Assert.True(GameGlobal.CameraController.transform.position.x > cameraBefore.x);
+            AssertNoErrors(screen);
+        }
+
+        [Fact]
+        public void CtrlClickAddsAStackToTheSelectionAndShiftRightClickMovesItByRoad()
+        {
+            string screen = Start(null, Concat(StartDayPaused, new[]
+            {
+                "hex 7 11", "hold LeftControl", "hex 8 13", "release LeftControl",
+                "hold LeftShift", "hex 12 12 right", "release LeftShift",
+            }));
+
+            Assert.Equal(new[] { "7,11", "8,13" }, GameGlobal.GameManager.SelectedStacks.Select(x => Hex(x.HexCoord)).OrderBy(x => x));
+            Assert.Equal(AIFormationType.Road, Assert.Single(ScenarioData.Formations).TypeOfFormation);
             AssertNoErrors(screen);
         }
 
