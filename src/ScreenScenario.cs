@@ -12,6 +12,7 @@ using UnityEngine.UI;
 public class ScreenScenario : MonoBehaviour
 {
     public GameObject _scenarioItemTemplate;
+    public GameObject _historyItemTemplate;
     private bool _isMultiplayer;
     private bool _isHost;
     private string _filePath = "";
@@ -283,6 +284,7 @@ public class ScreenScenario : MonoBehaviour
         }
 
         UpdateFormData();
+        FillTabs();
     }
 
     #region Update UI Data
@@ -307,6 +309,7 @@ public class ScreenScenario : MonoBehaviour
         }
 
         UpdateFormData();
+        FillTabs();
     }
 
     private void SetSideAndAILevel(bool isAxis, AILevelType aiLevel)
@@ -339,7 +342,71 @@ public class ScreenScenario : MonoBehaviour
         transform.Find("Orders").Find("TextOrders").GetComponent<TextMeshProUGUI>().text = isAxis ? _scenarioSave.OrdersAX : _scenarioSave.OrdersAL;
     }
 
+    // The scenario's map on the Scenario tab, and its history, where it has one, on the History
+    // tab; the battle maps of a saved game. A newly selected scenario opens on the Scenario tab.
+    private void FillTabs()
+    {
+        string name = _scenarioSave != null ? _scenarioSave.ScenarioName : "";
+        string mapPath = (_scenarioSave != null && _scenarioSave.IsOriginal ? GameGlobal.ScenarioMapsFolder : GameGlobal.CustomScenarioMapsFolder) + "/" + name + ".png";
+        Transform map = transform.Find("PanelScenario").Find("ImageMap");
+        map.gameObject.SetActive(_scenarioSave != null && File.Exists(mapPath));
+        if (map.gameObject.activeSelf)
+        {
+            map.GetComponent<Image>().sprite = LoadSprite(mapPath);
+        }
+
+        Transform tr = transform.Find("PanelHistory").Find("ScrollHistory").GetComponent<ScrollRect>().content.transform;
+        foreach (Transform t in tr)
+        {
+            Destroy(t.gameObject);
+        }
+        string historyPath = GameGlobal.ScenarioHistoryFolder + "/" + name + ".json";
+        bool hasHistory = _scenarioSave != null && File.Exists(historyPath);
+        if (hasHistory)
+        {
+            foreach (ScenarioHistoryItem item in JsonUtility.FromJson<ScenarioHistory>(File.ReadAllText(historyPath)).History)
+            {
+                GameObject go = Instantiate(_historyItemTemplate, tr);
+                go.transform.Find("ItemText").GetComponent<TextMeshProUGUI>().text = item.Text;
+                go.transform.Find("ItemImage").GetComponent<Image>().sprite = LoadSprite(GameGlobal.ScenarioHistoryFolder + "/" + item.Image);
+            }
+        }
+        transform.Find("ButtonHistory").gameObject.SetActive(hasHistory);
+        transform.Find("ButtonBattleMaps").gameObject.SetActive(_scenarioSave != null && GameGlobal.GameMode == GameModeType.LoadScenario);
+        ShowTab(ScreenScenarioTab.Scenario);
+    }
+
+    private void ShowTab(ScreenScenarioTab tab)
+    {
+        transform.Find("PanelScenario").gameObject.SetActive(tab == ScreenScenarioTab.Scenario);
+        transform.Find("PanelHistory").gameObject.SetActive(tab == ScreenScenarioTab.History);
+    }
+
+    // An image file as a sprite, as the campaign screen loads its arrows.
+    private static Sprite LoadSprite(string path)
+    {
+        Texture2D texture2D = new Texture2D(2, 2);
+        texture2D.LoadImage(File.ReadAllBytes(path));
+        return Sprite.Create(texture2D, new Rect(0, 0, texture2D.width, texture2D.height), new Vector2(.5f, .5f), 100);
+    }
+
     #endregion
+
+    public void ButtonScenario_Click()
+    {
+        ShowTab(ScreenScenarioTab.Scenario);
+    }
+
+    public void ButtonHistory_Click()
+    {
+        ShowTab(ScreenScenarioTab.History);
+    }
+
+    // The battle maps of the selected saved game; closing them returns to this screen.
+    public void ButtonBattleMaps_Click()
+    {
+        GameGlobal.BattleMapsDialog.Show(_filePath, false);
+    }
 
     public void ButtonBack_Click()
     {

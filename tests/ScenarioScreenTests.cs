@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -59,6 +61,53 @@ namespace Tests
             Assert.Equal(2, save.Airfields.Count);
             Assert.Equal(4, save.AirUnits.Count);
             Assert.Equal(6, save.Units[0].Hex.Col);
+        }
+
+        // Which of the screen's tabs and buttons are shown, and whether the map and each history
+        // entry have their image.
+        private static string Tabs()
+        {
+            Transform screen = GameGlobal.ScenarioScreen.transform;
+            Transform content = screen.Find("PanelHistory/ScrollHistory/Viewport/Content");
+            return string.Join(" ", new[] { "PanelScenario", "PanelHistory", "ButtonHistory", "ButtonBattleMaps" }.Where(x => screen.Find(x).gameObject.activeSelf))
+                + (screen.Find("PanelScenario/ImageMap").gameObject.activeSelf && screen.Find("PanelScenario/ImageMap").GetComponent<UnityEngine.UI.Image>().sprite != null ? " map" : "")
+                + " " + content.Cast<Transform>().Count(x => x.Find("ItemImage").GetComponent<UnityEngine.UI.Image>().sprite != null) + " images";
+        }
+
+        [Fact]
+        public void TheHistoryTabShowsTheScenariosEntriesAndTheScenarioTabItsMap()
+        {
+            HostRun.NewDataFolder();
+            List<string> tabs = new List<string>();
+            string screen = HostRun.Start(true, line => tabs.Add(Tabs()),
+                "click DialogMessage.BtnOK_Click",
+                "click ScreenMain.BtnScenario_Click",
+                "click DialogScenario.ButtonNewScenario_Click",
+                "#",
+                "click ScreenScenario.ButtonHistory_Click",
+                "show " + Screen + "/PanelHistory",
+                "#",
+                "click ScreenScenario.ButtonScenario_Click",
+                "#",
+                "key DownArrow",
+                "wait 0.1",
+                "show " + Screen + "/TextTitle",
+                "#");
+
+            // The crossroads opens on its Scenario tab with its map, and offers its history: both
+            // entries, each with its text and image. The ridge has no history: its Scenario tab only.
+            Assert.Equal(new[]
+            {
+                "PanelScenario ButtonHistory map 2 images",
+                "PanelHistory ButtonHistory map 2 images",
+                "PanelScenario ButtonHistory map 2 images",
+                "PanelScenario map 0 images",
+            }, tabs);
+            Assert.Contains("/ItemText \"On the morning of 18 November 1941 two battle groups", screen);
+            Assert.Contains("/ItemText \"By the next evening the tanks", screen);
+            Assert.Contains(Screen + "/TextTitle \"Ridge Counterattack\"", screen);
+            Assert.DoesNotContain("error:", screen);
+            Assert.Empty(Engine.Errors);
         }
     }
 }
