@@ -109,5 +109,51 @@ namespace Tests
             Assert.DoesNotContain("error:", screen);
             Assert.Empty(Engine.Errors);
         }
+
+        [Fact]
+        public void ASavedGamesBattleMapsOpenFromTheLoadListAndCloseBackToIt()
+        {
+            HostRun.NewDataFolder();
+            const string Maps = "MainManager/_globalDialogs/_battleMapsDialog";
+            List<string> shown = new List<string>();
+            string screen = HostRun.Start(true, line => shown.Add(GameGlobal.ScenarioScreen.gameObject.activeSelf + " "
+                + GameGlobal.ScenarioScreen.transform.Find("ButtonBattleMaps").gameObject.activeSelf + " " + GameGlobal.BattleMapsDialog.gameObject.activeSelf),
+                "click DialogMessage.BtnOK_Click",
+                "click ScreenMain.BtnScenario_Click",
+                "click DialogScenario.ButtonNewScenario_Click",
+                "#",
+                "click ScreenScenario.ButtonPlay_Click",
+                "wait 1.5",
+                "click PanelStartDay.ButtonStart_Click",
+                "wait 1",
+                "key Escape",
+                "click DialogGameMenu.ButtonSave_Click",
+                "set MainManager/_globalDialogs/_panelSaveLoad/InputScenarioName First Light",
+                "click DialogSave.ButtonSave_Click",
+                "click DialogMessage.BtnOK_Click",
+                "click DialogGameMenu.ButtonExit_Click",
+                "click DialogMessage.BtnOK_Click",
+                "click ScreenMain.BtnScenario_Click",
+                "click DialogScenario.ButtonLoadScenario_Click",
+                "#",
+                "click ScreenScenario.ButtonBattleMaps_Click",
+                "wait 0.1",
+                "show " + Maps,
+                "#",
+                "click DialogBattleMaps.ButtonExit_Click",
+                "wait 0.1",
+                "show " + Screen + "/TextTitle",
+                "#");
+
+            // The screen, its battle-maps button and the battle maps at each step: the button is offered
+            // in the load list only; the maps open over the screen at the saved game's first day, with
+            // its groups, and close back to it.
+            Assert.Equal(new[] { "True False False", "True True False", "True True True", "True True False" }, shown);
+            Assert.Contains(Maps + "/Subtitle \"18 November 1941\"", screen);
+            Assert.Contains(Maps + "/Icons/3/TextName \"7 Armd\"", screen);
+            Assert.Contains(Screen + "/TextTitle \"Desert Crossroads\"", screen);
+            Assert.DoesNotContain("error:", screen);
+            Assert.Empty(Engine.Errors);
+        }
     }
 }
