@@ -295,11 +295,7 @@ public class ScreenScenario : MonoBehaviour
         _scenarioSave = null;
         _filePath = "";
 
-        transform.Find("ToggleGroupSide").Find("ToggleAxis").GetComponent<Toggle>().isOn = true;
-        transform.Find("ToggleGroupSide").Find("ToggleAllies").GetComponent<Toggle>().isOn = false;
-        transform.Find("ToggleGroupDifficulty").Find("ToggleEasy").GetComponent<Toggle>().isOn = false;
-        transform.Find("ToggleGroupDifficulty").Find("ToggleNormal").GetComponent<Toggle>().isOn = true;
-        transform.Find("ToggleGroupDifficulty").Find("ToggleHard").GetComponent<Toggle>().isOn = false;
+        SetSideAndAILevel(true, AILevelType.Normal);
         // The computer plays no side in a multiplayer game.
         transform.Find("ToggleGroupDifficulty").gameObject.SetActive(!_isMultiplayer);
         if (GameGlobal.IsGameModeCampaign)
