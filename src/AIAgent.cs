@@ -51,7 +51,7 @@ public class AIAgent {
       TargetAreas = AIData.AreaList.Where(x => agentSave.TargetAreas.Contains(x.Name)).ToList();
       // Matches with Contains on the saved string, not equality, so an agent whose name is a
       // substring of the saved name can match; null when no agent list is given.
-      TargetAgent = agentList?.Where(x => agentSave.TargetAgent.Contains(x.Name)).FirstOrDefault();
+      TargetAgent = agentList?.Where(x => agentSave.TargetAgent != null && agentSave.TargetAgent.Contains(x.Name)).FirstOrDefault();
       StartingAreaList = AIData.AreaList.Where(x => agentSave.StartingAreaList.Contains(x.Name)).ToList();
       Groups = ScenarioData.Groups.Where(x => agentSave.Groups.Contains(x.Name)).ToList();
    }
