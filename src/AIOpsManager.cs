@@ -213,12 +213,12 @@ public class AIOpsManager
             return afterState;
         }
         string s;
-        // PopElement works on the field by reference, so the Switch text is consumed. Once
-        // emptied, later calls return afterState unchanged.
-        s = PopElement(ref transition.Switch);
+        // PopElement works on a local copy, so the Switch text is kept for later calls.
+        string entrySwitch = transition.Switch;
+        s = PopElement(ref entrySwitch);
         int stateChance = s != null && s != "" ? int.Parse(s) : 0;
 
-        s = PopElement(ref transition.Switch);
+        s = PopElement(ref entrySwitch);
         int afterState2 = s != null && s != "" ? int.Parse(s) : 0;
 
         int value = UnityEngine.Random.Range(1, 101);
