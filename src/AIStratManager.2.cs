@@ -92,8 +92,12 @@ public static partial class AIStratManager
                     group.AIConsolidationCounter = 0;
                     Dictionary<AIArea, int> totalUnitsPerArea = GetCurrentUnitsPerArea(group.Stacks);
                     // Each group is sent to the area holding most of its units. If the group has
-                    // no stacks, this is null and the next line dereferences it.
+                    // no stacks, this is null and the group is skipped.
                     AIArea targetArea = totalUnitsPerArea.OrderByDescending(x => x.Value).Select(x => x.Key).FirstOrDefault();
+                    if (targetArea == null)
+                    {
+                        continue;
+                    }
                     // When the core area is hostile or the enemy is stronger there, the first
                     // friendly linked area where this side's BC is at least the enemy's is used
                     // instead. If no linked area qualifies, the core area is kept anyway.
