@@ -127,7 +127,12 @@ public static partial class AIStratManager
                         }
                         // Picks the minefield nearest the blocked crossing among those in the two
                         // areas of that leg, skipping any already chosen.
-                        var removeMinefieldHex = distanceList.Where(x => !removeMinefieldList.Contains(x.Key)).OrderBy(x => x.Value).Select(x => x.Key).FirstOrDefault();
+                        var removeMinefieldCandidates = distanceList.Where(x => !removeMinefieldList.Contains(x.Key)).ToList();
+                        if (removeMinefieldCandidates.Count == 0)
+                        {
+                            continue;
+                        }
+                        var removeMinefieldHex = removeMinefieldCandidates.OrderBy(x => x.Value).Select(x => x.Key).First();
                         removeMinefieldList.Add(removeMinefieldHex);
                         removeMinefieldCount--;
                         loopDelay = true;
@@ -494,7 +499,11 @@ public static partial class AIStratManager
                     }
                 }
                 // Random.Range with integer bounds excludes the upper bound, so every index is
-                // valid; this requires the agent to already hold at least one group.
+                // valid; an agent holding no group picks from the attacker areas instead.
+                if (groupAreas.Count == 0)
+                {
+                    groupAreas = attackerAreas.ToList();
+                }
                 var targetSpearhead = groupAreas[Random.Range(0, groupAreas.Count)];
                 agent.TempSpearheadPath = AIOpsManager.CalculateMissionPath(null, targetSpearhead.Id, targetOffensive.Id, distanceGraph, lockedIds);
                 ShortenSpearheadPath(ref agent.TempSpearheadPath, ref targetSpearhead, groupAreas);
