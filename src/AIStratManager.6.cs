@@ -81,7 +81,7 @@ public static partial class AIStratManager
             {
                 Group targetGroup = agent.TargetAgent.Groups[index];
                 AIGroup aiGroup = new AIGroup(agent, group, lastState = "Hold", null, null, targetGroup.Name);
-                aiGroup.Transitions.AddRange(MainTransitions_OffensiveReserve(targetGroup, ref lastState));
+                aiGroup.Transitions.AddRange(MainTransitions_OffensiveReserve(group, targetGroup, ref lastState));
                 (ScenarioData.AxisOffensive ? Script.GroupsAX : Script.GroupsAL).Add(aiGroup);
                 index++;
                 if (index >= agent.TargetAgent.Groups.Count)
@@ -259,11 +259,11 @@ public static partial class AIStratManager
         return exitTriggerList;
     }
 
-    private static List<AITransition> MainTransitions_OffensiveReserve(Group group, ref string lastState)
+    private static List<AITransition> MainTransitions_OffensiveReserve(Group group, Group targetGroup, ref string lastState)
     {
         List<AITransition> transitions = new List<AITransition>();
 
-        transitions.Add(new AITransition() { BeforeState = lastState, AfterState = lastState = string.Format("Follow '{0}'", group.Name) });
+        transitions.Add(new AITransition() { BeforeState = lastState, AfterState = lastState = string.Format("Follow '{0}'", targetGroup.Name) });
         transitions.AddRange(Transitions_Retreat(group, null, true, false));
 
         return transitions;
