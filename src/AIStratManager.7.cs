@@ -235,7 +235,7 @@ public static partial class AIStratManager
 
         // Every Tobruk area name is appended once, however many were matched. Example: "Defend A
         // T1" with Tobruk areas T1 and T2 becomes "Defend A T1 T2".
-        if (changeOrder) entryOrder += AreasToString(TobrukAreas);
+        if (changeOrder) entryOrder = entryOrder.TrimEnd() + " " + AreasToString(TobrukAreas);
         return entryOrder;
     }
 
