@@ -158,7 +158,12 @@ public static class AITacEngagements
 				AddEngagement(engagementList, isAxis, null, group.Mission.TargetAreas[0].CentralHex, AIEngagementType.DefenceBefore, "Center", false, null);
 				GroupList list = new GroupList();
 				list.Add(group);
-				UpdateResponse(list, new StackList(freeStacks.Where(x => x.Grp != null && x.Grp == group).ToList()), engagementList, AIEngagementType.DefenceBefore);
+				StackList groupFreeStacks = new StackList(freeStacks.Where(x => x.Grp != null && x.Grp == group).ToList());
+				UpdateResponse(list, groupFreeStacks, engagementList, AIEngagementType.DefenceBefore);
+				foreach (Stack stack in freeStacks.Where(x => x.Grp != null && x.Grp == group && !groupFreeStacks.Contains(x)).ToList())
+				{
+					freeStacks.Remove(stack);
+				}
 			}
 		}
 	}
