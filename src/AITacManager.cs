@@ -685,11 +685,11 @@ public class AITacManager
             }
         }
 
-        if (distanceHexList.Count > 0 && stack.Grp != null)
+        if (distanceHexList.Count > 0)
         {
             // Prefer a hex next to another stack of the same group so that routing units regroup;
             // otherwise pick a random candidate.
-            foreach (Stack groupStack in stack.Grp.Stacks.Where(x => x != stack).ToList())
+            foreach (Stack groupStack in (stack.Grp != null ? stack.Grp.Stacks.Where(x => x != stack).ToList() : new List<Stack>()))
             {
                 List<HexCoordinates> adjcacentDistanceHexList = distanceHexList.Where(x => Util.IsHexAdjacent(groupStack.HexCoord, x, false)).ToList();
                 if (adjcacentDistanceHexList.Count > 0) // move group together
@@ -701,7 +701,7 @@ public class AITacManager
             return distanceHexList[UnityEngine.Random.Range(0, distanceHexList.Count)];
         }
 
-        // With no candidate, or with no group, the stack's own hex is returned, and the bypass
+        // With no candidate the stack's own hex is returned, and the bypass
         // path then has no real destination.
         return stack.HexCoord;
     }
