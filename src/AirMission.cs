@@ -213,14 +213,15 @@ public class AirMission : MonoBehaviour
 
 		ScenarioData.AirMissions.Add(script);
 
-		// Pooled missions keep their models, so models are built only for a new object; a reused
-		// one keeps its previous model count.
-		if (script.ModelList.Count == 0)
+		// Pooled missions keep their models, so any old models are removed and the models are
+		// rebuilt for the current count.
+		while (script.ModelList.Count > 0)
+			AirUnitModel.DestroyModel(script, 0);
+		script._visibilitySpritesEnabled = true;
+
+		for (int i = 0; i < airUnitCount; i++)
 		{
-			for (int i = 0; i < airUnitCount; i++)
-			{
-				AirUnitModel.CreateModel(script, AirUnitModel.GetPositionForIndex(pos, i), script.transform);
-			}
+			AirUnitModel.CreateModel(script, AirUnitModel.GetPositionForIndex(pos, i), script.transform);
 		}
 
 		script.UpdateAirUI();
