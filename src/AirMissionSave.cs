@@ -48,8 +48,8 @@ public class AirMissionSave
     }
 
     /// <summary>
-    /// Waypoints, State and MissionDirection are not passed to the factory, so a restored mission
-    /// starts without them; only the x and y of Position are used.
+    /// Waypoints, State and MissionDirection are not passed to the factory, so they are applied
+    /// after creation; only the x and y of Position are used.
     /// </summary>
     public AirMission Create()
     {
@@ -57,6 +57,14 @@ public class AirMissionSave
             AirMissionId, IsAxis, AirUnitCount, AirfieldId, TypeOfMission,
             StrikeUnitName, ReconHex.Hex(), FerryAirfieldId, LaunchTime,
             Position.x, Position.y);
+
+        airMission.MissionDirection = MissionDirection;
+        airMission.State = State;
+        airMission.Waypoints.Clear();
+        foreach (var waypoint in Waypoints)
+        {
+            airMission.Waypoints.Add(waypoint.Hex());
+        }
 
         return airMission;
     }
