@@ -9,14 +9,14 @@ public class Anim {
     public bool Loop = true;
 
     /// <summary>
-    /// The getter returns Frames.Length * FramesPerSec, and the setter is not its inverse.
+    /// The getter returns Frames.Length / FramesPerSec, and the setter is its inverse.
     /// </summary>
     public float Duration {
         get {
-            return Frames.Length * FramesPerSec;
+            return Frames.Length / FramesPerSec;
         }
         set {
-            FramesPerSec = value / Frames.Length;
+            FramesPerSec = Frames.Length / value;
         }
     }
 }
