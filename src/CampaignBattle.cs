@@ -45,17 +45,18 @@ public class CampaignBattle : MonoBehaviour
             trigger.triggers.Add(entry2);
         }
 
-        // Handles duplicated battles.
-        if (_battleList.Where(x => x.Scenario == battle.Scenario).Count() == 0)
+        // Handles duplicated battles: a scenario already listed takes the new values in its own row.
+        int row = _battleList.FindIndex(x => x.Scenario == battle.Scenario);
+        if (row < 0)
         {
             _battleList.Add(battle);
+            row = _battleList.Count - 1;
         }
 
-        // The row index is the list count, so a duplicate scenario rewrites the last added row
-        // with its own values. Battles past the fifth are kept but never drawn.
-        if (_battleList.Count <= 5)
+        // Battles past the fifth are kept but never drawn.
+        if (row < 5)
         {
-            string transformName = "Battle" + _battleList.Count.ToString();
+            string transformName = "Battle" + (row + 1).ToString();
             transform.Find(transformName).Find("ControlAL").gameObject.SetActive(battle.Victory == "AL");
             transform.Find(transformName).Find("ControlAX").gameObject.SetActive(battle.Victory == "AX");
             transform.Find(transformName).Find("TextScenario").GetComponent<TextMeshProUGUI>().text = battle.Scenario;
