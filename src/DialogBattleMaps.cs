@@ -767,7 +767,9 @@ public class DialogBattleMaps : MonoBehaviour
         // Set only after the wait. Until then Update could start the coroutine again in a later
         // frame.
         _screenshotStarted = true;
-        var tx = ResampleCropTexture2D(ScreenCapture.CaptureScreenshotAsTexture(), (int)_mapCropWidth, (int)_mapCropHeight);
+        var capture = ScreenCapture.CaptureScreenshotAsTexture();
+        var tx = ResampleCropTexture2D(capture, (int)_mapCropWidth, (int)_mapCropHeight);
+        Destroy(capture);
 
         string path = Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
         byte[] bytes;
@@ -789,6 +791,7 @@ public class DialogBattleMaps : MonoBehaviour
             path = Path.Combine(path, name);
         }
         bytes = tx.EncodeToJPG(100);
+        Destroy(tx);
         File.WriteAllBytes(path, bytes);
 
         _screenshotFinished = true;
