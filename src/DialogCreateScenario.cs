@@ -110,7 +110,7 @@ public class DialogCreateScenario : MonoBehaviour
         foreach (string path in paths)
         {
             GameObject scenarioItem = Instantiate(_scenarioItemTemplate, scenarioContainer);
-            scenarioItem.transform.Find("ItemText").GetComponent<TMPro.TextMeshProUGUI>().text = Path.GetFileNameWithoutExtension(path);
+            scenarioItem.transform.Find("ItemText").GetComponent<TMPro.TextMeshProUGUI>().text = path;
             var triggers = scenarioItem.GetComponent<EventTrigger>();
             var trigger = new EventTrigger.Entry();
             trigger.eventID = EventTriggerType.PointerClick;
