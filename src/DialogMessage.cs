@@ -22,17 +22,19 @@ public class DialogMessage : MonoBehaviour
         }
 
         // Escape counts as Cancel when a Cancel button is visible.
+        bool escapeHandled = false;
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             if (transform.Find("ImageBack").Find("ButtonsOKCancel").Find("ButtonCancel").gameObject.activeInHierarchy || transform.Find("ImageBack").Find("ButtonsYesNoCancel").Find("ButtonCancel").gameObject.activeInHierarchy)
             {
+                escapeHandled = true;
                 BtnCancel_Click();
             }
         }
 
-        // In an OK-only message, Escape counts as OK. After a Cancel the dialog is already
-        // inactive, so this check cannot fire in the same frame.
-        if (Input.GetKeyDown(KeyCode.Escape))
+        // In an OK-only message, Escape counts as OK. After a Cancel in this frame the
+        // Escape is already handled, so this check does not fire.
+        if (!escapeHandled && Input.GetKeyDown(KeyCode.Escape))
         {
             if (transform.Find("ImageBack").Find("ButtonsOKOnly").Find("ButtonOK").gameObject.activeInHierarchy)
             {
