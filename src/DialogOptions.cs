@@ -158,6 +158,11 @@ public class DialogOptions : MonoBehaviour
   private int _resolutionIndex = 0;
 
   /// <summary>
+  /// Resolution chosen on Apply, written by the next SaveGameOptions before the screen has switched
+  /// </summary>
+  private static Vector2Int? _appliedResolution = null;
+
+  /// <summary>
   /// Raised from Hide. The argument is always true, including after Cancel or Escape, so
   /// subscribers cannot tell Apply from Cancel by it.
   /// </summary>
@@ -178,6 +183,11 @@ public class DialogOptions : MonoBehaviour
   /// Set and cleared together with _hotkeyGroup.
   /// </summary>
   private string _hotkeyName = null;
+
+  /// <summary>
+  /// Value text of the row being captured, shown again if capture ends without a new key.
+  /// </summary>
+  private string _hotkeyPreviousValue = null;
 
   #endregion
 
@@ -530,6 +540,7 @@ public class DialogOptions : MonoBehaviour
     // Set full screen mode and resolution
     Screen.fullScreen = _toggleFullScreen.isOn;
     Screen.SetResolution(_resolutions[_resolutionIndex].x, _resolutions[_resolutionIndex].y, _toggleFullScreen.isOn);
+    _appliedResolution = _resolutions[_resolutionIndex];
 
     // Mixer volumes
     SetVolumeMaster(_sliderMasterVolume.value);
@@ -909,6 +920,9 @@ public class DialogOptions : MonoBehaviour
   /// </summary>
   public static void SaveGameOptions()
   {
+    Vector2Int resolution = _appliedResolution ?? new Vector2Int(Screen.width, Screen.height);
+    _appliedResolution = null;
+
     // Delete the previous file
     if (File.Exists(OptionsFilePath)) { File.Delete(OptionsFilePath); }
 
@@ -917,8 +931,8 @@ public class DialogOptions : MonoBehaviour
     {
       qualityLevel = QualitySettings.GetQualityLevel(),
       vSyncCount = QualitySettings.vSyncCount,
-      resWidth = Screen.currentResolution.width,
-      resHeight = Screen.currentResolution.height,
+      resWidth = resolution.x,
+      resHeight = resolution.y,
       fullScreen = Screen.fullScreen,
       masterVolume = GetVolumeMaster(),
       musicVolume = GetVolumeMusic(),
@@ -1113,6 +1127,7 @@ public class DialogOptions : MonoBehaviour
     string hotkeyName = hotkeyGroupName.Split('.')[1];
     // The value is blanked while waiting for a key. The blank text also takes part in later
     // duplicate checks against this row.
+    _hotkeyPreviousValue = transform.Find("PanelHotkeys").Find(hotkeyGroup).Find(hotkeyName).Find("Value").GetComponent<TextMeshProUGUI>().text;
     transform.Find("PanelHotkeys").Find(hotkeyGroup).Find(hotkeyName).Find("Value").GetComponent<TextMeshProUGUI>().text = "";
     transform.Find("PanelHotkeys").Find(hotkeyGroup).Find(hotkeyName).Find("Label").GetComponent<TextMeshProUGUI>().color = new Color(0.9f, 1f, 0.25f);
 
@@ -1217,6 +1232,10 @@ public class DialogOptions : MonoBehaviour
       // through ButtonApply_Click.
       transform.Find("PanelHotkeys").Find(hotkeyGroup).Find(hotkeyName).Find("Value").GetComponent<TextMeshProUGUI>().text = hotkeyValue;
     }
+    else if (_hotkeyName == hotkeyName && _hotkeyGroup == hotkeyGroup)
+    {
+      transform.Find("PanelHotkeys").Find(hotkeyGroup).Find(hotkeyName).Find("Value").GetComponent<TextMeshProUGUI>().text = _hotkeyPreviousValue;
+    }
 
     transform.Find("PanelHotkeys").Find(hotkeyGroup).Find(hotkeyName).Find("Label").GetComponent<TextMeshProUGUI>().color = Color.white;
     _hotkeyGroup = null;
@@ -1311,7 +1330,8 @@ public class DialogOptions : MonoBehaviour
   }
 
   /// <summary>
-  /// Resets every hotkey label to white and leaves capture mode. Value texts are not restored here.
+  /// Resets every hotkey label to white and leaves capture mode. The value text of a row still
+  /// waiting for a key is restored.
   /// </summary>
   private void ClearPanelHotkeys()
   {
@@ -1341,6 +1361,8 @@ public class DialogOptions : MonoBehaviour
     transform.Find("PanelHotkeys").Find("View").Find("HideRoutedUnits").Find("Label").GetComponent<TextMeshProUGUI>().color = Color.white;
     transform.Find("PanelHotkeys").Find("View").Find("HideAllUnits").Find("Label").GetComponent<TextMeshProUGUI>().color = Color.white;
     transform.Find("PanelHotkeys").Find("View").Find("ShowStats").Find("Label").GetComponent<TextMeshProUGUI>().color = Color.white;
+
+    if (_hotkeyName != null) { transform.Find("PanelHotkeys").Find(_hotkeyGroup).Find(_hotkeyName).Find("Value").GetComponent<TextMeshProUGUI>().text = _hotkeyPreviousValue; }
 
     // Clearing these stops Update from polling keys for the hotkey panel.
     _hotkeyGroup = null;
