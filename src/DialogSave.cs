@@ -342,8 +342,11 @@ public class DialogSave : MonoBehaviour
     private static bool SaveCampaignDetail(string filePath)
     {
         // The active scenario is written into the campaign's scenario path before the campaign
-        // itself. This call's result is not checked.
-        SaveScenario(ScreenCampaign.GetScenarioPath(ScenarioData.ScenarioName));
+        // itself. If that write fails, the campaign is not saved.
+        if (!SaveScenario(ScreenCampaign.GetScenarioPath(ScenarioData.ScenarioName)))
+        {
+            return false;
+        }
 
         CampaignData.SaveName = Path.GetFileNameWithoutExtension(filePath);
         if (!ScreenCampaign.SaveCurrentCampaign())
