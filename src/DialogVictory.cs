@@ -340,18 +340,18 @@ public class DialogVictory : MonoBehaviour
         // ceil(50.0) = 50, and 1 lost of 300 gives ceil(0.67) = 1, so any loss stays visible.
         panelCasualties.Find("Infantry").Find("RectFront")
                        .GetComponent<RectTransform>().sizeDelta =
-            new Vector2(Mathf.CeilToInt(200f * lossInfantry / infantry), 20);
+            new Vector2(infantry > 0 ? Mathf.CeilToInt(200f * lossInfantry / infantry) : 0, 20);
         panelCasualties.Find("Tank").Find("RectFront") .GetComponent<RectTransform>().sizeDelta =
-            new Vector2(Mathf.CeilToInt(200f * lossTanks / tanks), 20);
+            new Vector2(tanks > 0 ? Mathf.CeilToInt(200f * lossTanks / tanks) : 0, 20);
         panelCasualties.Find("AntiTank").Find("RectFront")
                        .GetComponent<RectTransform>().sizeDelta =
-            new Vector2(Mathf.CeilToInt(200f * lossATGuns / atGuns), 20);
+            new Vector2(atGuns > 0 ? Mathf.CeilToInt(200f * lossATGuns / atGuns) : 0, 20);
         panelCasualties.Find("Artillery").Find("RectFront")
                        .GetComponent<RectTransform>().sizeDelta =
-            new Vector2(Mathf.CeilToInt(200f * lossArtillery / artillery), 20);
+            new Vector2(artillery > 0 ? Mathf.CeilToInt(200f * lossArtillery / artillery) : 0, 20);
         panelCasualties.Find("Airforce").Find("RectFront")
                        .GetComponent<RectTransform>().sizeDelta =
-            new Vector2(Mathf.CeilToInt(200f * lossAirforce / airforce), 20);
+            new Vector2(airforce > 0 ? Mathf.CeilToInt(200f * lossAirforce / airforce) : 0, 20);
 
         panelCasualties.Find("Infantry").Find("Text").GetComponent<TextMeshProUGUI>().text =
             String.Format("{0} of {1}", lossInfantry, infantry);
@@ -367,7 +367,7 @@ public class DialogVictory : MonoBehaviour
         // The loss band comes from soldiers alone, which include tank and gun crews. Rounding up
         // means any nonzero loss reaches at least 1%: 7 of 300 gives ceil(2.33) = 3%, which is
         // "Minor losses".
-        var percent = Mathf.CeilToInt(100f * lossInfantry / infantry);
+        var percent = infantry > 0 ? Mathf.CeilToInt(100f * lossInfantry / infantry) : 0;
         var losses = "No losses";
         var lossesVal = 0;
         // Band thresholds are at least 50, 25, 10 and 1 percent. Only exactly 0% reads "No
