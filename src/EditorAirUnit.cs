@@ -70,8 +70,8 @@ public class EditorAirUnit : EditorBase {
       GetPanel().Find("Airfield").Find("Dropdown").GetComponent<TMP_Dropdown>().ClearOptions();
       _airfieldOptions.Clear();
 
-      // Airfields are sorted by name and later matched back by name, so two airfields with the
-      // same name map to the first one found.
+      // Airfields are sorted by name and later matched back by their position in that same
+      // order, so two airfields with the same name stay apart.
       _airfieldOptions = ScenarioData.Airfields.OrderBy(x => x.AirfieldName).Select(x => x.AirfieldName).ToList();
       // The none entry goes in after sorting so it always stays at index 0.
       _airfieldOptions.Insert(0, _noneItem);
@@ -187,13 +187,12 @@ public class EditorAirUnit : EditorBase {
 
   int AirfieldToIndex(Airfield airfield) {
     if (airfield == null) return 0;
-    for (int i = 0; i < _airfieldOptions.Count; i++) if (_airfieldOptions[i] == airfield.AirfieldName) return i;
-    return 0;
+    return ScenarioData.Airfields.OrderBy(x => x.AirfieldName).ToList().IndexOf(airfield) + 1;
   }
 
   Airfield IndexToAirfield(int index) {
-    var airfieldName = _airfieldOptions[index];
-    return ScenarioData.Airfields.Where(x => x.AirfieldName == airfieldName).FirstOrDefault();
+    if (index <= 0) return null;
+    return ScenarioData.Airfields.OrderBy(x => x.AirfieldName).ElementAtOrDefault(index - 1);
   }
 
   void CorrectAirUnitData(AirUnit airUnit) {
