@@ -25,7 +25,7 @@ namespace HexMap
             get => z;
             private set => z = value;
         }
-        public int Y => y;
+        public int Y => -x - z;
         
         public HexCoordinates(int x, int z)
         {
