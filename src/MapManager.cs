@@ -503,7 +503,7 @@ public static class MapManager
 
 	/// <summary>
 	/// Keeps a sprite section active when its bounds and the border box touch. The test checks
-	/// whether a corner of either rectangle lies inside the other, edges included. Sections without
+	/// whether the two rectangles overlap on both axes, edges included. Sections without
 	/// a SpriteRenderer are left as they are.
 	/// </summary>
 	private static void UpdateScenarioBorder_MapNEW(Transform mapSection, float borderMinX, float borderMaxX, float borderMinY, float borderMaxY)
@@ -526,7 +526,8 @@ public static class MapManager
 			(minx <= borderMinX && borderMinX <= maxx && miny <= borderMinY && borderMinY <= maxy) ||
 			(minx <= borderMinX && borderMinX <= maxx && miny <= borderMaxY && borderMaxY <= maxy) ||
 			(minx <= borderMaxX && borderMaxX <= maxx && miny <= borderMinY && borderMinY <= maxy) ||
-			(minx <= borderMaxX && borderMaxX <= maxx && miny <= borderMaxY && borderMaxY <= maxy))
+			(minx <= borderMaxX && borderMaxX <= maxx && miny <= borderMaxY && borderMaxY <= maxy) ||
+			(minx <= borderMaxX && borderMinX <= maxx && miny <= borderMaxY && borderMinY <= maxy))
 		{
 			active = true;
 		}
