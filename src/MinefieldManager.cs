@@ -37,6 +37,8 @@ public static class MinefieldManager
 		}
 
 		Minefield minefield = ScenarioData.Minefields.InHex(hex);
+		if (minefield == null)
+			return;
 
 		// Remove previous
 		foreach (Unit unit in stack.Units)
