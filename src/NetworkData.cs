@@ -1325,7 +1325,7 @@ public class NetworkData
         // two round-trip. For example, 1939-01-01 00:01:00 gives 60. A fractional second is
         // rounded up, so 0.2 s past the epoch gives 1. Dates before the epoch give negative
         // values.
-        return Mathf.CeilToInt((float)(dateTime.Subtract(DateTime.Parse("1939-01-01 00:00:00")).TotalSeconds));
+        return (int)Math.Ceiling(dateTime.Subtract(DateTime.Parse("1939-01-01 00:00:00")).TotalSeconds);
     }
 
     public static int DateTimeToMinutes(DateTime dateTime)
