@@ -52,7 +52,7 @@ public class NetworkMessage
         binaryWriter.Write((byte)messageType);
         if (json != null && json != "")
         {
-            binaryWriter.Write(Encoding.ASCII.GetBytes(json));
+            binaryWriter.Write(Encoding.UTF8.GetBytes(json));
         }
 
         byte[] bytes = memoryStream.ToArray();
@@ -66,7 +66,7 @@ public class NetworkMessage
 
     public static T GetMessageObject<T>(byte[] requestMessage, int index)
     {
-        return JsonUtility.FromJson<T>(Encoding.ASCII.GetString(requestMessage, index, requestMessage.Length - index));
+        return JsonUtility.FromJson<T>(Encoding.UTF8.GetString(requestMessage, index, requestMessage.Length - index));
     }
 
     public static void Send_SetupData(CSteamID clientID, string jsonScenario)
