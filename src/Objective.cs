@@ -64,9 +64,11 @@ public class Objective : MonoBehaviour
             }
         }
 
-        // The minimap icons are set only here, from the side held at initialisation.
-        transform.Find("MinimapIconObjectiveAX").gameObject.SetActive(IsAxis);
-        transform.Find("MinimapIconObjectiveAL").gameObject.SetActive(!IsAxis);
+        // The minimap icons are found here and then follow IsAxis in Update.
+        _UI_MinimapAX = transform.Find("MinimapIconObjectiveAX").gameObject;
+        _UI_MinimapAL = transform.Find("MinimapIconObjectiveAL").gameObject;
+        _UI_MinimapAX.SetActive(IsAxis);
+        _UI_MinimapAL.SetActive(!IsAxis);
     }
 
     /// <summary>
@@ -79,6 +81,8 @@ public class Objective : MonoBehaviour
         _UI_ObjectiveName.SetActive(!GameGlobal.ShowNewMap);
         _UI_ControlAX.SetActive(IsAxis);
         _UI_ControlAL.SetActive(!IsAxis);
+        _UI_MinimapAX.SetActive(IsAxis);
+        _UI_MinimapAL.SetActive(!IsAxis);
         _UI_FrameNEW.SetActive(GameGlobal.ShowNewMap);
     }
 
@@ -168,6 +172,7 @@ public class Objective : MonoBehaviour
 
     #region UI
     private GameObject _UI_Sprite, _UI_ObjectiveName, _UI_ControlAX, _UI_ControlAL, _UI_Select, _UI_FrameNEW;
+    private GameObject _UI_MinimapAX, _UI_MinimapAL;
     #endregion
 }
 
