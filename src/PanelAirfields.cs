@@ -101,6 +101,11 @@ public class PanelAirfields : MonoBehaviour
         List<string> existingAirfieldNames = new List<string>();
         foreach (Transform button in transform)
         {
+            if (!button.gameObject.activeSelf)
+            {
+                continue;
+            }
+
             Airfield airfield = GetAirfield(button.name);
 
             if (airfield == null || 
