@@ -78,6 +78,8 @@ public class PanelGroups : MonoBehaviour
         List<string> names = new List<string>();
         foreach (Transform transformButton in transform)
         {
+            if (!transformButton.gameObject.activeSelf)
+                continue;
             Group group = GetGroup(transformButton.name);
             // && binds tighter than ||. A button goes if its group no longer exists, or if the
             // group belongs to the other side outside the scenario editor.
@@ -201,7 +203,7 @@ public class PanelGroups : MonoBehaviour
     public static string GetGroupName(string buttonName)
     {
         // Reverses the "Group" + name naming used in AddButton.
-        return buttonName.Replace("Group", "");
+        return buttonName.StartsWith("Group", System.StringComparison.Ordinal) ? buttonName.Substring("Group".Length) : buttonName;
     }
 
     public int GetGroupCode(Transform buttonTransform)
