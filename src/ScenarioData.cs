@@ -1642,9 +1642,9 @@ public static class ScenarioData
             foreach (Box box in ScenarioData.Boxes)
             {
                 StackList stackList = GameGlobal.GetStacksInHex(box.Hex);
-                // A null stack list passes this check, and then indexing it on the next step
-                // throws.
-                if (stackList != null && stackList.Count == 0)
+                // A null stack list is treated the same as an empty one, so the box counts as
+                // unoccupied.
+                if (stackList == null || stackList.Count == 0)
                 {
                     GameGlobal.MessageDialog.Show(DialogMessageType.OKOnly, string.Format("Error: Box is unoccupied: ({0}, {1})", box.Hex.Col, box.Hex.Row));
                     return false;
