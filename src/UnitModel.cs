@@ -128,6 +128,8 @@ public class UnitModel : MonoBehaviour
             unit.InactiveModelPool.RemoveAt(0);
             model.gameObject.SetActive(true);
             model.transform.position = position;
+            model._positionTarget = position;
+            model._oldPosition = position;
             go = model.gameObject;
         }
         else
