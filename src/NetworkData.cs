@@ -35,7 +35,7 @@ public class NetworkData
                     Data_Objective dataObjective = new Data_Objective();
                     dataObjective.ObjectiveId = objective.ObjectiveId;                    
                     dataObjective.IsAxis = objective.IsAxis;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataObjective));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataObjective));
                 }
             }
 
@@ -48,7 +48,7 @@ public class NetworkData
                     dataSupplySource.SupplySourceId = supplySource.SupplySourceId;                    
                     dataSupplySource.IsAxis = supplySource.IsAxis;
                     dataSupplySource.VisibleToEnemy = supplySource.VisibleToEnemy;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataSupplySource));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataSupplySource));
                 }
             }
 
@@ -60,7 +60,7 @@ public class NetworkData
                     Data_Airfield dataAirfield = new Data_Airfield();
                     dataAirfield.AirfieldId = airfield.AirfieldId;                    
                     dataAirfield.IsAxis = airfield.IsAxis;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataAirfield));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataAirfield));
                 }
             }
 
@@ -72,7 +72,7 @@ public class NetworkData
                     Data_Box dataBox = new Data_Box();
                     dataBox.BoxId = box.BoxId;
                     dataBox.VisibleToEnemy = box.VisibleToEnemy;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataBox));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataBox));
                 }
             }
 
@@ -88,7 +88,7 @@ public class NetworkData
                     dataBoxCreate.Row = box.Hex.Row;
                     dataBoxCreate.CreatedByAxis = box.CreatedByAxis;
                     dataBoxCreate.VisibleToEnemy = box.VisibleToEnemy;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataBoxCreate));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataBoxCreate));
                 }
             }
 
@@ -98,7 +98,7 @@ public class NetworkData
                 dataId.Id = dataItem.DataObjectId;
                 // Delete records carry only the id, because the object may already be gone
                 // locally.
-                data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataId));
+                data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataId));
             }
 
             else if (dataItem.TypeOfData == NetworkMessageType.Data_Bridge)
@@ -111,7 +111,7 @@ public class NetworkData
                     dataBridge.StatePercent = bridge.StatePercent;
                     dataBridge.IsBuilding = bridge.IsBuilding;
                     dataBridge.IsRemoving = bridge.IsRemoving;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataBridge));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataBridge));
                 }
             }
 
@@ -129,7 +129,7 @@ public class NetworkData
                     dataBridgeCreate.StatePercent = bridge.StatePercent;
                     dataBridgeCreate.IsBuilding = bridge.IsBuilding;
                     dataBridgeCreate.IsRemoving = bridge.IsRemoving;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataBridgeCreate));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataBridgeCreate));
                 }
             }
 
@@ -137,7 +137,7 @@ public class NetworkData
             {
                 Data_Id dataId = new Data_Id();
                 dataId.Id = dataItem.DataObjectId;
-                data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataId));
+                data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataId));
             }
             
             else if (dataItem.TypeOfData == NetworkMessageType.Data_FormationCreateUpdate)
@@ -152,7 +152,7 @@ public class NetworkData
                     dataFormationCreate.FormationPositions = Data_FormationPosition.ListToData(formation.FormationPositions);
                     dataFormationCreate.FormationHexDistance = formation.FormationHexDistance;
                     dataFormationCreate.OriginalDestinationHex = formation.OriginalDestinationHex;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataFormationCreate));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataFormationCreate));
                 }
             }
 
@@ -160,7 +160,7 @@ public class NetworkData
             {
                 Data_Id dataId = new Data_Id();
                 dataId.Id = dataItem.DataObjectId;
-                data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataId));
+                data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataId));
             }
 
             else if (dataItem.TypeOfData == NetworkMessageType.Data_Minefield)
@@ -172,7 +172,7 @@ public class NetworkData
                     dataMinefield.MinefieldId = minefield.MinefieldId;
                     dataMinefield.StatePercent = minefield.StatePercent;
                     dataMinefield.IsRemoving = minefield.IsRemoving;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataMinefield));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataMinefield));
                 }
             }
 
@@ -189,7 +189,7 @@ public class NetworkData
                     dataMinefieldCreate.IsAxis = minefield.IsAxis;
                     dataMinefieldCreate.StatePercent = minefield.StatePercent;
                     dataMinefieldCreate.IsRemoving = minefield.IsRemoving;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataMinefieldCreate));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataMinefieldCreate));
                 }
             }
 
@@ -200,7 +200,7 @@ public class NetworkData
                 // Parameter is sent as text, and the receiver parses it with bool.Parse before
                 // passing it to DestroyMinefield.
                 dataMinefieldDelete.Parameter = dataItem.Parameter;
-                data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataMinefieldDelete));
+                data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataMinefieldDelete));
             }
 
             else if (dataItem.TypeOfData == NetworkMessageType.Data_Group)
@@ -213,7 +213,7 @@ public class NetworkData
                     // -1 stands for no HQ unit.
                     dataGroup.HQUnitId = group.HQUnit != null ? group.HQUnit.UnitId : -1;
                     dataGroup.Locked = group.Locked;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataGroup));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataGroup));
                 }
             }
 
@@ -225,7 +225,7 @@ public class NetworkData
                     Data_IdParameter dataIdParameter = new Data_IdParameter();
                     dataIdParameter.Id = group.GroupId;                    
                     dataIdParameter.Parameter = dataItem.Parameter;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataIdParameter));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataIdParameter));
                 }
             }
 
@@ -239,7 +239,7 @@ public class NetworkData
                     dataExplosionCreate.Hex = explosion.Hex;
                     dataExplosionCreate.Delay = explosion.Delay;
                     dataExplosionCreate.TypeOfExplosion = explosion.TypeOfExplosion;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataExplosionCreate));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataExplosionCreate));
                 }
             }
 
@@ -247,14 +247,14 @@ public class NetworkData
             {
                 // Parameter already holds the JSON for this record, which the receiver reads as
                 // Data_ExplosionFlak, so it is sent unchanged.
-                data = System.Text.Encoding.ASCII.GetBytes(dataItem.Parameter);
+                data = System.Text.Encoding.UTF8.GetBytes(dataItem.Parameter);
             }
 
             else if (dataItem.TypeOfData == NetworkMessageType.Data_ExplosionAirplaneCreate)
             {                
                 // Parameter already holds JSON, which the receiver reads as
                 // Data_ExplosionAirplane.
-                data = System.Text.Encoding.ASCII.GetBytes(dataItem.Parameter);
+                data = System.Text.Encoding.UTF8.GetBytes(dataItem.Parameter);
             }
 
             else if (dataItem.TypeOfData == NetworkMessageType.Data_AirUnit)
@@ -269,7 +269,7 @@ public class NetworkData
                     dataAirUnit.AirMissionId = airUnit.AirMissionId;
                     dataAirUnit.AvailableMissions = airUnit.AvailableMissions;
                     dataAirUnit.ReadyInSeconds = airUnit.ReadyInSeconds;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataAirUnit));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataAirUnit));
                 }
             }
 
@@ -285,7 +285,7 @@ public class NetworkData
                     dataAirMission.VisibleToEnemy = airMission.VisibleToEnemy;
                     dataAirMission.UnderAAFire = airMission.UnderAAFire;
                     dataAirMission.PositionTarget = airMission.PositionTarget;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataAirMission));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataAirMission));
                 }
             }
 
@@ -311,7 +311,7 @@ public class NetworkData
                     // is not carried.
                     dataAirMissionCreate.X = airMission.transform.position.x;
                     dataAirMissionCreate.Y = airMission.transform.position.y;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataAirMissionCreate));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataAirMissionCreate));
                 }
             }
 
@@ -319,14 +319,14 @@ public class NetworkData
             {
                 Data_Id dataId = new Data_Id();
                 dataId.Id = dataItem.DataObjectId;
-                data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataId));
+                data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataId));
             }
 
             else if (dataItem.TypeOfData == NetworkMessageType.Data_AirMissionRemoveFirstWaypoint)
             {
                 Data_Id dataId = new Data_Id();
                 dataId.Id = dataItem.DataObjectId;
-                data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataId));
+                data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataId));
             }
 
             else if (dataItem.TypeOfData == NetworkMessageType.Data_Unit)
@@ -365,7 +365,7 @@ public class NetworkData
                     // is.
                     dataUnit.ParentStackId = unit.ParentStack != null ? unit.ParentStack.StackId : -1;
                     
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataUnit));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataUnit));
                 }
             }
 
@@ -374,21 +374,21 @@ public class NetworkData
                 Data_IdParameter dataIdParameter = new Data_IdParameter();
                 dataIdParameter.Id = dataItem.DataObjectId;                
                 dataIdParameter.Parameter = dataItem.Parameter;
-                data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataIdParameter));
+                data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataIdParameter));
             }
 
             else if (dataItem.TypeOfData == NetworkMessageType.Data_UnitActivate)
             {
                 Data_Id dataId = new Data_Id();
                 dataId.Id = dataItem.DataObjectId;
-                data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataId));
+                data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataId));
             }
 
             else if (dataItem.TypeOfData == NetworkMessageType.Data_UnitDeactivate)
             {
                 Data_Id dataId = new Data_Id();
                 dataId.Id = dataItem.DataObjectId;
-                data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataId));
+                data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataId));
             }
 
             else if (dataItem.TypeOfData == NetworkMessageType.Data_UnitModelFire)
@@ -402,7 +402,7 @@ public class NetworkData
                     dataUnitModelFire.UnitId = dataItem.DataObjectId;
                     dataUnitModelFire.UnitModelIndex = int.Parse(dataItem.Parameter);
                     dataUnitModelFire.NextFireTime = unitModel.NextFireTime;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataUnitModelFire));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataUnitModelFire));
                 }
             }
             
@@ -427,7 +427,7 @@ public class NetworkData
                 dataScenarioDataFrequent.StrengthLossBrit_Tank = ScenarioData.StrengthLossBrit_Tank;
                 dataScenarioDataFrequent.StrengthLossBrit_AntiTank = ScenarioData.StrengthLossBrit_AntiTank;
                 dataScenarioDataFrequent.StrengthLossBrit_Artillery = ScenarioData.StrengthLossBrit_Artillery;
-                data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataScenarioDataFrequent));
+                data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataScenarioDataFrequent));
             }
             
             else if (dataItem.TypeOfData == NetworkMessageType.Data_ScenarioDataOccasional)
@@ -475,7 +475,7 @@ public class NetworkData
                 dataScenarioDataOccasional.CurrentBridgeActionsAX = ScenarioData.CurrentBridgeActionsAX;
                 dataScenarioDataOccasional.CurrentBridgeActionsAL = ScenarioData.CurrentBridgeActionsAL;
                 dataScenarioDataOccasional.AxisFuelNextResupply_Seconds = NetworkData.DateTimeToSeconds(ScenarioData.AxisFuelNextResupply);
-                data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataScenarioDataOccasional));
+                data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataScenarioDataOccasional));
             }
             
             else if (dataItem.TypeOfData == NetworkMessageType.Data_StackFrequent)
@@ -503,7 +503,7 @@ public class NetworkData
                     dataStackFrequent.InCombat = stack.InCombat;
                     dataStackFrequent.VisibleToEnemy = stack.VisibleToEnemy;
                     dataStackFrequent.IsNearHQ = stack.IsNearHQ;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataStackFrequent));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataStackFrequent));
                 }
             }
 
@@ -522,7 +522,7 @@ public class NetworkData
                     dataStackOccasional.IsDetached = stack.IsDetached;
                     dataStackOccasional.FireMode = stack.FireMode;
                     dataStackOccasional.HexCoord = stack.HexCoord;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataStackOccasional));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataStackOccasional));
                 }
             }
 
@@ -535,7 +535,7 @@ public class NetworkData
                     dataStackMoveUpdatePosition.StackId = stack.StackId;
                     dataStackMoveUpdatePosition.NewHex = stack.HexCoord;
                     dataStackMoveUpdatePosition.NewPosition = stack.transform.position;
-                    data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataStackMoveUpdatePosition));
+                    data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataStackMoveUpdatePosition));
                 }
             }
 
@@ -543,7 +543,7 @@ public class NetworkData
             {
                 // Parameter already holds JSON, which the receiver reads as
                 // Message_TranslateStackPosition.
-                data = System.Text.Encoding.ASCII.GetBytes(dataItem.Parameter);
+                data = System.Text.Encoding.UTF8.GetBytes(dataItem.Parameter);
             }
 
             else if (dataItem.TypeOfData == NetworkMessageType.Data_StackUnitsAdd)
@@ -552,7 +552,7 @@ public class NetworkData
                 dataStackUnitsAdd.Id = dataItem.DataObjectId;
                 dataStackUnitsAdd.Parameter = dataItem.Parameter;
                 dataStackUnitsAdd.OtherId = dataItem.OtherObjectId;
-                data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataStackUnitsAdd));
+                data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataStackUnitsAdd));
             }
 
             else if (dataItem.TypeOfData == NetworkMessageType.Data_StackUnitsRemove)
@@ -561,7 +561,7 @@ public class NetworkData
                 dataStackUnitsRemove.Id = dataItem.DataObjectId;
                 dataStackUnitsRemove.Parameter = dataItem.Parameter;
                 dataStackUnitsRemove.OtherId = dataItem.OtherObjectId;
-                data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataStackUnitsRemove));
+                data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataStackUnitsRemove));
             }
 
             else if (dataItem.TypeOfData == NetworkMessageType.Data_StackDelete)
@@ -569,7 +569,7 @@ public class NetworkData
                 Data_IdParameter dataStackDelete = new Data_IdParameter();
                 dataStackDelete.Id = dataItem.DataObjectId;
                 dataStackDelete.Parameter = dataItem.Parameter;
-                data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataStackDelete));
+                data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataStackDelete));
             }
 
             else if (dataItem.TypeOfData == NetworkMessageType.Data_StackSplit)
@@ -578,7 +578,7 @@ public class NetworkData
                 dataStackSplit.Id = dataItem.DataObjectId;
                 dataStackSplit.Parameter = dataItem.Parameter;
                 dataStackSplit.OtherId = dataItem.OtherObjectId;
-                data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataStackSplit));
+                data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataStackSplit));
             }
 
             else if (dataItem.TypeOfData == NetworkMessageType.Data_StackJoin)
@@ -587,13 +587,13 @@ public class NetworkData
                 dataStackJoin.Id = dataItem.DataObjectId;
                 dataStackJoin.Parameter = dataItem.Parameter;
                 dataStackJoin.OtherId = dataItem.OtherObjectId;
-                data = System.Text.Encoding.ASCII.GetBytes(JsonUtility.ToJson(dataStackJoin));
+                data = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(dataStackJoin));
             }
 
             else if (dataItem.TypeOfData == NetworkMessageType.Data_EndBattle)
             {
                 // Parameter already holds JSON, which the receiver reads as Data_EndBattle.
-                data = System.Text.Encoding.ASCII.GetBytes(dataItem.Parameter);
+                data = System.Text.Encoding.UTF8.GetBytes(dataItem.Parameter);
             }
 
             else if (dataItem.TypeOfData == NetworkMessageType.Data_EndDay)
@@ -606,7 +606,7 @@ public class NetworkData
             else if (dataItem.TypeOfData == NetworkMessageType.Data_AddNotification)
             {
                 // Parameter already holds JSON, which the receiver reads as Data_AddNotification.
-                data = System.Text.Encoding.ASCII.GetBytes(dataItem.Parameter);
+                data = System.Text.Encoding.UTF8.GetBytes(dataItem.Parameter);
             }
 
             // Items that produced no payload are left out entirely, for example when the object
@@ -636,7 +636,7 @@ public class NetworkData
     /// <summary>
     /// Applies every record in a LongDataStream message to the local game, starting at index, which
     /// should point just past the message-type byte. Each record is one type byte, a 4-byte length
-    /// and that many bytes of ASCII JSON, the same layout SendDataCycle writes. A record of a type
+    /// and that many bytes of UTF-8 JSON, the same layout SendDataCycle writes. A record of a type
     /// with no branch below is still skipped by its length, so the records after it are still read.
     /// </summary>
     public static void ReadDataCycle(int index, byte[] message)
@@ -659,7 +659,7 @@ public class NetworkData
             {
                 break;
             }
-            string dataJson = System.Text.Encoding.ASCII.GetString(message, index, dataLength);
+            string dataJson = System.Text.Encoding.UTF8.GetString(message, index, dataLength);
             index = index + dataLength;
             
             if (type == NetworkMessageType.Data_Objective)
