@@ -22,6 +22,7 @@ namespace Tests
         private const string Message = "MainManager/_globalDialogs/_messageDialog/ImageBack/TextMessage";
         private const string GameDialog = InGame + "/_panelGameDialog/ImageBack";
         private const string Scenario = "MainManager/_preGame/_scenarioScreen";
+        private const string AirUnitButton = InGame + "/_panelInfo/PanelAirfield/AirUnitButton";
 
         // From the main menu (its welcome message closed) to the new game's battle preparation.
         private static readonly string[] NewGame =
@@ -44,6 +45,12 @@ namespace Tests
             return ScenarioData.UnitsActive.Select(x => x.UnitName + " at " + x.Hex.Col + "," + x.Hex.Row).OrderBy(x => x).ToArray();
         }
 
+        // Each air mission in flight with its state, direction and the waypoints still ahead.
+        private static string[] Missions()
+        {
+            return ScenarioData.AirMissions.Select(x => x.TypeOfMission + " " + x.State + " " + x.MissionDirection + " " + string.Join(" ", x.Waypoints.Select(w => w.Col + "," + w.Row))).ToArray();
+        }
+
         [Fact]
         public void ASavedGameLoadsWithItsUnitsOnTheirHexesAtItsTime()
         {
@@ -51,6 +58,8 @@ namespace Tests
             string file = Path.Combine(folder, "SavedGames", "Evening Attack.icg");
             string[] saved = null;
             string[] loaded = null;
+            string[] savedMissions = null;
+            string[] loadedMissions = null;
             DateTime savedTime = DateTime.MinValue;
             DateTime loadedTime = DateTime.MinValue;
             string screen = Run(
@@ -59,11 +68,13 @@ namespace Tests
                     if (line == "# saved")
                     {
                         saved = Units();
+                        savedMissions = Missions();
                         savedTime = ScenarioData.GameTime;
                     }
                     else if (line == "# loaded")
                     {
                         loaded = Units();
+                        loadedMissions = Missions();
                         loadedTime = ScenarioData.GameTime;
                     }
                 },
@@ -72,6 +83,10 @@ namespace Tests
                     "click PanelStartDay.ButtonStart_Click",
                     // The tanks are sent east.
                     "hex 6 9", "hex 14 9 right",
+                    // A recon flies out just east of its airfield.
+                    "click PanelAirfields.Btn_Click Airfield1",
+                    "set " + AirUnitButton + "2 true", "click PanelInfo.Tgl_Click " + AirUnitButton + "2",
+                    "key R", "hex 4 17",
                     "key KeypadPlus", "key KeypadPlus", "key KeypadPlus", "key KeypadPlus",
                     "wait 6",
                     // An empty name is refused; the dialog offers the scenario's name first.
@@ -137,6 +152,8 @@ namespace Tests
             string tanks = saved.Single(x => x.StartsWith("I./Pz.Rgt.8 at "));
             Assert.NotEqual("I./Pz.Rgt.8 at 6,9", tanks);
             Assert.Equal(saved, loaded);
+            // The recon in flight comes back with its state and what is left of its route.
+            Assert.Equal(savedMissions, loadedMissions);
             Assert.Contains(InGame + "/_panelStartDay/TextDay \"DAY 1/2\"", screen);
             Assert.Equal(savedTime.ToString("yyyy-MM-dd HH:mm:ss"), loadedTime.ToString("yyyy-MM-dd HH:mm:ss"));
             string shownTime = "TextGameTime \"" + savedTime.ToString("HH:mm") + " ";
