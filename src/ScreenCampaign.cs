@@ -228,7 +228,7 @@ public class ScreenCampaign : MonoBehaviour
             foreach (string fileName in campaigns)
             {
                 GameObject go = Instantiate(_campaignItemTemplate, tr);
-                go.transform.Find("ItemText").GetComponent<TextMeshProUGUI>().text = Path.GetFileNameWithoutExtension(fileName);
+                go.transform.Find("ItemText").GetComponent<TextMeshProUGUI>().text = fileName;
 
                 EventTrigger trigger = go.GetComponent<EventTrigger>();
                 EventTrigger.Entry entry = new EventTrigger.Entry();
