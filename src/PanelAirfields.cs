@@ -98,7 +98,7 @@ public class PanelAirfields : MonoBehaviour
     /// </summary>
     public void UpdatePanel()
     {
-        List<string> existingAirfieldNames = new List<string>();
+        List<int> existingAirfieldIds = new List<int>();
         foreach (Transform button in transform)
         {
             if (!button.gameObject.activeSelf)
@@ -115,14 +115,14 @@ public class PanelAirfields : MonoBehaviour
             }
             else
             {
-                existingAirfieldNames.Add(airfield.AirfieldName);
+                existingAirfieldIds.Add(airfield.AirfieldId);
             }
         }
         
         foreach (Airfield airfield in ScenarioData.Airfields)
         {
-            // Matching is by AirfieldName, so two airfields sharing a name get only one button.
-            if (!existingAirfieldNames.Contains(airfield.AirfieldName) &&
+            // Matching is by AirfieldId, so two airfields sharing a name get a button each.
+            if (!existingAirfieldIds.Contains(airfield.AirfieldId) &&
                 Util.IsAxisOrScenarioEditor(airfield.IsAxis))
             {
                 AddButton(airfield);
