@@ -28,11 +28,22 @@ namespace Tests
 
         private static string Start(params string[] lines)
         {
+            return Start(null, lines);
+        }
+
+        private static string Start(Action<string> onComment, params string[] lines)
+        {
             HostRun.NewDataFolder();
             string[] all = new string[NewGame.Length + lines.Length];
             NewGame.CopyTo(all, 0);
             lines.CopyTo(all, NewGame.Length);
-            return HostRun.Start(true, all);
+            return HostRun.Start(true, onComment, all);
+        }
+
+        // The buttons a panel shows: those being destroyed are inactive until the frame ends.
+        private static int ActiveButtons(Component panel)
+        {
+            return panel.transform.Cast<Transform>().Count(x => x.gameObject.activeSelf);
         }
 
         [Fact]
@@ -80,13 +91,17 @@ namespace Tests
         [Fact]
         public void TheGameMenuRestartsTheScenarioAndExitsToTheMainMenu()
         {
+            var buttons = new System.Collections.Generic.List<(int, int)>();
             string screen = Start(
+                line => buttons.Add((ActiveButtons(GameGlobal.GameManager._panelGroups), ActiveButtons(GameGlobal.GameManager._panelAirfields))),
+                "#buttons",
                 "click PanelStartDay.ButtonStart_Click",
                 "wait 2",
                 "key Escape",
                 "click DialogGameMenu.ButtonRestart_Click",
                 "click DialogMessage.BtnOK_Click",
                 "wait 1.5",
+                "#buttons",
                 "show " + InGame + "/_panelStartDay/TextDay",
                 "show " + InGame + "/_panelView/TextGameTime",
                 "click PanelView.BtnMenu_Click",
@@ -98,6 +113,8 @@ namespace Tests
             // The restart loaded the scenario afresh: the first morning again, each stack once.
             Assert.Contains(InGame + "/_panelStartDay/TextDay \"DAY 1/2\"", screen);
             Assert.Contains(InGame + "/_panelView/TextGameTime \"06:55", screen);
+            // The player's two groups and one airfield have their buttons again.
+            Assert.Equal(new[] { (2, 1), (2, 1) }, buttons);
             Assert.Contains("TextMessage \"Do you want to leave the current game? All unsaved progress will be lost.\"", screen);
             // The exit left for the main menu and cleared the battle.
             Assert.Contains("_mainScreen/TextVersion \"v.", screen);
