@@ -449,7 +449,12 @@ namespace Tests
                 "click PanelCommand.BtnScenarioEdit_Click",
                 "set " + D + "_scenarioEditorDialog/Panel2/Border2Col/Input 40",
                 "click EditorScenario.ButtonSave_Click",
-                NewObjective("Ridge", 12, 8), save);
+                NewObjective("Ridge", 12, 8), save,
+                SelectObject(() => ScenarioData.Objectives.Single(o => o.ObjectiveName == "Ridge")),
+                "click PanelCommand.BtnScenarioDelete_Click",
+                "click DialogMessage.BtnOK_Click",
+                // A box that no stack holds, as a scenario file may bring.
+                (Action)(() => Box.Create(1, 1, 10, 8, true, false)), save);
 
             Assert.DoesNotContain("error:", screen);
             string[] refusals = screen.Split('\n').Where(l => l.StartsWith(Message)).Select(l => l.Substring(Message.Length + 1).Trim('"')).ToArray();
@@ -465,6 +470,7 @@ namespace Tests
                 "Error: Group has no Stacks: KG C",
                 "Error: Unit outside area borders: 3 RTR",
                 "Error: Two Objectives on same hex: 12, 8",
+                "Error: Box is unoccupied: (10, 8)",
             }, refusals);
             // The save dialog never opened, and nothing was written.
             Assert.False(GameGlobal.SaveLoadDialog.gameObject.activeSelf);
