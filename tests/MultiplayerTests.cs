@@ -253,8 +253,8 @@ namespace Tests
             Assert.Equal(NetworkMessageType.Status_StartDayClicked, statusType);
             Assert.Single(status);
 
-            // The scenario travels as JSON inside the setup record.
-            string scenario = "{\"ScenarioName\":\"Desert \\\"Crossroads\\\"\",\"Units\":[1,2]}";
+            // The scenario travels as JSON inside the setup record, accents and all.
+            string scenario = "{\"ScenarioName\":\"Désert \\\"Crossroads\\\"\",\"Units\":[1,2]}";
             NetworkMessage.Send_SetupData(me, scenario);
             byte[] setup = ReadPacket(out NetworkMessageType setupType, out int setupIndex);
             Message_SetupData setupData = NetworkMessage.GetMessageObject<Message_SetupData>(setup, setupIndex);
@@ -327,9 +327,7 @@ namespace Tests
             ScenarioData.ScoreAL = 0;
             ScenarioData.StrengthLossBrit_Tank = 0;
             NetworkData.ReadDataCycle(index, cycle);
-            // The clock goes as whole seconds through a float (DateTimeToSeconds), which in the 1940s
-            // holds only every eighth second: it comes back rounded up to that step.
-            Assert.InRange(ScenarioData.GameTime, time, time.AddSeconds(7));
+            Assert.Equal(time, ScenarioData.GameTime);
             Assert.Equal(12345.5f, GameGlobal.GameTimeElapsed);
             Assert.Equal(12, ScenarioData.ScoreAX);
             Assert.Equal(7, ScenarioData.ScoreAL);
