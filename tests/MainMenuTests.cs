@@ -173,6 +173,10 @@ namespace Tests
             string screen = Start(
                 "click ScreenMain.BtnOptions_Click",
                 "click DialogOptions.ButtonHotkeys_Click",
+                // Escape, or another row, ends a capture with the key it had.
+                "click DialogOptions.Hotkey_Click Time.Pause",
+                "key Escape",
+                "click DialogOptions.Hotkey_Click Time.Pause",
                 "click DialogOptions.Hotkey_Click Camera.ZoomIn",
                 "key PageUp",
                 "show MainManager/_globalDialogs/_messageDialog",
@@ -186,6 +190,7 @@ namespace Tests
             Assert.Contains("Camera/ZoomOut/Value \"PageUp\"", screen);
             Assert.Equal("Z", Saved(folder).hotkey_ZoomIn);
             Assert.Equal("PageUp", Saved(folder).hotkey_ZoomOut);
+            Assert.Equal("P", Saved(folder).hotkey_Pause);
             Assert.Equal("Z", GameGlobal.Hotkey_ZoomIn);
         }
 
