@@ -1121,11 +1121,11 @@ public static class AIData {
 		graph.Nodes.Clear ();
 
 		// shuffling AreaLinks and arealist changes the result of the search
-		List<AIArea> randArealList = AreaList.OrderBy (x => x.Random).ToList ();
-		foreach (AIArea area in randArealList) {
+		List<AIArea> randomAreaList = AreaList.OrderBy (x => x.Random).ToList ();
+		foreach (AIArea area in randomAreaList) {
 			graph.AddNode (area.Id.ToString ());
 		}
-		foreach (AIArea area in randArealList) {
+		foreach (AIArea area in randomAreaList) {
 			foreach (AILink link in area.Links.OrderBy (x => x.Random).ToList ()) {
 				int linkValue = 1;
 				if (dijkstraGraphType == DijkstraGraphType.Standard) {

@@ -679,16 +679,15 @@ public class AIOpsManager
     /// </summary>
     public static string PopOrderType(int wordCount, ref string entryOrder)
     {
-        string[] temp = entryOrder.Split(' ');
+        string[] words = entryOrder.Split(' ');
 
-        if (temp.Length >= wordCount)
+        if (words.Length >= wordCount)
         {
             StringBuilder stringBuilder = new StringBuilder();
-            for (int i = wordCount; i < temp.Length; i++)
+            for (int i = wordCount; i < words.Length; i++)
             {
-                string s = temp[i];
-                stringBuilder.Append(s);
-                if (i + 1 < temp.Length)
+                stringBuilder.Append(words[i]);
+                if (i + 1 < words.Length)
                 {
                     stringBuilder.Append(" ");
                 }
@@ -698,8 +697,7 @@ public class AIOpsManager
             stringBuilder.Clear();
             for (int i = 0; i < wordCount; i++)
             {
-                string s = temp[i];
-                stringBuilder.Append(s);
+                stringBuilder.Append(words[i]);
                 if (i + 1 < wordCount)
                 {
                     stringBuilder.Append(" ");

@@ -544,14 +544,14 @@ public static partial class AIStratManager
                 }
             }
             changedOuter = false;
-            bool unpatch = true;
+            bool nonMinefieldOnly = true;
             do
             {
                 Dictionary<HexCoordinates, AIArea> dict = new Dictionary<HexCoordinates, AIArea>();
                 changedOuter = false;
                 for (int i = hexList.Count - 1; i >= 0; i--)
                 {
-                    if (InitAreas_TransferHexToAdjacentArea(hexList[i], area, unpatch, ref dict))
+                    if (InitAreas_TransferHexToAdjacentArea(hexList[i], area, nonMinefieldOnly, ref dict))
                     {
                         hexList.RemoveAt(i);
                         changedOuter = true;
@@ -560,16 +560,16 @@ public static partial class AIStratManager
                 // The first pass only gives hexes to neighbours without minefields. If a pass
                 // moves nothing but hexes remain, the next pass accepts minefield neighbours too,
                 // and then the code goes back to strict mode.
-                if (unpatch && !changedOuter && hexList.Count > 0)
+                if (nonMinefieldOnly && !changedOuter && hexList.Count > 0)
                 {
-                    unpatch = false;
+                    nonMinefieldOnly = false;
                     // Forcing another iteration here is what lets the relaxed pass run. The loop
                     // ends only when a pass in either mode moves nothing.
                     changedOuter = true;
                 }
                 else
                 {
-                    unpatch = true;
+                    nonMinefieldOnly = true;
                 }
 
                 foreach (KeyValuePair<HexCoordinates, AIArea> kvp in dict)

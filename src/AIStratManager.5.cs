@@ -502,9 +502,9 @@ public static partial class AIStratManager
         // try it with a completely clustered formation limited to the starting areas
         var clusteringHexes = freeHexes.ToList();
         bool ret = InitOffensivePositions_Cluster2(clusteringHexes, agent, group, lineLength, true, true);
-        int why = 0;
+        int attempts = 0;
         // The loop is capped at 100 retries; after that an unclustered placement is accepted.
-        while (ret && !IsGroupClustered(group) && why++ < 100)
+        while (ret && !IsGroupClustered(group) && attempts++ < 100)
         {
             ret = InitOffensivePositions_Cluster2(clusteringHexes, agent, group, lineLength, true, true);
         }
@@ -514,8 +514,8 @@ public static partial class AIStratManager
             // try it with a clustered formation with no hex limitation
             clusteringHexes = freeHexes.ToList();
             ret = InitOffensivePositions_Cluster2(clusteringHexes, agent, group, lineLength, false, true);
-            why = 0;
-            while (ret && !IsGroupClustered(group) && why++ < 100)
+            attempts = 0;
+            while (ret && !IsGroupClustered(group) && attempts++ < 100)
             {
                 ret = InitOffensivePositions_Cluster2(clusteringHexes, agent, group, lineLength, false, true);
             }
@@ -549,7 +549,7 @@ public static partial class AIStratManager
         // The strongest stacks are placed first. The Guid tie-break randomises equal-strength
         // stacks, so each retry can give a different arrangement.
         var stacksInOrder = group.Stacks.OrderByDescending(x => StackStrength(x)).ThenBy(x => Guid.NewGuid()).ToList();
-        int hexesInStartingDistacne = 0;
+        int hexesInStartingDistance = 0;
         int currMinDistance = 0;
 
         for (int i = 0; i < stacksInOrder.Count; i++)
@@ -561,7 +561,7 @@ public static partial class AIStratManager
             foreach (var repositionHex in clusteringHexes.OrderBy(x => x.Distance).ThenBy(x => x.CenterAngle).ToList())
             {
                 // check if this one is if too far away
-                if (hexesInStartingDistacne >= lineLength && repositionHex.Distance == currMinDistance)
+                if (hexesInStartingDistance >= lineLength && repositionHex.Distance == currMinDistance)
                 {
                     continue;
                 }
@@ -599,7 +599,7 @@ public static partial class AIStratManager
 
             if (bestRepositionHex.Distance == currMinDistance)
             {
-                hexesInStartingDistacne++;
+                hexesInStartingDistance++;
             }
 
             // move the stack to the hex

@@ -573,9 +573,9 @@ public static class AirManager {
 
         // Each defender's share of the stack strength. Example: strength 3 in a stack of 12 gives
         // 25%. An empty stack counts as 100%.
-        float banana = (defenderStack.Strength != 0) ? (float)defender.Strength / (float)defenderStack.Strength : 1f;      // Fix for divide by 0
-        if (banana != 1) _tooltipBuilderEff.Append(Mathf.RoundToInt(banana * 100f).ToString() + "% : Multiple Defenders\n");
-        efficencyMod *= banana;
+        float defenderShare = (defenderStack.Strength != 0) ? (float)defender.Strength / (float)defenderStack.Strength : 1f;      // Fix for divide by 0
+        if (defenderShare != 1) _tooltipBuilderEff.Append(Mathf.RoundToInt(defenderShare * 100f).ToString() + "% : Multiple Defenders\n");
+        efficencyMod *= defenderShare;
 
         if (luck == 1) {
             efficencyMod *= 0.75f;

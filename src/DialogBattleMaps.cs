@@ -370,7 +370,7 @@ public class DialogBattleMaps : MonoBehaviour
         {
             mapTransform = _folderMaps.Find("BattleMap3");
         }
-        var maptRect = mapTransform.GetComponent<RectTransform>();
+        var mapRect = mapTransform.GetComponent<RectTransform>();
 
         // Detect map columns and rows
         int colTotal = 0;
@@ -408,16 +408,16 @@ public class DialogBattleMaps : MonoBehaviour
         }
         
         // Adjust for scale
-        float scaleWidth = zoomCol * GameGlobal.Camera.pixelWidth / maptRect.sizeDelta.x;
-        float scaleHeight = zoomRow * GameGlobal.Camera.pixelHeight / maptRect.sizeDelta.y;
+        float scaleWidth = zoomCol * GameGlobal.Camera.pixelWidth / mapRect.sizeDelta.x;
+        float scaleHeight = zoomRow * GameGlobal.Camera.pixelHeight / mapRect.sizeDelta.y;
         // The smaller of the two scales is used, so the zoomed region fits the screen in both axes
         // and keeps the map's aspect ratio.
         var scaleMap = Mathf.Min(scaleWidth, scaleHeight);        
         mapTransform.localScale = new Vector3(scaleMap, scaleMap, 1);
 
         // Calculate final width and height
-        var mapWidth = scaleMap * maptRect.sizeDelta.x;
-        var mapHeight = scaleMap * maptRect.sizeDelta.y;
+        var mapWidth = scaleMap * mapRect.sizeDelta.x;
+        var mapHeight = scaleMap * mapRect.sizeDelta.y;
 
         // Calculate icon width and height
         var conversionWidth = mapWidth / colTotal;
@@ -462,7 +462,7 @@ public class DialogBattleMaps : MonoBehaviour
         }
 
         // Calculate center
-        maptRect.anchoredPosition = new Vector2(deltaMapX, deltaMapY);
+        mapRect.anchoredPosition = new Vector2(deltaMapX, deltaMapY);
 
         // If map covers entire screen then can crop screenshot
         _mapCropWidth = GameGlobal.Camera.pixelWidth;
@@ -537,7 +537,7 @@ public class DialogBattleMaps : MonoBehaviour
 
                 // Show unit type
                 UnitCountry countryType = UnitCountry.Britain;
-                UnitType typeType = UnitType.Infantry;
+                UnitType groupUnitType = UnitType.Infantry;
                 int italianCount = 0;
                 int germanCount = 0;
                 int tankCount = 0;
@@ -577,7 +577,7 @@ public class DialogBattleMaps : MonoBehaviour
                 if ((group.UnitNames.Count > 4 && tankCount >= 2) ||
                     (group.UnitNames.Count <= 4 && tankCount >= 1))
                 {
-                    typeType = UnitType.Tank;
+                    groupUnitType = UnitType.Tank;
                 }
 
                 // Show unit size
@@ -602,7 +602,7 @@ public class DialogBattleMaps : MonoBehaviour
                 }
 
                 // Fill text
-                iconTransform.GetComponent<BattleMapsIcon>().SetUnit(countryType, typeType, size, group.Name, name);
+                iconTransform.GetComponent<BattleMapsIcon>().SetUnit(countryType, groupUnitType, size, group.Name, name);
             }            
         }
 
@@ -669,8 +669,8 @@ public class DialogBattleMaps : MonoBehaviour
         // Odd rows are offset by half a hex more than even rows, to follow the staggered hex
         // layout. The -0.66 and 0.17 offsets place the icon's pivot on the hex.
         float delta = Util.IsOdd(hex.Row) ? 1f : 0.5f;
-        var deltaw = (float)(-0.66f + (delta + hex.Col)) * conversionWidth + deltaIconX + deltaMapX;
-        var deltah = (float)(0.17f + hex.Row) * conversionHeight + deltaIconY + deltaMapY;
+        var deltaw = (-0.66f + (delta + hex.Col)) * conversionWidth + deltaIconX + deltaMapX;
+        var deltah = (0.17f + hex.Row) * conversionHeight + deltaIconY + deltaMapY;
 
         return new Vector2(deltaw, deltah);
     }

@@ -60,23 +60,23 @@ public class DirectPath
         // If the two hexes are the same, return an empty list
         if (fromHex.Equals(toHex)) return returnList;
 
-        var old = _map.HexToLocalPosition(fromHex);
-        var goto1 = _map.HexToLocalPosition(toHex);
+        var fromPosition = _map.HexToLocalPosition(fromHex);
+        var toPosition = _map.HexToLocalPosition(toHex);
 
-        var xDiff = goto1.x - old.x;
-        var yDiff = goto1.y - old.y;
+        var xDiff = toPosition.x - fromPosition.x;
+        var yDiff = toPosition.y - fromPosition.y;
 
         // Number of hex steps to walk; one sample point is taken per step, so the straight line is
         // cut into dist equal pieces.
         var dist = (int)Util.HexOffsetDistance(fromHex, toHex);
 
-        returnList.Add(old);
+        returnList.Add(fromPosition);
 
-        var cur = old;
+        var cur = fromPosition;
         var prevHex = fromHex;
         for (int i = 1; i <= dist; i++)
         {
-            cur = old;
+            cur = fromPosition;
             // Sample at fraction i/dist along the line, then snap to the centre of the hex it
             // falls in. For dist 4 and xDiff 8, the step moves x by 2 each time.
             cur.x += i * xDiff / dist;
@@ -86,8 +86,8 @@ public class DirectPath
 
             // The grid used to test the hex depends on which side it is entered from; a
             // non-adjacent result selects no grid, so that hex is never blocked.
-            var toWhich = Util.GetHexDirectionAdjacent(prevHex, hexCoordinates);
-            switch (toWhich)
+            var direction = Util.GetHexDirectionAdjacent(prevHex, hexCoordinates);
+            switch (direction)
             {
                 case 1:
                     _gridCurrent = _grid1;
@@ -124,7 +124,7 @@ public class DirectPath
             returnList.Add(cur);
 
             // Is the new hex the same as the goto location
-            if (cur.Equals(goto1))
+            if (cur.Equals(toPosition))
             {
                 break;
             }

@@ -369,8 +369,8 @@ public partial class GameManager : MonoBehaviour
         {
             return;
         }
-        StackList there = GameGlobal.GetStacksInHex(hex);
-        if (there != null && there.Any(x => x.IsAxis != stack.IsAxis))
+        StackList stacksInHex = GameGlobal.GetStacksInHex(hex);
+        if (stacksInHex != null && stacksInHex.Any(x => x.IsAxis != stack.IsAxis))
         {
             return;
         }

@@ -741,13 +741,13 @@ public class PanelInfo : MonoBehaviour
         for (int index = 1; index <= _maxAirUnits; index++)
         {
             Transform airButton = _panelAirfield.Find("AirUnitButton" + index.ToString());
-            int iIndex = index - 1;
+            int airUnitIndex = index - 1;
             // Enemy airfields show no buttons at all. Units beyond the twelfth button are not
             // shown or selectable.
-            if (Util.IsAxisOrScenarioEditor(airfield.IsAxis) && iIndex < airUnits.Count)
+            if (Util.IsAxisOrScenarioEditor(airfield.IsAxis) && airUnitIndex < airUnits.Count)
             {
                 // get air unit
-                AirUnit airUnit = airUnits[iIndex];
+                AirUnit airUnit = airUnits[airUnitIndex];
 
                 // The highlighted, pressed and selected states share the glow sprite; Tgl_Click
                 // clears the EventSystem selection so a button does not stay glowing after a

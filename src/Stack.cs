@@ -1712,29 +1712,29 @@ public class Stack : MonoBehaviour {
     /// anti-tank, then artillery. An empty stack gives None.
     /// </summary>
     public UnitType GetUnitType() {
-        bool t = false;
-        bool a = false;
-        bool i = false;
-        bool d = false;
+        bool hasTank = false;
+        bool hasAntiTank = false;
+        bool hasInfantry = false;
+        bool hasArtillery = false;
         for (int u = 0; u < this.Units.Count; u++) {
             Unit unit = this.Units[u];
             if (unit.TypeOfUnit == UnitType.Tank)
-                t = true;
+                hasTank = true;
             else if (unit.TypeOfUnit == UnitType.Infantry)
-                i = true;
+                hasInfantry = true;
             else if (unit.TypeOfUnit == UnitType.AntiTank)
-                a = true;
+                hasAntiTank = true;
             else if (unit.TypeOfUnit == UnitType.Artillery)
-                d = true;
+                hasArtillery = true;
         }
 
-        if (t)
+        if (hasTank)
             return UnitType.Tank;
-        else if (i)
+        else if (hasInfantry)
             return UnitType.Infantry;
-        else if (a)
+        else if (hasAntiTank)
             return UnitType.AntiTank;
-        else if (d)
+        else if (hasArtillery)
             return UnitType.Artillery;
         else
             return UnitType.None;

@@ -154,11 +154,11 @@ public static class SupplyManager
     {
         for (int u = 0; u < stack.Units.Count; u++)
         {
-            Unit u1 = stack.Units[u];
+            Unit otherUnit = stack.Units[u];
 
-            if (u1 != unit)
+            if (otherUnit != unit)
             {
-                return u1;
+                return otherUnit;
             }
         }
 

@@ -16,8 +16,8 @@ namespace Tests
     /// </summary>
     public class EditorTests : IDisposable
     {
-        private const string D = "MainManager/_scenarioEditorDialogs/";
-        private const string Unit = D + "_unitEditorDialog/Panel/";
+        private const string EditorDialogs = "MainManager/_scenarioEditorDialogs/";
+        private const string Unit = EditorDialogs + "_unitEditorDialog/Panel/";
         private const string Message = "MainManager/_globalDialogs/_messageDialog/ImageBack/TextMessage";
 
         // From the main menu (its welcome message closed) into the editor on a new scenario of map 1.
@@ -122,9 +122,9 @@ namespace Tests
             {
                 "click PanelCommand.BtnScenarioNew_Click",
                 "click EditorMenu.ButtonGroup_Click",
-                "set " + D + "_groupEditorDialog/Panel/Name/Input " + name,
-                "set " + D + "_groupEditorDialog/Panel/FullName/Input " + name + " Group",
-                "set " + D + "_groupEditorDialog/Panel/IsAxis/Toggle " + isAxis.ToString().ToLowerInvariant(),
+                "set " + EditorDialogs + "_groupEditorDialog/Panel/Name/Input " + name,
+                "set " + EditorDialogs + "_groupEditorDialog/Panel/FullName/Input " + name + " Group",
+                "set " + EditorDialogs + "_groupEditorDialog/Panel/IsAxis/Toggle " + isAxis.ToString().ToLowerInvariant(),
                 "click EditorGroup.ButtonSave_Click",
             };
         }
@@ -135,9 +135,9 @@ namespace Tests
             {
                 "click PanelCommand.BtnScenarioNew_Click",
                 "click EditorMenu.ButtonObjective_Click",
-                "set " + D + "_objectiveEditorDialog/Panel/ObjectiveName/Input " + name,
-                "set " + D + "_objectiveEditorDialog/Panel/HexCol/Input " + col,
-                "set " + D + "_objectiveEditorDialog/Panel/HexRow/Input " + row,
+                "set " + EditorDialogs + "_objectiveEditorDialog/Panel/ObjectiveName/Input " + name,
+                "set " + EditorDialogs + "_objectiveEditorDialog/Panel/HexCol/Input " + col,
+                "set " + EditorDialogs + "_objectiveEditorDialog/Panel/HexRow/Input " + row,
                 "click EditorObjective.ButtonSave_Click",
             };
         }
@@ -148,11 +148,11 @@ namespace Tests
             {
                 "click PanelCommand.BtnScenarioNew_Click",
                 "click EditorMenu.ButtonSupplySource_Click",
-                "set " + D + "_supplySourceEditorDialog/Panel/SupplySourceName/Input " + name,
-                "set " + D + "_supplySourceEditorDialog/Panel/IsAxis/Toggle " + isAxis.ToString().ToLowerInvariant(),
-                "set " + D + "_supplySourceEditorDialog/Panel/IsEntry/Toggle true",
-                "set " + D + "_supplySourceEditorDialog/Panel/HexCol/Input " + col,
-                "set " + D + "_supplySourceEditorDialog/Panel/HexRow/Input " + row,
+                "set " + EditorDialogs + "_supplySourceEditorDialog/Panel/SupplySourceName/Input " + name,
+                "set " + EditorDialogs + "_supplySourceEditorDialog/Panel/IsAxis/Toggle " + isAxis.ToString().ToLowerInvariant(),
+                "set " + EditorDialogs + "_supplySourceEditorDialog/Panel/IsEntry/Toggle true",
+                "set " + EditorDialogs + "_supplySourceEditorDialog/Panel/HexCol/Input " + col,
+                "set " + EditorDialogs + "_supplySourceEditorDialog/Panel/HexRow/Input " + row,
                 "click EditorSupplySource.ButtonSave_Click",
             };
         }
@@ -161,9 +161,9 @@ namespace Tests
         private static readonly string[] Settings =
         {
             "click PanelCommand.BtnScenarioEdit_Click",
-            "set " + D + "_scenarioEditorDialog/Panel/ScenarioName/Input My Battle",
-            "set " + D + "_scenarioEditorDialog/Panel/GameStartTime/Input 1941-11-18",
-            "set " + D + "_scenarioEditorDialog/Panel/GameEndTime/Input 1941-11-19",
+            "set " + EditorDialogs + "_scenarioEditorDialog/Panel/ScenarioName/Input My Battle",
+            "set " + EditorDialogs + "_scenarioEditorDialog/Panel/GameStartTime/Input 1941-11-18",
+            "set " + EditorDialogs + "_scenarioEditorDialog/Panel/GameEndTime/Input 1941-11-19",
             "click EditorScenario.ButtonSave_Click",
         };
 
@@ -277,26 +277,26 @@ namespace Tests
                 "click DialogMessage.BtnOK_Click",
                 // A group is renamed through its button.
                 "click PanelGroups.Btn_RightClick GroupKG 15",
-                "set " + D + "_groupEditorDialog/Panel/FullName/Input Kampfgruppe Neumann",
+                "set " + EditorDialogs + "_groupEditorDialog/Panel/FullName/Input Kampfgruppe Neumann",
                 "click EditorGroup.ButtonSave_Click",
                 // An airfield, and an air unit on it.
                 "click PanelCommand.BtnScenarioNew_Click",
                 "click EditorMenu.ButtonAirfield_Click",
-                "set " + D + "_airfieldEditorDialog/Panel/AirfieldName/Input LG North",
-                "set " + D + "_airfieldEditorDialog/Panel/HexCol/Input 3",
-                "set " + D + "_airfieldEditorDialog/Panel/HexRow/Input 3",
+                "set " + EditorDialogs + "_airfieldEditorDialog/Panel/AirfieldName/Input LG North",
+                "set " + EditorDialogs + "_airfieldEditorDialog/Panel/HexCol/Input 3",
+                "set " + EditorDialogs + "_airfieldEditorDialog/Panel/HexRow/Input 3",
                 "click EditorAirfield.ButtonSave_Click",
                 SelectObject(() => ScenarioData.Airfields.Single(a => a.AirfieldName == "LG North")),
                 "click PanelCommand.BtnScenarioNew_Click",
-                "set " + D + "_airUnitEditorDialog/Panel/Model/Dropdown 14",
-                "set " + D + "_airUnitEditorDialog/Panel/CombatRadius/Input 30",
+                "set " + EditorDialogs + "_airUnitEditorDialog/Panel/Model/Dropdown 14",
+                "set " + EditorDialogs + "_airUnitEditorDialog/Panel/CombatRadius/Input 30",
                 "click EditorAirUnit.ButtonSave_Click",
                 // The attacker's starting area gets a fifth corner.
                 SelectObject(() => null),
                 "click PanelCommand.BtnScenarioEdit_Click",
                 "click EditorScenario.ButtonStartingArea_Click",
-                "set " + D + "_startingAreasEditorDialog/Panel/HexCol/Input 1",
-                "set " + D + "_startingAreasEditorDialog/Panel/HexRow/Input 10",
+                "set " + EditorDialogs + "_startingAreasEditorDialog/Panel/HexCol/Input 1",
+                "set " + EditorDialogs + "_startingAreasEditorDialog/Panel/HexRow/Input 10",
                 "click EditorStartingAreas.ButtonAdd_Click",
                 "click EditorStartingAreas.ButtonOK_Click",
                 "click EditorScenario.ButtonCancel_Click",
@@ -441,13 +441,13 @@ namespace Tests
                 "click DialogMessage.BtnOK_Click",
                 // The map's borders leave the Allied unit outside.
                 "click PanelCommand.BtnScenarioEdit_Click",
-                "set " + D + "_scenarioEditorDialog/Panel2/Border1Col/Input 2",
-                "set " + D + "_scenarioEditorDialog/Panel2/Border1Row/Input 30",
-                "set " + D + "_scenarioEditorDialog/Panel2/Border2Col/Input 15",
-                "set " + D + "_scenarioEditorDialog/Panel2/Border2Row/Input 5",
+                "set " + EditorDialogs + "_scenarioEditorDialog/Panel2/Border1Col/Input 2",
+                "set " + EditorDialogs + "_scenarioEditorDialog/Panel2/Border1Row/Input 30",
+                "set " + EditorDialogs + "_scenarioEditorDialog/Panel2/Border2Col/Input 15",
+                "set " + EditorDialogs + "_scenarioEditorDialog/Panel2/Border2Row/Input 5",
                 "click EditorScenario.ButtonSave_Click", save,
                 "click PanelCommand.BtnScenarioEdit_Click",
-                "set " + D + "_scenarioEditorDialog/Panel2/Border2Col/Input 40",
+                "set " + EditorDialogs + "_scenarioEditorDialog/Panel2/Border2Col/Input 40",
                 "click EditorScenario.ButtonSave_Click",
                 NewObjective("Ridge", 12, 8), save,
                 SelectObject(() => ScenarioData.Objectives.Single(o => o.ObjectiveName == "Ridge")),

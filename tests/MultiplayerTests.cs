@@ -150,8 +150,8 @@ namespace Tests
             using (anna)
             using (bert)
             {
-                // Bert splits one of his stacks as the split buttons split the selection (selecting on the map
-                // is issue 6's): the order goes to Anna's game.
+                // Bert splits one of his stacks as the split buttons split the selection: the order goes
+                // to Anna's game.
                 Stack stack = ScenarioData.Stacks.First(s => !s.IsAxis && s.Units.Count > 1);
                 string hex = "Stack at " + stack.HexCoord.Col + "," + stack.HexCoord.Row;
                 int stacks = ScenarioData.Stacks.Count;
