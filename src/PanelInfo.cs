@@ -462,7 +462,7 @@ public class PanelInfo : MonoBehaviour
             if (Util.IsAxisOrScenarioEditor(unit.IsAxis))
             {
                 // axis can see actual morale value
-                moraleText = string.Format("MOR: <size=18>{0}</size>/{1}", ((int)Mathf.CeilToInt(unit.Morale)),
+                moraleText = string.Format("MOR: <size=18>{0}</size>/{1}", Mathf.CeilToInt(unit.Morale),
                        unit.MoraleMax);
             }
             else
@@ -474,7 +474,7 @@ public class PanelInfo : MonoBehaviour
                     // of the text without a closing tag.
                     moraleText = "MOR: <size=18><color=#007800>GOOD"; // green
                 }
-                else if ((int)Mathf.CeilToInt(unit.Morale) >= 25)
+                else if (Mathf.CeilToInt(unit.Morale) >= 25)
                 {
                     moraleText = "MOR: <size=18><color=orange>FAIR";
                 }
@@ -568,7 +568,7 @@ public class PanelInfo : MonoBehaviour
             // added only when one of them opened a colour.
             if (unit.FuelNo) sbFuel.Append("<color=red>");
             else if (unit.FuelLow) sbFuel.Append("<color=yellow>");
-            sbFuel.Append(((int)Mathf.CeilToInt(unit.SupplyFuel)).ToString());
+            sbFuel.Append(Mathf.CeilToInt(unit.SupplyFuel).ToString());
             if (unit.FuelNo || unit.FuelLow) sbFuel.Append("</color>");
             sbFuel.Append("<size=14>/");
             sbFuel.Append(SupplyManager.GetSupplyFuelMax(unit.Symbol).ToString());
@@ -594,7 +594,7 @@ public class PanelInfo : MonoBehaviour
             var sbAmmo = new StringBuilder();
             if (unit.AmmoNo) sbAmmo.Append("<color=red>");
             else if (unit.AmmoLow) sbAmmo.Append("<color=yellow>");
-            sbAmmo.Append(((int)Mathf.CeilToInt(unit.SupplyAmmo)).ToString());
+            sbAmmo.Append(Mathf.CeilToInt(unit.SupplyAmmo).ToString());
             if (unit.AmmoNo || unit.AmmoLow) sbAmmo.Append("</color>");
             sbAmmo.Append("<size=14>/");
             sbAmmo.Append(SupplyManager.GetSupplyAmmoMax(unit.Symbol).ToString());
