@@ -304,8 +304,8 @@ public static partial class AIStratManager
     {
         foreach(var link in area.Links)
         {
-            // A link type with underlying value 0 also counts as connected.
-            if(link.LinkType == AILinkType.Standard || (int)link.LinkType == 0 || link.LinkType == AILinkType.River)
+            // A road or track link also counts as connected.
+            if(link.LinkType == AILinkType.Standard || link.LinkType == AILinkType.RoadTrack || link.LinkType == AILinkType.River)
             {
                 return true;
             }

@@ -525,7 +525,7 @@ public static class AirManager {
 
     // Combat Effects
 
-    public static CombatData GetAirCombatData(AirUnit airAttacker, Unit defender, Stack defenderStack, int luck = 2) {
+    public static CombatData GetAirCombatData(AirUnit airAttacker, Unit defender, Stack defenderStack, int luck = (int)LuckType.Normal) {
         CombatData combatData = new CombatData() { 
             AirAttacker = airAttacker,
             Defender = defender, 
@@ -577,10 +577,10 @@ public static class AirManager {
         if (defenderShare != 1) _tooltipBuilderEff.Append(Mathf.RoundToInt(defenderShare * 100f).ToString() + "% : Multiple Defenders\n");
         efficencyMod *= defenderShare;
 
-        if (luck == 1) {
+        if (luck == (int)LuckType.VeryBad) {
             efficencyMod *= 0.75f;
             _tooltipBuilderEff.Append("75% : Luck\n");
-        } else if (luck == 3) {
+        } else if (luck == (int)LuckType.VeryGood) {
             efficencyMod *= 1.25f;
             _tooltipBuilderEff.Append("125% : Luck\n");
         }
@@ -654,10 +654,10 @@ public static class AirManager {
 
         // Luck 1 or 3 changes both the difference (by 1) and the efficiency (75% or 125%); luck 2
         // is neutral.
-        if (luck == 1) {
+        if (luck == (int)LuckType.VeryBad) {
             combatShift -= 1;
             _tooltipBuilderDiff.Append("-1 : Luck\n");
-        } else if (luck == 3) {
+        } else if (luck == (int)LuckType.VeryGood) {
             combatShift += 1;
             _tooltipBuilderDiff.Append("+1 : Luck\n");
         }

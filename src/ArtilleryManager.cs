@@ -307,7 +307,7 @@ public static class ArtilleryManager
     /// Builds the combat result and two tooltip texts for one attacker/defender pair. Luck 1 and 3
     /// apply penalties and bonuses; the default of 2 is neutral.
     /// </summary>
-    public static CombatData GetArtyCombatData(Unit attacker, Unit defender, Stack attackerStack, Stack defenderStack, int luck = 2)
+    public static CombatData GetArtyCombatData(Unit attacker, Unit defender, Stack attackerStack, Stack defenderStack, int luck = (int)LuckType.Normal)
     {
         CombatData result = new CombatData();
 
@@ -419,14 +419,14 @@ public static class ArtilleryManager
         }
 
         //Luck
-        if (luck == 1)
+        if (luck == (int)LuckType.VeryBad)
         {
             combatEfficency *= 0.75f;
 
             _tooltipBuilderEff.Append("75% : Luck");
             _tooltipBuilderEff.Append("\n");
         }
-        else if (luck == 3)
+        else if (luck == (int)LuckType.VeryGood)
         {
             combatEfficency *= 1.25f;
 
@@ -526,14 +526,14 @@ public static class ArtilleryManager
             _tooltipBuilderDiff.Append("\n");
         }
 
-        if (luck == 1)
+        if (luck == (int)LuckType.VeryBad)
         {
             shift -= 1;
             _tooltipBuilderDiff.Append("-1 : Luck");
             _tooltipBuilderDiff.Append("\n");
         }
         else
-        if (luck == 3)
+        if (luck == (int)LuckType.VeryGood)
         {
             shift += 1;
             _tooltipBuilderDiff.Append("+1 : Luck");

@@ -12,14 +12,14 @@ public class CameraController : MonoBehaviour
     /// <summary>
     /// The zoom level selects an orthographic size in GetZoomTarget: 2→2, 3→4, 4→8, 5→20.
     /// </summary>
-    private int _targetZoomLevel = 3;
-    public int CurrentZoomLevel = 3;
+    private int _targetZoomLevel = DEFAULT_ZOOM;
+    public int CurrentZoomLevel = DEFAULT_ZOOM;
 
     //Default zoom level
     private const int DEFAULT_ZOOM = 3;
 
     //Speed for mouse wheel zoom
-    public float ZoomSpeed = 5f;
+    public float ZoomSpeed = DEFAULT_ZOOM_SPEED;
     private float _zoomVelocity = 0;
     public const float DEFAULT_ZOOM_SPEED = 5f;
 
@@ -37,8 +37,8 @@ public class CameraController : MonoBehaviour
     public float ScrollBorderY2;
 
     //Scroll parameters
-    public float ScrollSpeed = 4f;
-    public float ScrollAcceleration = 9f;
+    public float ScrollSpeed = DEFAULT_SCROLL_SPEED;
+    public float ScrollAcceleration = DEFAULT_SCROLL_ACCELERATION;
     public const float DEFAULT_SCROLL_SPEED = 4f;
     public const float DEFAULT_SCROLL_ACCELERATION = 9f;
 

@@ -857,7 +857,7 @@ public static class CombatManager
         }
 
         // terrain shifts
-        if (isSlopeDefender && !isSlopeAttacker && bArray[cg] == 1 && !defender.IsHard)
+        if (isSlopeDefender && !isSlopeAttacker && bArray[cg] == (byte)CombatWeight.SlopeRoughWadi && !defender.IsHard)
         {
             value -= 2;
             if (updateTooltip)
@@ -865,7 +865,7 @@ public static class CombatManager
                 _tooltipBuilderDiff.Append("-2 : Defender is above Slope\n");
             }
         }
-        if (isSlopeDefender && !isSlopeAttacker && bArray[cg] == 1 && defender.IsHard)
+        if (isSlopeDefender && !isSlopeAttacker && bArray[cg] == (byte)CombatWeight.SlopeRoughWadi && defender.IsHard)
         {
             value -= 1;
             if (updateTooltip)
@@ -873,7 +873,7 @@ public static class CombatManager
                 _tooltipBuilderDiff.Append("-1 : Hard Defender is above Slope\n");
             }
         }
-        if (isCliffDefender && !isCliffAttacker && bArray[cg] == 2 && !defender.IsHard)
+        if (isCliffDefender && !isCliffAttacker && bArray[cg] == (byte)CombatWeight.Escarpment && !defender.IsHard)
         {
             value -= 2;
             if (updateTooltip)
@@ -881,7 +881,7 @@ public static class CombatManager
                 _tooltipBuilderDiff.Append("-2 : Defender is on Escarpment\n");
             }
         }
-        if (isCliffDefender && !isCliffAttacker && bArray[cg] == 2 && defender.IsHard)
+        if (isCliffDefender && !isCliffAttacker && bArray[cg] == (byte)CombatWeight.Escarpment && defender.IsHard)
         {
             value -= 1;
             if (updateTooltip)

@@ -859,9 +859,9 @@ public class DialogOptions : MonoBehaviour
     // Handle if keys were missing from file
     if (!json.Contains("unitScaleLevel")) { GameGlobal.UnitScale = 1; }
     if (!json.Contains("edgeScroll")) { GameGlobal.EdgeScroll = true; }
-    if (!json.Contains("scrollSpeed")) { GameGlobal.CameraController.ScrollSpeed = 4; }
-    if (!json.Contains("scrollAcceleration")) { GameGlobal.CameraController.ScrollAcceleration = 9; }
-    if (!json.Contains("zoomSpeed")) { GameGlobal.CameraController.ZoomSpeed = 5; }
+    if (!json.Contains("scrollSpeed")) { GameGlobal.CameraController.ScrollSpeed = CameraController.DEFAULT_SCROLL_SPEED; }
+    if (!json.Contains("scrollAcceleration")) { GameGlobal.CameraController.ScrollAcceleration = CameraController.DEFAULT_SCROLL_ACCELERATION; }
+    if (!json.Contains("zoomSpeed")) { GameGlobal.CameraController.ZoomSpeed = CameraController.DEFAULT_ZOOM_SPEED; }
     if (!json.Contains("showNewMap")) { GameGlobal.ShowNewMap = true; }
     if (!json.Contains("hexGridVisibility")) { GameGlobal.HexGridVisibility = 1; }
     if (!json.Contains("showCombatBar")) { GameGlobal.ShowCombatBar = CombatBarType.HoverSelectOnly; }

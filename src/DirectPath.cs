@@ -113,9 +113,9 @@ public class DirectPath
             }
 
             var l = GameGlobal.GridLocation(hexCoordinates.Col, hexCoordinates.Row);
-            // A value of 255 always blocks; 120 blocks only when minefields are avoided. A blocked
+            // Impassable always blocks; Minefield blocks only when minefields are avoided. A blocked
             // hex empties the whole route rather than returning the part walked so far.
-            if (_gridCurrent != null && _gridCurrent[l] == 255 || (avoidMinefield && _gridCurrent != null && _gridCurrent[l] == 120))
+            if (_gridCurrent != null && _gridCurrent[l] == (byte)MovementWeight.Impassable || (avoidMinefield && _gridCurrent != null && _gridCurrent[l] == (byte)MovementWeight.Minefield))
             {
                 returnList.Clear();
                 break;

@@ -617,12 +617,12 @@ public class Unit : MonoBehaviour
     }
     public void ToggleFireMode()
     {
-        // Steps through the enum in order and wraps to Default after value 3. The wrap check runs
+        // Steps through the enum in order and wraps to Default after HoldFire. The wrap check runs
         // after the assignment, so a sync may be queued for both changes.
         var fireModeValue = FireMode;
         fireModeValue++;
         FireMode = fireModeValue;
-        if ((int)FireMode > 3)
+        if (FireMode > FireModeType.HoldFire)
             FireMode = FireModeType.Default;
         GameGlobal.GameManager._panelCommand.UpdateTooltipsHotkeys();
     }
