@@ -528,8 +528,7 @@ public class DialogSave : MonoBehaviour
         }
         catch { }
 
-        var save = JsonUtility.FromJson<ScenarioSave>(json);
-        return save;
+        return JsonUtility.FromJson<ScenarioSave>(json);
     }
 
     // generic scenario name validation

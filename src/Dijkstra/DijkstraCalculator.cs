@@ -140,8 +140,7 @@ namespace Dijkstra
                 // target.
                 if (listPath?.Count > 1)
                 {
-                    var listPathInt = listPath.Select(x => int.Parse(x.Name)).ToList();
-                    return listPathInt;
+                    return listPath.Select(x => int.Parse(x.Name)).ToList();
                 }
                 return null; // no path
             }
