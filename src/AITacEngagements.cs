@@ -160,10 +160,7 @@ public static class AITacEngagements
 				list.Add(group);
 				StackList groupFreeStacks = new StackList(freeStacks.Where(x => x.Grp != null && x.Grp == group).ToList());
 				UpdateResponse(list, groupFreeStacks, engagementList, AIEngagementType.DefenceBefore);
-				foreach (Stack stack in freeStacks.Where(x => x.Grp != null && x.Grp == group && !groupFreeStacks.Contains(x)).ToList())
-				{
-					freeStacks.Remove(stack);
-				}
+				freeStacks.RemoveAll(x => x.Grp != null && x.Grp == group && !groupFreeStacks.Contains(x));
 			}
 		}
 	}
