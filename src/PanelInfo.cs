@@ -721,6 +721,9 @@ public class PanelInfo : MonoBehaviour
 
     private void UpdatePanelAirfield(Airfield airfield)
     {
+        // Assigned first: if the airfield changed, the setter's clear unchecks all buttons and
+        // empties the slot names before the names of the new airfield are filled in below.
+        SelectedAirfield = airfield;
         _panelAirfield.Find("TextAirfield").GetComponent<TextMeshProUGUI>().text = airfield.IsEntry ? "<u>" + airfield.AirfieldName : airfield.AirfieldName;
         _panelAirfield.Find("Entry").gameObject.SetActive(airfield.IsEntry);
 
@@ -791,12 +794,6 @@ public class PanelInfo : MonoBehaviour
                 _airUnitNames[index - 1] = "";
             }
         }
-
-        // Assigned last, after the buttons and names are filled. If the airfield changed, the
-        // setter's clear then wipes the names just written and unchecks all buttons, so the first
-        // view of a new airfield starts with nothing selected and empty slot names until the next
-        // refresh.
-        SelectedAirfield = airfield;
     }
 
     private void UpdatePanelTerrain(HexMap.HexCoordinates hex)
