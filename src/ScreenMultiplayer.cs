@@ -369,9 +369,10 @@ public class ScreenMultiplayer : MonoBehaviour
                 entryDrop.callback.AddListener((data) => GamesItem_Click((PointerEventData)data));
                 trigger.triggers.Add(entryDrop);
 
-                if (_selectedItem != null && _selectedItem.name == itemObject.name)
+                if (_selectedItem != null && _selectedItem.transform.parent.name == itemObject.name)
                 {
-                    _selectedItem = itemObject;
+                    _selectedItem = itemObject.transform.Find("ItemText").gameObject;
+                    itemObject.GetComponent<Image>().enabled = true;
                     isSelectedItemExist = true;
                 }
             }

@@ -47,12 +47,13 @@ namespace Tests
             anna.Run("wait 1");
         }
 
-        // Bert picks the first open game in his list and asks to join it.
+        // Bert picks the first open game in his list, refreshes the list, and asks to join it.
         private static string Join(Instance bert)
         {
             string games = bert.Run("wait 1", "show " + Lobby + "/Games");
             string item = Regex.Match(games, "Content/[0-9]+/ItemText").Value;
-            return games + bert.Run("point " + Lobby + "/Games/ScrollView/Viewport/" + item, "click ScreenMultiplayer.ButtonJoinGame_Click");
+            return games + bert.Run("point " + Lobby + "/Games/ScrollView/Viewport/" + item, "click ScreenMultiplayer.ButtonRefresh_Click", "wait 0.5",
+                "click ScreenMultiplayer.ButtonJoinGame_Click");
         }
 
         // Anna hosts the shipped scenario as Axis, Bert joins; both load it and start the first day.
